@@ -1,0 +1,65 @@
+using GameSparks.Core;
+using BrataRen.Framework;
+using BrataRen.Framework.Audio;
+using BrataRen.Framework.Config;
+using BrataRen.Framework.Logger;
+using BrataRen.Framework.Random;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Utils;
+using BrataRen.MergeKingdom.Controllers.BubbleLayer;
+using BrataRen.MergeKingdom.Controllers.Grid;
+using BrataRen.MergeKingdom.Controllers.Navigation;
+using BrataRen.MergeKingdom.Controllers.Quest;
+using BrataRen.MergeKingdom.Data;
+using BrataRen.MergeKingdom.Generation;
+using BrataRen.MergeKingdom.Incubate;
+using BrataRen.MergeKingdom.Managers;
+using BrataRen.MergeKingdom.Services;
+using BrataRen.MergeKingdom.UI.Screens;
+using BrataRen.MergeKingdom.UI.Shop;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace BrataRen.MergeKingdom.Meta
+{
+    public class MetaHelpers
+    {
+        /// <summary>
+        /// Remaining time is floored to whole minutes, so anything under 60 seconds costs 0, and
+        /// 119 seconds is charged as 1 minute.
+        /// </summary>
+        public static int CalculateGemSpeedUpCostPerMinute(double remainingTime, float costPerMinute)
+        {
+            var remainingMinutes = Mathf.FloorToInt((float)remainingTime / TimeUtils.SECONDS_PER_MINUTE);
+            return Mathf.FloorToInt(costPerMinute * remainingMinutes);
+        }
+
+        /// <summary>
+        /// Divides by 600 and not by SECONDS_PER_MINUTE, so remainingTime is counted in 600-unit
+        /// steps. For example, 1250 gives (int)2.08 + 1 = 3 steps.
+        /// </summary>
+        public static int CalculateGemSpeedUpCost(string id, float remainingTime)
+        {
+            var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
+
+            var remainingMinutesCeil = (int)(remainingTime / 600f) + 1;
+
+            // The +1 keeps the cost at 1 or more even when the per-step rate is 0.
+            var cost = (int)(dataProvider.GetHCPerMinuteCost(id) * remainingMinutesCeil) + 1;
+            return cost;
+        }
+
+        /// <summary>
+        /// Always rounds up and then adds one more. 90 seconds counts as 2 minutes, and exactly 120
+        /// seconds counts as 3 minutes.
+        /// </summary>
+        public static int GetTimedCost(float currentTime, float hcPerMinuteCost)
+        {
+            var remainingMinutesCeil = (int)(currentTime / TimeUtils.SECONDS_PER_MINUTE) + 1;
+
+            // With a rate of 1.5 and 2 minutes: (int)3.0 + 1 = 4.
+            var timedCost = (int)(hcPerMinuteCost * remainingMinutesCeil) + 1;
+            return timedCost;
+        }
+    }
+}
