@@ -1,0 +1,44 @@
+/// <summary>
+/// Integer grid coordinate; in path finding x is the row and y the column.
+/// </summary>
+public struct IntVector2
+{
+    public int x;
+    public int y;
+
+    public IntVector2(int x, int y)
+    {
+        this.x = x;
+        this.y = y;
+    }
+
+    public static IntVector2 operator +(IntVector2 a, IntVector2 b)
+    {
+        return new IntVector2(a.x + b.x, a.y + b.y);
+    }
+
+    public static bool operator ==(IntVector2 a, IntVector2 b)
+    {
+        return a.x == b.x && a.y == b.y;
+    }
+
+    public static bool operator !=(IntVector2 a, IntVector2 b)
+    {
+        return !(a == b);
+    }
+
+    public override bool Equals(object obj)
+    {
+        return obj is IntVector2 && this == (IntVector2)obj;
+    }
+
+    public override int GetHashCode()
+    {
+        return x * 397 ^ y;
+    }
+
+    public override string ToString()
+    {
+        return "(" + x + ", " + y + ")";
+    }
+}

@@ -1,0 +1,95 @@
+// Stand-in for the Unity engine (UnityEngine.dll): renderers, art, animators and the camera.
+// Nothing is drawn; art is a blank placeholder that exists and shows nothing. Not Unity's code.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public int sortingOrder { get; set; }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+    }
+
+    public sealed class Sprite : Object
+    {
+    }
+
+    public sealed class Shader : Object
+    {
+        public static Shader Find(string name)
+        {
+            return new Shader { name = name };
+        }
+    }
+
+    public class Material : Object
+    {
+        public Material(Shader shader)
+        {
+            name = shader == null ? null : shader.name;
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public float length { get; internal set; }
+    }
+
+    /// <summary>Keeps the parameters and the state it was told; its clips are blank, so a state
+    /// lasts no time.</summary>
+    public class Animator : Behaviour
+    {
+        internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        internal readonly List<string> triggers = new List<string>();
+        internal string state;
+
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            bools[name] = value;
+        }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            state = stateName;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo();
+        }
+    }
+
+    /// <summary>The screen maps onto the world one unit a pixel, offset by the camera's position.</summary>
+    public sealed class Camera : Behaviour
+    {
+        private static readonly List<Camera> cameras = new List<Camera>();
+
+        public Camera()
+        {
+            cameras.Add(this);
+        }
+
+        public static Camera main
+        {
+            get
+            {
+                cameras.RemoveAll(c => c.destroyed);
+                return cameras.Find(c => c.gameObject.activeInHierarchy);
+            }
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            return position + transform.position;
+        }
+    }
+}
