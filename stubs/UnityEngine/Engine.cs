@@ -318,6 +318,11 @@ namespace UnityEngine
             return Math.Max(a, b);
         }
 
+        public static float Max(float a, float b)
+        {
+            return Math.Max(a, b);
+        }
+
         public static int FloorToInt(float f)
         {
             return (int)Math.Floor(f);

@@ -369,6 +369,12 @@ namespace UnityEngine
             return new Vector3(d.x / s.x, d.y / s.y, d.z / s.z);
         }
 
+        /// <summary>The direct child of that name, or null.</summary>
+        public Transform Find(string childName)
+        {
+            return children.Find(t => t.gameObject.name == childName);
+        }
+
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             Vector3 world = position;

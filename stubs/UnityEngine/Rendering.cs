@@ -12,10 +12,18 @@ namespace UnityEngine
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+
+        public Color color { get; set; } = Color.white;
     }
 
     public sealed class Sprite : Object
     {
+    }
+
+    /// <summary>A text or data file under Resources; its text is the file's content.</summary>
+    public class TextAsset : Object
+    {
+        public string text { get; internal set; }
     }
 
     public sealed class Shader : Object
@@ -55,6 +63,12 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             bools[name] = value;
+        }
+
+        public bool GetBool(string name)
+        {
+            bool value;
+            return bools.TryGetValue(name, out value) && value;
         }
 
         public void Play(string stateName, int layer, float normalizedTime)

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace BrataRen.MergeKingdom.Rendering
 {
-    public enum HighlightType { None, VoidNeighbour, WalkWay, MergeTarget, MergeNeighbour,Movable,ConveyorMovable,BuildPlacement,BuildPlacementVoid, BuildAppear };
+    public enum HighlightType { None, VoidNeighbour, WalkWay, MergeTarget, MergeNeighbour,Movable,ConveyorMovable,BuildPlacement,BuildPlacementVoid, BuildAppear, Heal, InvalidDrag, Drag, UnMergable };
 
     [System.Serializable]
     public class Highlight
