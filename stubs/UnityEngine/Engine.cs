@@ -56,6 +56,12 @@ namespace UnityEngine
             set { Application.reachability = value; }
         }
 
+        /// <summary>The folder where the game keeps its files on the device.</summary>
+        public static string persistentDataPath
+        {
+            set { Application.dataPath = value; }
+        }
+
         internal static void Call(object target, string method)
         {
             for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -239,9 +245,16 @@ namespace UnityEngine
     {
         internal static NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
+        internal static string dataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MergeKingdom");
+
         public static NetworkReachability internetReachability
         {
             get { return reachability; }
+        }
+
+        public static string persistentDataPath
+        {
+            get { return dataPath; }
         }
     }
 

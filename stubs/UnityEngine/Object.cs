@@ -45,6 +45,20 @@ namespace UnityEngine
             return name;
         }
 
+        /// <summary>The live behaviours of the type, in the order they were added.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (MonoBehaviour behaviour in EngineHost.behaviours)
+            {
+                if (behaviour is T && !behaviour.destroyed && !behaviour.gameObject.isAsset)
+                {
+                    found.Add((T)(Object)behaviour);
+                }
+            }
+            return found.ToArray();
+        }
+
         public static void Destroy(Object obj)
         {
             if (obj == null)

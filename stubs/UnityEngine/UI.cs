@@ -61,4 +61,9 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
     }
+
+    public class Text : Graphic
+    {
+        public string text { get; set; }
+    }
 }

@@ -1,3 +1,4 @@
+using System;
 using BrataRen.MergeKingdom.Data;
 
 namespace BrataRen.MergeKingdom
@@ -21,6 +22,14 @@ namespace BrataRen.MergeKingdom
         public static int FootprintRowToCartCoord(int origin, int footprintRow, FootprintDataVO footprint)
         {
             return origin + footprintRow;
+        }
+
+        /// <summary>
+        /// The value rounded up to a whole number, for display: 12.1 gives "13".
+        /// </summary>
+        public static string GetFormattedCeilingValue(float value)
+        {
+            return ((int)Math.Ceiling(value)).ToString();
         }
     }
 }

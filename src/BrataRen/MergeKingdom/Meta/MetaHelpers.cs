@@ -1,22 +1,11 @@
 using GameSparks.Core;
 using BrataRen.Framework;
-using BrataRen.Framework.Audio;
-using BrataRen.Framework.Config;
 using BrataRen.Framework.Logger;
-using BrataRen.Framework.Random;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Utils;
-using BrataRen.MergeKingdom.Controllers.BubbleLayer;
 using BrataRen.MergeKingdom.Controllers.Grid;
-using BrataRen.MergeKingdom.Controllers.Navigation;
-using BrataRen.MergeKingdom.Controllers.Quest;
 using BrataRen.MergeKingdom.Data;
-using BrataRen.MergeKingdom.Generation;
-using BrataRen.MergeKingdom.Incubate;
 using BrataRen.MergeKingdom.Managers;
-using BrataRen.MergeKingdom.Services;
-using BrataRen.MergeKingdom.UI.Screens;
-using BrataRen.MergeKingdom.UI.Shop;
 using UnityEngine;
 using UnityEngine.UI;
 

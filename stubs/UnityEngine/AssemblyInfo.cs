@@ -1,0 +1,2 @@
+// Lets the tests read what the engine stand-in recorded (the sounds played).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("MergeKingdom.Tests")]
