@@ -248,6 +248,10 @@ namespace UnityEngine
             }
             foreach (Component c in components)
             {
+                if (c.awoken && c is MonoBehaviour)
+                {
+                    EngineHost.Call(c, "OnDestroy");
+                }
                 c.destroyed = true;
             }
             destroyed = true;

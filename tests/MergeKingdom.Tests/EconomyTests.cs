@@ -15,7 +15,7 @@ public class EconomyTests
     [Fact]
     public void SpeedUpPricesFollowTheRemainingTime()
     {
-        TestGame.NewWorld(out _);
+        TestGame.Start();
 
         Assert.Equal(2, MetaHelpers.CalculateGemSpeedUpCostPerMinute(119, 2f));
         Assert.Equal(7, MetaHelpers.CalculateGemSpeedUpCost("tree_1", 1250f));
@@ -25,7 +25,9 @@ public class EconomyTests
     [Fact]
     public void CurrenciesLevelsRanksAndDiscoveriesSurviveARestart()
     {
-        WorldController world = TestGame.NewWorld(out PersistenceManager persistence);
+        MainSceneStart game = TestGame.Start();
+        WorldController world = game.worldController;
+        PersistenceManager persistence = game.persistenceManager;
         DataProvider data = TestGame.Service<DataProvider>();
 
         Assert.True(data.SpendGold(60));
@@ -33,7 +35,7 @@ public class EconomyTests
         Assert.Equal(40, data.GetSoftCurrency());
         data.AddSoftCurrency(2000, true);
         Assert.Equal(1000, data.GetSoftCurrency());
-        TestGame.Service<ObjectFactory>().CreateGameEntity("treasury_1", world.GetCell(1, 1));
+        TestGame.Service<ObjectFactory>().CreateGameEntity("treasury_1", world.GetCell(2, 3));
         Assert.Equal(1500, data.GetMaxSoftCurrCapacity());
         data.AddSoftCurrency(800, true);
         Assert.Equal(1500, data.GetSoftCurrency());
@@ -61,9 +63,9 @@ public class EconomyTests
     [Fact]
     public void EquippingGearReturnsTheOldGearAndShowsTheStatGain()
     {
-        WorldController world = TestGame.NewWorld(out _);
+        WorldController world = TestGame.Start().worldController;
         ObjectFactory objects = TestGame.Service<ObjectFactory>();
-        Entity hut = objects.CreateGameEntity("knight_hut", world.GetCell(2, 1));
+        Entity hut = objects.CreateGameEntity("knight_hut", world.GetCell(3, 3));
         List<GearData> gear = TestGame.Service<DataProvider>().GetData<GearDataRoot>("gear_data").root;
         AudioSource.played.Clear();
 
@@ -81,12 +83,13 @@ public class EconomyTests
     [Fact]
     public void SpawnActionsPutObjectsOnFreeCellsAndOverflowAddsGold()
     {
-        WorldController world = TestGame.NewWorld(out _);
-        ActionController actions = new ActionController(world);
+        MainSceneStart game = TestGame.Start();
+        WorldController world = game.worldController;
+        ActionController actions = game.actionController;
         DataProvider data = TestGame.Service<DataProvider>();
 
         actions.HandleAction("spawn_saplings", world.GetCell(0, 1), Vector3.zero);
-        Entity[] saplings = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject);
+        Entity[] saplings = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Where(e => e.gameObject.id == "tree_1" && e.row < 3).ToArray();
         Assert.Equal(2, saplings.Length);
         Assert.Contains(saplings, s => s.cell == world.GetCell(0, 1));
         Assert.All(saplings, s => Assert.Same(s, s.cell.GetOccupant()));

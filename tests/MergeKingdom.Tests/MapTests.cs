@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using BrataRen.Framework.IsoMath;
+using BrataRen.MergeKingdom;
 using BrataRen.MergeKingdom.Controllers;
 using BrataRen.MergeKingdom.Controllers.Grid;
 using BrataRen.MergeKingdom.Managers;
@@ -36,10 +37,10 @@ public class MapTests
     [Fact]
     public void EntitiesTweenToTheirTargetCell()
     {
-        Pools.sharedInstance.SetAllPools();
-        GridController grid = NewGrid();
-        IsoTransform iso = new IsoTransform();
-        WorldController world = new WorldController(grid, iso);
+        MainSceneStart game = TestGame.Start();
+        GridController grid = game.gridController;
+        IsoTransform iso = TestGame.Service<IsoTransform>();
+        WorldController world = game.worldController;
         GameObject view = new GameObject("knight");
         Animator animator = view.AddComponent<Animator>();
         Cell target = grid.GetCell(0, 3);
@@ -50,7 +51,6 @@ public class MapTests
             .AddPathFinder(target, Vector3.zero)
             .AddKnight("hut", 1, null, 2f);
         knight.SetPosition(iso.CartToIsoCenter(0, 1));
-        TweenSystem tweens = new TweenSystem();
 
         knight.TweenToTarget(world, new Vector3(0f, 0.5f, 0f));
         knight.UpdateOrientation();
@@ -60,11 +60,9 @@ public class MapTests
         Vector3 end = world.GetWorldPosOfCell(target) + new Vector3(0f, 0.5f, 0f);
         float duration = Vector3.Distance(start, world.GetWorldPosOfCell(target)) / 2f;
         EngineHost.Step(duration / 2f);
-        tweens.Execute();
         Assert.True(Vector3.Distance(knight.GetPosition(), start + (end - start) * 0.5f) < 0.001f);
         Assert.False(knight.HasReachedDestination());
         EngineHost.Step(duration);
-        tweens.Execute();
 
         Assert.True(knight.HasReachedDestination());
         Assert.False(knight.isDirtyTween);

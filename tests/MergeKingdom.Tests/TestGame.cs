@@ -1,53 +1,58 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using BrataRen.Framework.IsoMath;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Database;
 using BrataRen.MergeKingdom;
-using BrataRen.MergeKingdom.Controllers;
-using BrataRen.MergeKingdom.Controllers.Grid;
-using BrataRen.MergeKingdom.Data;
-using BrataRen.MergeKingdom.Managers;
-using Entitas;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The game's services, registered once for all tests, and a fresh world and player per test.
+/// Starts the game as the host does: the Loader in the loading scene, scene 1 filled with the
+/// main-scene start. Each start has a new player saving into a new folder.
 /// </summary>
 static class TestGame
 {
-    static bool servicesLoaded;
+    static GameObject main;
+    static bool hooked;
 
-    public static T Service<T>()
+    public static MainSceneStart Start()
     {
-        if (!servicesLoaded)
+        Stop();
+        EngineHost.persistentDataPath = Path.Combine(Path.GetTempPath(), "mk-tests-" + Guid.NewGuid());
+        if (!hooked)
         {
-            servicesLoaded = true;
-            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
+            hooked = true;
+            SceneManager.sceneLoaded += (scene, mode) =>
             {
-                { typeof(DataProvider), new DataProvider() },
-                { typeof(IsoTransform), new IsoTransform() },
-                { typeof(TiledDataManager), new TiledDataManager() },
-                { typeof(ObjectFactory), new ObjectFactory() },
-                { typeof(AudioService), new AudioService() },
-                { typeof(IPersistencyService), new FilePersistencyService() },
-            });
+                if (scene.buildIndex == 1)
+                {
+                    Stop();
+                    main = new GameObject("Main");
+                    main.AddComponent<MainSceneStart>();
+                }
+            };
         }
-        return ServiceLocator.Instance.GetService<T>();
+        new GameObject("Loader").AddComponent<Loader>().loadingSceneRoot = new GameObject("LoadingRoot");
+        for (int frame = 0; frame < 10 && main == null; frame++)
+        {
+            EngineHost.Step(0.5f);
+        }
+        return main.GetComponent<MainSceneStart>();
     }
 
     /// <summary>
-    /// New pools, the map of level 1 and a new player saving into a new folder.
+    /// One main scene runs at a time.
     /// </summary>
-    public static WorldController NewWorld(out PersistenceManager persistence)
+    static void Stop()
     {
-        EngineHost.persistentDataPath = Path.Combine(Path.GetTempPath(), "mk-tests-" + Guid.NewGuid());
-        Pools.sharedInstance.SetAllPools();
-        GridController grid = new GridController(Service<TiledDataManager>().GetMap(1));
-        Service<ObjectFactory>().gridController = grid;
-        persistence = new PersistenceManager(Service<DataProvider>(), Service<IPersistencyService>());
-        persistence.LoadPlayerData();
-        return new WorldController(grid, Service<IsoTransform>());
+        if (main != null)
+        {
+            UnityEngine.Object.Destroy(main);
+            main = null;
+        }
+    }
+
+    public static T Service<T>()
+    {
+        return ServiceLocator.Instance.GetService<T>();
     }
 }

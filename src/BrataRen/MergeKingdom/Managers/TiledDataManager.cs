@@ -10,14 +10,22 @@ namespace BrataRen.MergeKingdom.Managers
     /// number per cell. Layer 0 is the ground tile (0 is void, other numbers name a tile type in
     /// tiles), layer 1 the dead HP (0 is living land), layer 2 the castle level of the cloud zone
     /// covering the cell and layer 3 where each zone shows its unlock button or level label
-    /// (-1 for none in both).
+    /// (-1 for none in both). objects are what stands on the map when a game begins.
     /// </summary>
     public class TiledMap
     {
+        public class MapObject
+        {
+            public string id;
+            public int row;
+            public int column;
+        }
+
         public int rows;
         public int columns;
         public Dictionary<int, string> tiles;
         public int[][][] layers;
+        public List<MapObject> objects;
 
         public string GetTileType(int row, int column)
         {

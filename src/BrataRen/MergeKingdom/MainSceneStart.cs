@@ -1,0 +1,73 @@
+using BrataRen.Framework.GUI;
+using BrataRen.Framework.IsoMath;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Database;
+using BrataRen.MergeKingdom.Controllers;
+using BrataRen.MergeKingdom.Controllers.Grid;
+using BrataRen.MergeKingdom.Data;
+using BrataRen.MergeKingdom.Managers;
+using BrataRen.MergeKingdom.Pathfinding;
+using BrataRen.MergeKingdom.Rendering;
+using Entitas;
+using UnityEngine;
+
+namespace BrataRen.MergeKingdom
+{
+    /// <summary>
+    /// The start of the main scene (scene 1): loads the player, builds the world from the map of
+    /// the default level, creates the controllers and their systems, and runs the current systems
+    /// every frame.
+    /// </summary>
+    public class MainSceneStart : MonoBehaviour
+    {
+        public PersistenceManager persistenceManager;
+        public GridController gridController;
+        public WorldController worldController;
+        public GridRenderController gridRenderController;
+        public ActionController actionController;
+        public CameraContainerController cameraContainerController;
+        public ContextUIController contextUIController;
+        public InputDispatcher inputDispatcher;
+
+        void Awake()
+        {
+            ServiceLocator services = ServiceLocator.Instance;
+            DataProvider dataProvider = services.GetService<DataProvider>();
+            IsoTransform isoTransform = services.GetService<IsoTransform>();
+            ObjectFactory objectFactory = services.GetService<ObjectFactory>();
+
+            Pools.sharedInstance.SetAllPools();
+            persistenceManager = new PersistenceManager(dataProvider, services.GetService<IPersistencyService>());
+            persistenceManager.LoadPlayerData();
+
+            TiledMap map = services.GetService<TiledDataManager>().GetMap(dataProvider.GetGameConfig().defaultLevelNum);
+            gridController = new GridController(map);
+            worldController = new WorldController(gridController, isoTransform);
+            gridRenderController = new GridRenderController(gridController, isoTransform);
+            objectFactory.gridController = gridController;
+            foreach (TiledMap.MapObject mapObject in map.objects)
+            {
+                objectFactory.CreateGameEntity(mapObject.id, gridController.GetCell(mapObject.row, mapObject.column));
+            }
+
+            cameraContainerController = new CameraContainerController();
+            contextUIController = new ContextUIController();
+            actionController = new ActionController(worldController);
+            inputDispatcher = new InputDispatcher(worldController);
+            new GearExplanationPanelController();
+            new PedestalExplanationPanelController();
+
+            SystemsAdapter.Register("camp", new Systems()
+                .Add(inputDispatcher)
+                .Add(new PathFinderController(gridController))
+                .Add(new TweenSystem()));
+            SystemsAdapter.SetCurrent("camp");
+            services.GetService<GramGUI>().ChangeState("game");
+        }
+
+        void Update()
+        {
+            SystemsAdapter.Execute();
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using BrataRen.Framework.Core.App;
+using BrataRen.Framework.GUI;
+using BrataRen.Framework.IsoMath;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Database;
+using BrataRen.MergeKingdom.Data;
+using BrataRen.MergeKingdom.Managers;
+
+namespace BrataRen.MergeKingdom
+{
+    /// <summary>
+    /// Starts the app framework and the game's services.
+    /// </summary>
+    public static class MergeKingdomServices
+    {
+        public const string APP_ID = "mergekingdom";
+
+        /// <summary>
+        /// Records the app context, boots every service under the type its users fetch it by,
+        /// then runs onServicesLoaded.
+        /// </summary>
+        public static void Initialize(ConfigurationFunction onServicesLoaded)
+        {
+            CoreAppContextInitializer.Run(new GGAppConfig { GGAppID = APP_ID });
+            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
+            {
+                { typeof(DataProvider), new DataProvider() },
+                { typeof(IPersistencyService), new FilePersistencyService() },
+                { typeof(IsoTransform), new IsoTransform() },
+                { typeof(TiledDataManager), new TiledDataManager() },
+                { typeof(ObjectFactory), new ObjectFactory() },
+                { typeof(AudioService), new AudioService() },
+                { typeof(GramGUI), new GramGUI() },
+            }, onServicesLoaded);
+        }
+    }
+}
