@@ -258,6 +258,15 @@ namespace UnityEngine
         }
     }
 
+    public class SystemInfo
+    {
+        /// <summary>An id of this machine, the same on every run.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get { return Environment.MachineName + "-" + Environment.UserName; }
+        }
+    }
+
     public class Debug
     {
         public static void Log(object message)

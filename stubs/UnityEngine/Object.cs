@@ -348,7 +348,7 @@ namespace UnityEngine
 
     public class Transform : Component
     {
-        internal Transform parent;
+        private Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
@@ -357,6 +357,12 @@ namespace UnityEngine
 
         internal Transform()
         {
+        }
+
+        public Transform parent
+        {
+            get { return parentTransform; }
+            internal set { parentTransform = value; }
         }
 
         public Vector3 position

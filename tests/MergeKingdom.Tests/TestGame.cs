@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BrataRen.Framework.GUI;
 using BrataRen.Framework.Services;
 using BrataRen.MergeKingdom;
 using UnityEngine;
@@ -7,7 +8,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Starts the game as the host does: the Loader in the loading scene, scene 1 filled with the
-/// main-scene start. Each start has a new player saving into a new folder.
+/// main-scene start. Each start has a new player on a server that has forgotten the last one,
+/// saving into a new folder.
 /// </summary>
 static class TestGame
 {
@@ -17,6 +19,8 @@ static class TestGame
     public static MainSceneStart Start()
     {
         Stop();
+        GameSparks.GameSparksServer.Reset();
+        EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         EngineHost.persistentDataPath = Path.Combine(Path.GetTempPath(), "mk-tests-" + Guid.NewGuid());
         if (!hooked)
         {
@@ -36,11 +40,13 @@ static class TestGame
         {
             EngineHost.Step(0.5f);
         }
+        EngineHost.Step(0.5f);
         return main.GetComponent<MainSceneStart>();
     }
 
     /// <summary>
-    /// One main scene runs at a time.
+    /// One main scene runs at a time: the last one goes, with its panels and the coroutines
+    /// attached to it.
     /// </summary>
     static void Stop()
     {
@@ -48,6 +54,13 @@ static class TestGame
         {
             UnityEngine.Object.Destroy(main);
             main = null;
+        }
+        foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+        {
+            if (behaviour.gameObject.name == "SceneAttachment" || behaviour is GramGUIPanelView)
+            {
+                UnityEngine.Object.Destroy(behaviour.gameObject);
+            }
         }
     }
 

@@ -1,5 +1,6 @@
 using BrataRen.Framework.GUI;
 using BrataRen.Framework.IsoMath;
+using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using BrataRen.MergeKingdom.Controllers;
@@ -16,7 +17,7 @@ namespace BrataRen.MergeKingdom
     /// <summary>
     /// The start of the main scene (scene 1): loads the player, builds the world from the map of
     /// the default level, creates the controllers and their systems, and runs the current systems
-    /// every frame.
+    /// every frame. The game's UI shows once the connection to the server has set the game up.
     /// </summary>
     public class MainSceneStart : MonoBehaviour
     {
@@ -28,6 +29,7 @@ namespace BrataRen.MergeKingdom
         public CameraContainerController cameraContainerController;
         public ContextUIController contextUIController;
         public InputDispatcher inputDispatcher;
+        public ConnectionManager connectionManager;
 
         void Awake()
         {
@@ -54,15 +56,27 @@ namespace BrataRen.MergeKingdom
             contextUIController = new ContextUIController();
             actionController = new ActionController(worldController);
             inputDispatcher = new InputDispatcher(worldController);
+            connectionManager = new ConnectionManager(persistenceManager);
             new GearExplanationPanelController();
             new PedestalExplanationPanelController();
+            new ChatController(persistenceManager);
+            new SettingsPopupController();
 
             SystemsAdapter.Register("camp", new Systems()
                 .Add(inputDispatcher)
                 .Add(new PathFinderController(gridController))
-                .Add(new TweenSystem()));
+                .Add(new TweenSystem())
+                .Add(connectionManager)
+                .Add(new KnightHealController(contextUIController))
+                .Add(new LiveEventController()));
             SystemsAdapter.SetCurrent("camp");
-            services.GetService<GramGUI>().ChangeState("game");
+            GramGUI gramGUI = services.GetService<GramGUI>();
+            SceneAttachment.AttachCoroutine(connectionManager.SetupGame(() => gramGUI.ChangeState("game"), OnSessionCreated));
+        }
+
+        private void OnSessionCreated()
+        {
+            UIDataContext.instance.SetValue("game.ui.online", true);
         }
 
         void Update()

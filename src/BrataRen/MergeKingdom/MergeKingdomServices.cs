@@ -5,6 +5,8 @@ using BrataRen.Framework.GUI;
 using BrataRen.Framework.IsoMath;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.GameBackend;
+using BrataRen.Framework.Services.User;
 using BrataRen.MergeKingdom.Data;
 using BrataRen.MergeKingdom.Managers;
 
@@ -24,8 +26,11 @@ namespace BrataRen.MergeKingdom
         public static void Initialize(ConfigurationFunction onServicesLoaded)
         {
             CoreAppContextInitializer.Run(new GGAppConfig { GGAppID = APP_ID });
+            GameSparksBackendService backend = new GameSparksBackendService();
             ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
             {
+                { typeof(IGameBackendService), backend },
+                { typeof(IGBSCommonModule), backend },
                 { typeof(DataProvider), new DataProvider() },
                 { typeof(IPersistencyService), new FilePersistencyService() },
                 { typeof(IsoTransform), new IsoTransform() },
@@ -33,7 +38,24 @@ namespace BrataRen.MergeKingdom
                 { typeof(ObjectFactory), new ObjectFactory() },
                 { typeof(AudioService), new AudioService() },
                 { typeof(GramGUI), new GramGUI() },
+                { typeof(IUserService), new UserService() },
+                { typeof(IGDPRClientService), new GDPRClientService() },
             }, onServicesLoaded);
+        }
+
+        public static IGameBackendService GetGameBackendService()
+        {
+            return ServiceLocator.Instance.GetService<IGameBackendService>();
+        }
+
+        public static IGBSCommonModule GetGBSCommonModule()
+        {
+            return ServiceLocator.Instance.GetService<IGBSCommonModule>();
+        }
+
+        public static IGDPRClientService GetGDPRClientService()
+        {
+            return ServiceLocator.Instance.GetService<IGDPRClientService>();
         }
     }
 }

@@ -31,5 +31,20 @@ namespace BrataRen.MergeKingdom
         {
             return ((int)Math.Ceiling(value)).ToString();
         }
+
+        /// <summary>
+        /// Characters that chat text may not hold: markup and control characters.
+        /// </summary>
+        public static bool ContainsInvalidCharacter(string text)
+        {
+            foreach (char c in text)
+            {
+                if (char.IsControl(c) || "<>{}[]\\|^~`".IndexOf(c) >= 0)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 }

@@ -1,12 +1,14 @@
 using BrataRen.Framework.Services.Database;
+using BrataRen.MergeKingdom.Controllers;
 using BrataRen.MergeKingdom.Data;
 using Newtonsoft.Json;
+using UnityEngine;
 
 namespace BrataRen.MergeKingdom
 {
     /// <summary>
-    /// Loads and saves the player's data through the persistency service; a player with no saved
-    /// data starts from the game config.
+    /// Loads and saves the player's data through the persistency service, and on the server; a
+    /// player with no saved data starts from the game config.
     /// </summary>
     public class PersistenceManager
     {
@@ -20,6 +22,7 @@ namespace BrataRen.MergeKingdom
 
         private readonly DataProvider dataProvider;
         private readonly IPersistencyService persistencyService;
+        private bool isDataLoadComplete;
 
         public PersistenceManager(DataProvider dataProvider, IPersistencyService persistencyService)
         {
@@ -45,6 +48,39 @@ namespace BrataRen.MergeKingdom
         public void SavePlayerData()
         {
             persistencyService.Save(PLAYER_KEY, JsonConvert.SerializeObject(dataProvider.GetPlayerData()));
+        }
+
+        /// <summary>
+        /// Takes the server's copy of the player when it has one; the local data stays otherwise.
+        /// </summary>
+        public void LoadServerPlayerData()
+        {
+            isDataLoadComplete = false;
+            RemoteMessageController.LoadPlayerData(data =>
+            {
+                string saved = data.GetString("data");
+                if (saved != null)
+                {
+                    dataProvider.SetPlayerData(JsonConvert.DeserializeObject<PlayerData>(saved));
+                    persistencyService.Save(PLAYER_KEY, saved);
+                }
+                isDataLoadComplete = true;
+            }, exception => Debug.LogError("Could not load the player from the server: " + exception.Message));
+        }
+
+        public bool IsDataLoadComplete()
+        {
+            return isDataLoadComplete;
+        }
+
+        /// <summary>
+        /// Saves on the device and sends the same data to the server.
+        /// </summary>
+        public void SaveServerPlayerData()
+        {
+            SavePlayerData();
+            RemoteMessageController.SavePlayerData(JsonConvert.SerializeObject(dataProvider.GetPlayerData()),
+                data => { }, exception => Debug.LogError("Could not save the player on the server: " + exception.Message));
         }
 
         private PlayerData CreateNewPlayer()

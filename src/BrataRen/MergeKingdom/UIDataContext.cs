@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace BrataRen.MergeKingdom
 {
@@ -50,6 +51,25 @@ namespace BrataRen.MergeKingdom
             {
                 listeners[key] = current - listener;
             }
+        }
+
+        /// <summary>
+        /// Writes each item's public fields under "contextPath.i.field" and returns the item paths
+        /// as a comma-separated list, the form a ListComponentBinding follows.
+        /// </summary>
+        public static string LoadObjectListIntoContext(List<object> items, string contextPath)
+        {
+            List<string> paths = new List<string>();
+            for (int i = 0; i < items.Count; i++)
+            {
+                string path = contextPath + "." + i;
+                foreach (FieldInfo field in items[i].GetType().GetFields())
+                {
+                    instance.SetValue(path + "." + field.Name, field.GetValue(items[i]));
+                }
+                paths.Add(path);
+            }
+            return string.Join(",", paths);
         }
     }
 }

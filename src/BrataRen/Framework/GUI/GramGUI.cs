@@ -42,7 +42,8 @@ namespace BrataRen.Framework.GUI
         public GramGUIPanelView GetPanelView(string panelId)
         {
             GramGUIPanelView panel;
-            if (!panels.TryGetValue(panelId, out panel))
+            // A panel whose object was destroyed (with its scene) is built again.
+            if (!panels.TryGetValue(panelId, out panel) || panel == null)
             {
                 GameObject view = Object.Instantiate(Resources.Load<GameObject>("gui/panels/" + panelId));
                 view.name = panelId;
@@ -57,7 +58,7 @@ namespace BrataRen.Framework.GUI
         public bool IsPanelOpen(string panelId)
         {
             GramGUIPanelView panel;
-            return panels.TryGetValue(panelId, out panel) && panel.gameObject.activeSelf;
+            return panels.TryGetValue(panelId, out panel) && panel != null && panel.gameObject.activeSelf;
         }
 
         /// <summary>
@@ -69,7 +70,7 @@ namespace BrataRen.Framework.GUI
             List<string> shown = states[stateId];
             foreach (KeyValuePair<string, GramGUIPanelView> panel in new List<KeyValuePair<string, GramGUIPanelView>>(panels))
             {
-                if (!shown.Contains(panel.Key))
+                if (!shown.Contains(panel.Key) && panel.Value != null)
                 {
                     ClosePanelView(panel.Key);
                 }

@@ -7,8 +7,6 @@ using BrataRen.Framework.Tutorial;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.MergeKingdom.Tracker;
-using BrataRen.Framework.Utility.Logging;
-using BrataRen.Framework.Services.MetricsCollection;
 using BrataRen.Framework.Services.GameBackend;
 using System.Collections.Generic;
 using Newtonsoft.Json;

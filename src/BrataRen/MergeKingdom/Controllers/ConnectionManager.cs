@@ -2,22 +2,17 @@ using Entitas;
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Assertions;
 using BrataRen.Framework.Services.GameBackend;
-using BrataRen.Framework.Services.Debugging;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.MergeKingdom.Tracker;
 using BrataRen.Framework.GUI;
-using BrataRen.Framework.Utility;
 using BrataRen.Framework.Tutorial;
 using System.Net.NetworkInformation;
 using BrataRen.MergeKingdom.Data;
-using UnityEngine.SocialPlatforms.GameCenter;
 using Newtonsoft.Json;
 using System.Runtime.InteropServices.ComTypes;
 using GameSparks.Core;
-using BrataRen.Framework.Threads;
 using GameSparks.Api.Messages;
 
 namespace BrataRen.MergeKingdom.Controllers

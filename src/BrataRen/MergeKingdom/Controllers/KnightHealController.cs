@@ -10,7 +10,6 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Services.GameBackend;
 using System.Collections.Generic;
-using BrataRen.Framework.Services.API;
 
 namespace BrataRen.MergeKingdom.Controllers
 {

@@ -1,13 +1,8 @@
 using Entitas;
-using BrataRen.Framework.Commands;
 using BrataRen.Framework.GameBackend;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
-using BrataRen.MergeKingdom.Events;
 using BrataRen.MergeKingdom.UI;
-using BrataRen.MergeKingdom.UI.Mail;
-using BrataRen.MergeKingdom.Commands;
-using BrataRen.Framework.Localization;
 using BrataRen.MergeKingdom.Data;
 using UnityEngine;
 

@@ -65,4 +65,12 @@ namespace BrataRen.MergeKingdom.Data
         public float attack;
         public float health;
     }
+
+    /// <summary>
+    /// The server's answer: the oldest client version it accepts.
+    /// </summary>
+    public class ServerVersion
+    {
+        public string version;
+    }
 }
