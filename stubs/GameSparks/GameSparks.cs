@@ -1,8 +1,8 @@
 // Stand-in for the GameSparks SDK and the game's server behind it, answered in process from what
 // it is sent. Not GameSparks's code. The SDK part: GS (availability, authentication), the device
 // authentication and event requests, and the team chat message. The server part, GameSparksServer,
-// keeps per player what it was sent (chat, player data, healed knights) and holds its settings as
-// plain values that a run or a test can set.
+// keeps per player what it was sent (chat, player data, healed knights), checks purchase receipts
+// with the billing stand-in, and holds its settings as plain values that a run or a test can set.
 using System;
 using System.Collections.Generic;
 using GameSparks.Api.Messages;
@@ -226,6 +226,8 @@ namespace GameSparks
             case "savePlayerData":
                 playerData[player] = (string)attributes["data"];
                 return new Dictionary<string, object>();
+            case "verifyPurchase":
+                return new Dictionary<string, object> { { "verified", Prime31.GoogleIAB.IsPaidOrder((string)attributes["productId"], (string)attributes["orderId"]) } };
             case "loadPlayerData":
                 string data;
                 playerData.TryGetValue(player, out data);

@@ -17,8 +17,8 @@ namespace UnityEngine
         private static readonly List<Routine> routines = new List<Routine>();
         internal static int frameCount;
 
-        /// <summary>One frame: advances Time, runs Start before the first Update, Update on every
-        /// active behaviour, the coroutines whose wait is over, then those waiting for the frame's end.</summary>
+        /// <summary>One frame: advances Time, runs Start on the behaviours not started yet, then Update
+        /// on every active behaviour, the coroutines whose wait is over, then those waiting for the frame's end.</summary>
         public static void Step(float deltaTime)
         {
             frameCount++;
@@ -28,15 +28,20 @@ namespace UnityEngine
             Time.realtime += deltaTime;
             SceneManagement.SceneManager.RaisePending();
             behaviours.RemoveAll(b => b.destroyed);
-            foreach (MonoBehaviour b in behaviours.ToArray())
+            // As in Unity, the frame's Start calls all come before its Update calls.
+            MonoBehaviour[] frame = behaviours.ToArray();
+            foreach (MonoBehaviour b in frame)
             {
-                if (!b.destroyed && b.gameObject.activeInHierarchy && b.awoken)
+                if (!b.started && !b.destroyed && b.awoken && b.gameObject.activeInHierarchy)
                 {
-                    if (!b.started)
-                    {
-                        b.started = true;
-                        Call(b, "Start");
-                    }
+                    b.started = true;
+                    Call(b, "Start");
+                }
+            }
+            foreach (MonoBehaviour b in frame)
+            {
+                if (b.started && !b.destroyed && b.gameObject.activeInHierarchy)
+                {
                     Call(b, "Update");
                 }
             }

@@ -261,6 +261,10 @@ namespace UnityEngine
         {
             GameObject copy = new GameObject(name);
             copy.active = active;
+            if (transform is RectTransform)
+            {
+                ((RectTransform)copy.AddWithoutAwake(typeof(RectTransform))).rect = ((RectTransform)transform).rect;
+            }
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localScale = transform.localScale;
             foreach (Component c in components)
@@ -270,6 +274,17 @@ namespace UnityEngine
                     Component clone = (Component)c.MemberwiseCopy();
                     clone.awoken = false;
                     clone.started = false;
+                    // A copy gets events of its own, without the original's listeners.
+                    for (Type t = clone.GetType(); t != typeof(Component); t = t.BaseType)
+                    {
+                        foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        {
+                            if (typeof(Events.UnityEventBase).IsAssignableFrom(field.FieldType))
+                            {
+                                field.SetValue(clone, Activator.CreateInstance(field.FieldType));
+                            }
+                        }
+                    }
                     copy.Attach(clone);
                 }
             }

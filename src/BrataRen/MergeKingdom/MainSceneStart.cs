@@ -9,6 +9,7 @@ using BrataRen.MergeKingdom.Data;
 using BrataRen.MergeKingdom.Managers;
 using BrataRen.MergeKingdom.Pathfinding;
 using BrataRen.MergeKingdom.Rendering;
+using BrataRen.MergeKingdom.UI.Controller;
 using Entitas;
 using UnityEngine;
 
@@ -30,6 +31,8 @@ namespace BrataRen.MergeKingdom
         public ContextUIController contextUIController;
         public InputDispatcher inputDispatcher;
         public ConnectionManager connectionManager;
+        public StarterPackPanelController starterPackPanelController;
+        public ShopPanelController shopPanelController;
 
         void Awake()
         {
@@ -61,6 +64,10 @@ namespace BrataRen.MergeKingdom
             new PedestalExplanationPanelController();
             new ChatController(persistenceManager);
             new SettingsPopupController();
+            new ShopCurrencyPanelController(worldController, cameraContainerController, actionController).Initialize();
+            starterPackPanelController = new StarterPackPanelController(worldController, actionController, persistenceManager);
+            shopPanelController = new ShopPanelController(worldController, actionController, cameraContainerController, persistenceManager);
+            new ShopHUDController();
 
             SystemsAdapter.Register("camp", new Systems()
                 .Add(inputDispatcher)
@@ -82,6 +89,8 @@ namespace BrataRen.MergeKingdom
         void Update()
         {
             SystemsAdapter.Execute();
+            starterPackPanelController.Update();
+            shopPanelController.Update();
         }
     }
 }

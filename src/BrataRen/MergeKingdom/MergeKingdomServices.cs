@@ -6,6 +6,7 @@ using BrataRen.Framework.IsoMath;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameBackend;
+using BrataRen.Framework.Services.Store;
 using BrataRen.Framework.Services.User;
 using BrataRen.MergeKingdom.Data;
 using BrataRen.MergeKingdom.Managers;
@@ -33,6 +34,7 @@ namespace BrataRen.MergeKingdom
                 { typeof(IGBSCommonModule), backend },
                 { typeof(DataProvider), new DataProvider() },
                 { typeof(IPersistencyService), new FilePersistencyService() },
+                { typeof(StoreProvider), new AndroidStoreAdapter() },
                 { typeof(IsoTransform), new IsoTransform() },
                 { typeof(TiledDataManager), new TiledDataManager() },
                 { typeof(ObjectFactory), new ObjectFactory() },

@@ -46,5 +46,14 @@ namespace BrataRen.MergeKingdom
             }
             return false;
         }
+
+        /// <summary>
+        /// "m:ss", or "h:mm:ss" from an hour on; nothing below zero.
+        /// </summary>
+        public static string GetFormattedTime(float seconds)
+        {
+            TimeSpan time = TimeSpan.FromSeconds(Math.Max(0, Math.Ceiling(seconds)));
+            return time.TotalHours >= 1 ? string.Format("{0}:{1:D2}:{2:D2}", (int)time.TotalHours, time.Minutes, time.Seconds) : string.Format("{0}:{1:D2}", time.Minutes, time.Seconds);
+        }
     }
 }

@@ -151,5 +151,17 @@ namespace BrataRen.MergeKingdom
             fx.transform.position = position;
             return fx;
         }
+
+        /// <summary>
+        /// The text (fx/prefabId, with a Text) rises by distance pixels at the position over the
+        /// duration, then goes; size, colour and easing are the view's.
+        /// </summary>
+        public void ShowFloatingTextInWorld(string text, Vector3 position, float duration, Color color, float size, float distance, LeanTweenType easeType, string prefabId)
+        {
+            GameObject floating = CreateParticleFX(prefabId, position);
+            floating.GetComponentInChildren<UnityEngine.UI.Text>().text = text;
+            LeanTween.move((RectTransform)floating.transform, floating.transform.localPosition + new Vector3(0f, distance / 100f, 0f), duration);
+            LeanTween.delayedCall(duration, () => UnityEngine.Object.Destroy(floating));
+        }
     }
 }

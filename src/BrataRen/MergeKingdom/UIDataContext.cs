@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using BrataRen.Framework.Services;
+using BrataRen.MergeKingdom.Data;
 
 namespace BrataRen.MergeKingdom
 {
@@ -70,6 +72,126 @@ namespace BrataRen.MergeKingdom
                 paths.Add(path);
             }
             return string.Join(",", paths);
+        }
+
+        public static string BuildCommaSeparatedList(string contextPrefix, int count)
+        {
+            List<string> paths = new List<string>();
+            for (int i = 0; i < count; i++)
+            {
+                paths.Add(contextPrefix + "." + i);
+            }
+            return string.Join(",", paths);
+        }
+
+        public static void SetCurrencyItem(string idKey, string imagePathKey, string titleKey, string priceKey, string amountKey, string dealTextKey, string amountIconKey, string enableAmountIconKey, string priceIconKey, string enablePriceIconKey, string enableDealKey, string isLimitedKey, string limitAmountKey, string id, string imagePath, string title, string priceText, int amount, string dealText, string amountIcon, bool enableAmountIcon, string priceIcon, bool enablePriceIcon, bool enableDeal, bool isLimited, int limitedPurchaseAmount)
+        {
+            instance.SetValue(idKey, id);
+            instance.SetValue(imagePathKey, imagePath);
+            instance.SetValue(titleKey, title);
+            instance.SetValue(priceKey, priceText);
+            instance.SetValue(amountKey, amount);
+            instance.SetValue(dealTextKey, dealText);
+            instance.SetValue(amountIconKey, amountIcon);
+            instance.SetValue(enableAmountIconKey, enableAmountIcon);
+            instance.SetValue(priceIconKey, priceIcon);
+            instance.SetValue(enablePriceIconKey, enablePriceIcon);
+            instance.SetValue(enableDealKey, enableDeal);
+            instance.SetValue(isLimitedKey, isLimited);
+            instance.SetValue(limitAmountKey, limitedPurchaseAmount);
+        }
+
+        public static void SetAvailableSoftCurr(double amount)
+        {
+            instance.SetValue("game.ui.shop.available_sc", amount);
+        }
+
+        private const string SHOP_ITEMS = "game.ui.shop.items_list";
+
+        public static void SetCurrShopTabState(ShopItemCategory category)
+        {
+            instance.SetValue("game.ui.shop.tab", category.ToString());
+        }
+
+        /// <summary>
+        /// Lists the tab's items (the timed tab: the item of each timed shop slot, with its slot
+        /// number) under "game.ui.shop.items_list.i" and their paths under "game.ui.shop.items".
+        /// </summary>
+        public static List<ShopItemDataVO> LoadAllShopItemsOfItemType(ShopItemCategory category, List<ShopItemDataVO> items)
+        {
+            DataProvider data = ServiceLocator.Instance.GetService<DataProvider>();
+            items.Clear();
+            List<int> slots = new List<int>();
+            if (category == ShopItemCategory.TIMED_ITEM)
+            {
+                List<TimedShopSlotData> timed = data.GetTimedShopSlotData();
+                for (int slot = 0; slot < timed.Count; slot++)
+                {
+                    items.Add(data.GetShopItemById(timed[slot].shopItemId));
+                    slots.Add(slot);
+                }
+            }
+            else
+            {
+                items.AddRange(data.GetData<ShopItemDataRoot>("shop_items").root.FindAll(i => i.shopCategory == category));
+            }
+            for (int i = 0; i < items.Count; i++)
+            {
+                ObjectDataVO objectData = data.GetObject(items[i].objectToSpawn);
+                string path = SHOP_ITEMS + "." + i;
+                instance.SetValue(path + ".id", items[i].id);
+                instance.SetValue(path + ".objectToSpawn", items[i].objectToSpawn);
+                instance.SetValue(path + ".slotNum", i < slots.Count ? slots[i] : -1);
+                instance.SetValue(path + ".displayName", objectData.displayName);
+                instance.SetValue(path + ".imagePath", objectData.imagePath);
+                instance.SetValue(path + ".price", data.GetPurchaseCostOfObjectId(items[i].id));
+                instance.SetValue(path + ".currency", items[i].currencyType.ToString());
+            }
+            instance.SetValue("game.ui.shop.items", BuildCommaSeparatedList(SHOP_ITEMS, items.Count));
+            return items;
+        }
+
+        /// <summary>
+        /// Each listed item's state: "soldOut" (a timed slot with none left), "locked" (below its
+        /// unlock level), "waitingForUnlock" (reached, not unlocked yet), "cantAfford" or
+        /// "available".
+        /// </summary>
+        public static List<ShopItemDataVO> UpdateItemStatesForShopCategory(ShopItemCategory category, List<ShopItemDataVO> items)
+        {
+            DataProvider data = ServiceLocator.Instance.GetService<DataProvider>();
+            for (int i = 0; i < items.Count; i++)
+            {
+                ShopItemDataVO item = items[i];
+                string state = "available";
+                double cost = data.GetPurchaseCostOfObjectId(item.id);
+                if (category == ShopItemCategory.TIMED_ITEM && data.GetNumTimedObjectRemaining(i) <= 0)
+                {
+                    state = "soldOut";
+                }
+                else if (data.GetPlayerLevel() < item.unlockLevel)
+                {
+                    state = "locked";
+                }
+                else if (item.unlockLevel > 0 && !data.HasUnlockedItemInShop(item.objectToSpawn))
+                {
+                    state = "waitingForUnlock";
+                }
+                else if (item.currencyType == CurrencyType.GOLD ? data.GetSoftCurrency() < cost : !data.HasHC(cost))
+                {
+                    state = "cantAfford";
+                }
+                instance.SetValue(SHOP_ITEMS + "." + i + ".itemState", state);
+            }
+            return items;
+        }
+
+        public static void ForceSetAllShopItemStates(ShopItemCategory category, string state)
+        {
+            string listed = instance.GetValue<string>("game.ui.shop.items");
+            foreach (string path in string.IsNullOrEmpty(listed) ? new string[0] : listed.Split(','))
+            {
+                instance.SetValue(path + ".itemState", state);
+            }
         }
     }
 }

@@ -30,9 +30,16 @@ namespace BrataRen.MergeKingdom.Controllers
             return Data.GetData<ActionDataRoot>("actions").root.Find(a => a.id == actionId);
         }
 
+        /// <summary>
+        /// An id that names no action (such as an item without a sound action) does nothing.
+        /// </summary>
         public void HandleAction(string actionId, Cell triggerCell, Vector3 triggerPos, Entity triggerEntity = null, Entity targetEntity = null, Action onComplete = null)
         {
-            HandleAction(GetAction(actionId), triggerCell, triggerPos, triggerEntity);
+            ActionData actionData = GetAction(actionId);
+            if (actionData != null)
+            {
+                HandleAction(actionData, triggerCell, triggerPos, triggerEntity);
+            }
             if (onComplete != null)
             {
                 onComplete();
@@ -41,7 +48,11 @@ namespace BrataRen.MergeKingdom.Controllers
 
         public void HandleAction(string actionId, Entity triggerEntity, Entity targetEntity)
         {
-            HandleAction(GetAction(actionId), triggerEntity, targetEntity);
+            ActionData actionData = GetAction(actionId);
+            if (actionData != null)
+            {
+                HandleAction(actionData, triggerEntity, targetEntity);
+            }
         }
 
         /// <summary>

@@ -59,5 +59,13 @@ namespace BrataRen.MergeKingdom.Controllers
         {
             Send(new LogEventRequest().SetEventKey("loadPlayerData"), OnResponse, OnFail);
         }
+
+        /// <summary>
+        /// The reply's "verified" tells whether the order was paid.
+        /// </summary>
+        public static void VerifyPurchase(string productId, string orderId, Action<GSData> OnResponse, Action<GameBackendServiceException> OnFail)
+        {
+            Send(new LogEventRequest().SetEventKey("verifyPurchase").SetEventAttribute("productId", productId).SetEventAttribute("orderId", orderId), OnResponse, OnFail);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using BrataRen.Framework.DataBinding.UnityComponents;
 using BrataRen.Framework.GUI;
+using BrataRen.Framework.IsoMath;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Store;
 using BrataRen.Framework.Tutorial;

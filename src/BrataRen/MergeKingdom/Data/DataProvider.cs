@@ -267,5 +267,83 @@ namespace BrataRen.MergeKingdom.Data
             return stats.attack * 2f + stats.health;
         }
         #endregion
+
+        #region Shop
+        public ShopItemDataVO GetShopItemById(string shopItemId)
+        {
+            return GetData<ShopItemDataRoot>("shop_items").root.Find(i => i.id == shopItemId);
+        }
+
+        /// <summary>
+        /// The item's price, raised by priceIncrease for each time it was bought.
+        /// </summary>
+        public double GetPurchaseCostOfObjectId(string objectId)
+        {
+            ShopItemDataVO item = GetShopItemById(objectId);
+            int bought;
+            playerData.shopPurchaseCount.TryGetValue(objectId, out bought);
+            return item.price + item.priceIncrease * bought;
+        }
+
+        public void AddObjectIdPurchaseCount(string shopItemId, int count)
+        {
+            int bought;
+            playerData.shopPurchaseCount.TryGetValue(shopItemId, out bought);
+            playerData.shopPurchaseCount[shopItemId] = bought + count;
+        }
+
+        public void SetHasUnlockedItemInShop(string objectId)
+        {
+            if (!HasUnlockedItemInShop(objectId))
+            {
+                playerData.unlockedShopItems.Add(objectId);
+            }
+        }
+
+        public bool HasUnlockedItemInShop(string objectId)
+        {
+            return playerData.unlockedShopItems.Contains(objectId);
+        }
+
+        public List<TimedShopSlotData> GetTimedShopSlotData()
+        {
+            return playerData.timedShopSlots;
+        }
+
+        public int GetNumTimedObjectRemaining(int slot)
+        {
+            return slot >= 0 && slot < playerData.timedShopSlots.Count ? playerData.timedShopSlots[slot].remaining : 0;
+        }
+
+        public void DeductTimedItemCount(int slot)
+        {
+            playerData.timedShopSlots[slot].remaining--;
+        }
+
+        public float GetTimedShopItemsRemainingTime()
+        {
+            return playerData.timedShopRemainingTime;
+        }
+
+        public void SetTimedShopItemsRemainingTime(float time)
+        {
+            playerData.timedShopRemainingTime = time;
+        }
+
+        /// <summary>
+        /// Restocks the timed shop: each slot gets a random timed item, and the time starts again.
+        /// </summary>
+        public void ClearTimedShopItems()
+        {
+            GameConfig config = GetGameConfig();
+            List<ShopItemDataVO> timed = GetData<ShopItemDataRoot>("shop_items").root.FindAll(i => i.shopCategory == ShopItemCategory.TIMED_ITEM);
+            playerData.timedShopSlots.Clear();
+            for (int slot = 0; slot < config.timedShopSlots && timed.Count > 0; slot++)
+            {
+                playerData.timedShopSlots.Add(new TimedShopSlotData { shopItemId = timed[UnityEngine.Random.Range(0, timed.Count)].id, remaining = config.timedShopItemsPerSlot });
+            }
+            playerData.timedShopRemainingTime = config.timedShopDuration;
+        }
+        #endregion
     }
 }

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace BrataRen.MergeKingdom.Data
 {
     /// <summary>
@@ -18,5 +20,21 @@ namespace BrataRen.MergeKingdom.Data
         /// </summary>
         public double baseSoftCurrCapacity;
         public int defaultLevelNum;
+        public string starterPackId;
+        /// <summary>
+        /// Seconds the starter pack is offered for.
+        /// </summary>
+        public int starterPackTime;
+        public int starterPackLevelEnable;
+        public string starterPackOnBuyAction_0;
+        public string starterPackOnBuyAction_1;
+        /// <summary>
+        /// Seconds the timed shop's slots stay before they are restocked.
+        /// </summary>
+        public float timedShopDuration;
+        public int timedShopSlots;
+        public int timedShopItemsPerSlot;
+        public Vector2 landIsFullCameraOffset;
+        public Vector2 shopCameraScrollOffset;
     }
 }

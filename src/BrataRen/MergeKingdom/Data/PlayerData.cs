@@ -19,5 +19,15 @@ namespace BrataRen.MergeKingdom.Data
         /// Server time (seconds since 1970) of the last save.
         /// </summary>
         public double savedTime;
+        public Dictionary<string, int> packsPurchaseCount = new Dictionary<string, int>();
+        public bool starterPackPurchase;
+        public float starterPackRemainingTime;
+        /// <summary>
+        /// Purchases of each shop item.
+        /// </summary>
+        public Dictionary<string, int> shopPurchaseCount = new Dictionary<string, int>();
+        public List<string> unlockedShopItems = new List<string>();
+        public List<TimedShopSlotData> timedShopSlots = new List<TimedShopSlotData>();
+        public float timedShopRemainingTime;
     }
 }
