@@ -82,7 +82,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The screen maps onto the world one unit a pixel, offset by the camera's position.</summary>
+    /// <summary>The screen maps onto the world at PIXELS_PER_UNIT, from the camera's position.</summary>
     public sealed class Camera : Behaviour
     {
         private static readonly List<Camera> cameras = new List<Camera>();
@@ -101,9 +101,12 @@ namespace UnityEngine
             }
         }
 
+        public const float PIXELS_PER_UNIT = 100f;
+
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            return position + transform.position;
+            Vector3 camera = transform.position;
+            return new Vector3(position.x / PIXELS_PER_UNIT + camera.x, position.y / PIXELS_PER_UNIT + camera.y, position.z);
         }
     }
 }

@@ -45,8 +45,8 @@ static class TestGame
     }
 
     /// <summary>
-    /// One main scene runs at a time: the last one goes, with its panels and the coroutines
-    /// attached to it.
+    /// One main scene runs at a time: the last one goes, with its camera, its panels and the
+    /// coroutines attached to it.
     /// </summary>
     static void Stop()
     {
@@ -54,6 +54,10 @@ static class TestGame
         {
             UnityEngine.Object.Destroy(main);
             main = null;
+        }
+        while (Camera.main != null)
+        {
+            UnityEngine.Object.Destroy(Camera.main.gameObject);
         }
         foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
         {

@@ -33,6 +33,8 @@ namespace BrataRen.MergeKingdom
         public ConnectionManager connectionManager;
         public StarterPackPanelController starterPackPanelController;
         public ShopPanelController shopPanelController;
+        public MissionController missionController;
+        public HealController healController;
 
         void Awake()
         {
@@ -54,6 +56,16 @@ namespace BrataRen.MergeKingdom
             {
                 objectFactory.CreateGameEntity(mapObject.id, gridController.GetCell(mapObject.row, mapObject.column));
             }
+            for (int row = 0; row < map.rows; row++)
+            {
+                for (int column = 0; column < map.columns; column++)
+                {
+                    if (map.GetCloudLevel(row, column) >= 0)
+                    {
+                        objectFactory.CreateCloudEntity(gridController.GetCell(row, column), map.GetCloudLevel(row, column));
+                    }
+                }
+            }
 
             cameraContainerController = new CameraContainerController();
             contextUIController = new ContextUIController();
@@ -69,13 +81,44 @@ namespace BrataRen.MergeKingdom
             shopPanelController = new ShopPanelController(worldController, actionController, cameraContainerController, persistenceManager);
             new ShopHUDController();
 
+            missionController = new MissionController(dataProvider);
+            healController = new HealController(gridController, gridRenderController, worldController, missionController, persistenceManager);
+            healController.actionController = actionController;
+            healController.vialOfKnowledgeController = new VialOfKnowledgeController(objectFactory);
+            actionController.healController = healController;
+            CloudController cloudController = new CloudController(contextUIController);
+            HighlightController highlightController = new HighlightController(gridRenderController, worldController);
+            HeroPedestalContextController pedestalController = new HeroPedestalContextController(contextUIController);
+            HeroQuestContextController heroQuestController = new HeroQuestContextController(worldController, contextUIController);
+            SelectionPopupController selectionController = new SelectionPopupController();
+            CastlePowerHUDController castlePowerController = new CastlePowerHUDController(persistenceManager, missionController);
+            castlePowerController.starterPackPanelController = starterPackPanelController;
+            inputDispatcher.AddTapHandler(cloudController);
+            inputDispatcher.AddTapHandler(healController);
+            inputDispatcher.AddTapHandler(pedestalController);
+            inputDispatcher.AddTapHandler(heroQuestController);
+            inputDispatcher.AddTapHandler(selectionController);
+            inputDispatcher.AddDragHandler(healController);
+            inputDispatcher.AddDragHandler(highlightController);
+            inputDispatcher.AddDragHandler(pedestalController);
+            inputDispatcher.AddDragHandler(selectionController);
+            inputDispatcher.AddDoubleTapHandler(selectionController);
+
             SystemsAdapter.Register("camp", new Systems()
                 .Add(inputDispatcher)
                 .Add(new PathFinderController(gridController))
                 .Add(new TweenSystem())
                 .Add(connectionManager)
                 .Add(new KnightHealController(contextUIController))
-                .Add(new LiveEventController()));
+                .Add(new LiveEventController())
+                .Add(cloudController)
+                .Add(healController)
+                .Add(highlightController)
+                .Add(new ContainerStateController(gridRenderController, gridController))
+                .Add(pedestalController)
+                .Add(heroQuestController)
+                .Add(new DupePopupController(actionController))
+                .Add(castlePowerController));
             SystemsAdapter.SetCurrent("camp");
             GramGUI gramGUI = services.GetService<GramGUI>();
             SceneAttachment.AttachCoroutine(connectionManager.SetupGame(() => gramGUI.ChangeState("game"), OnSessionCreated));

@@ -70,6 +70,15 @@ namespace BrataRen.MergeKingdom
                     .AddHeroLevel(0f, 0, 0, 0)
                     .AddGearHolder(new List<GearSlot>());
             }
+            if (!string.IsNullOrEmpty(data.pedestalObject))
+            {
+                entity.AddHeroPedestal(data.pedestalObject, 0, data.pedestalCharges);
+            }
+            if (!string.IsNullOrEmpty(data.containedObjectId))
+            {
+                entity.AddObjectContainer(data.containedObjectId, data.containerSize, 0);
+            }
+            entity.isHeroQuestBuilding = data.objectType == GameObjectType.HERO_QUEST_BUILDING;
             LoadPrefab(entity, data.prefabPath, gridObjectLayerRoot, true);
             entity.SetPosition(position);
             foreach (Cell covered in gridController.GetFootprintCells(entity))
@@ -80,6 +89,20 @@ namespace BrataRen.MergeKingdom
             {
                 OnCreateGridEntity(entity);
             }
+            return entity;
+        }
+
+        /// <summary>
+        /// A cloud of the zone of the castle level over the cell (view prefabs/cloud, animated).
+        /// </summary>
+        public Entity CreateCloudEntity(Cell cell, int castleLevel)
+        {
+            Vector3 position = Iso.CartToIsoCenter(cell.row, cell.column);
+            Entity entity = Pools.sharedInstance.game.CreateEntity()
+                .AddCloud(castleLevel, cell.row, cell.column, true, cell)
+                .AddPosition(position);
+            LoadPrefab(entity, "prefabs/cloud", gridObjectLayerRoot, true);
+            entity.SetPosition(position);
             return entity;
         }
 

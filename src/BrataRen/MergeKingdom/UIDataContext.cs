@@ -193,5 +193,66 @@ namespace BrataRen.MergeKingdom
                 instance.SetValue(path + ".itemState", state);
             }
         }
+
+        public static void SetCastlePowerState(bool show)
+        {
+            instance.SetValue("game.ui.castle_power.show", show);
+        }
+
+        public static void SetPlayerExperience(int experience)
+        {
+            instance.SetValue("game.ui.castle_power.experience", experience);
+        }
+
+        public static void SetLevelUpPopup(string level)
+        {
+            instance.SetValue("game.ui.levelup.level", level);
+        }
+
+        public static void SetDiscroveredItem(string imagePath, string displayName)
+        {
+            instance.SetValue("game.ui.discovered.image", imagePath);
+            instance.SetValue("game.ui.discovered.name", displayName);
+        }
+
+        public static void SetSelectionPopupItemState(bool state)
+        {
+            instance.SetValue("game.ui.selectionPopup.item", state);
+        }
+
+        public static void SetSelectionPopupState(bool state)
+        {
+            instance.SetValue("game.ui.selectionPopup.open", state);
+        }
+
+        public static void SetSelectedPopupConfirmation(bool state)
+        {
+            instance.SetValue("game.ui.selectionPopup.confirmation", state);
+        }
+
+        public static void SetSelectedPopupInfo(ObjectDataVO objectData)
+        {
+            instance.SetValue("game.ui.selectionPopup.name", objectData.displayName);
+            instance.SetValue("game.ui.selectionPopup.image", objectData.imagePath);
+            instance.SetValue("game.ui.selectionPopup.level", objectData.level);
+            instance.SetValue("game.ui.selectionPopup.gold", objectData.goldValue);
+        }
+
+        public static void SetShopAvailable(bool available, double startCoinAmount)
+        {
+            instance.SetValue("game.ui.shop.available", available);
+            instance.SetValue("game.ui.shop.start_coins", startCoinAmount);
+        }
+
+        public static void SetSelectedChainElement(string objectId)
+        {
+            instance.SetValue("game.ui.journal.element", objectId);
+        }
+
+        public static void SetSelectedDiscoveryChain(DiscoveryChain chain)
+        {
+            instance.SetValue("game.ui.journal.chain", chain.id);
+            instance.SetValue("game.ui.journal.chain.elements", string.Join(",", chain.elementsId));
+        }
     }
 }

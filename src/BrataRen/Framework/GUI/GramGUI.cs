@@ -24,6 +24,7 @@ namespace BrataRen.Framework.GUI
     public class GramGUI : IService
     {
         private readonly Dictionary<string, GramGUIPanelView> panels = new Dictionary<string, GramGUIPanelView>();
+        private readonly HashSet<string> keptOpen = new HashSet<string>();
         private Dictionary<string, List<string>> states;
         private GameObject root;
 
@@ -62,7 +63,8 @@ namespace BrataRen.Framework.GUI
         }
 
         /// <summary>
-        /// Closes the open panels that the state does not show and opens the ones it does.
+        /// Closes the open panels that the state does not show, but for those opened to stay over
+        /// state changes, and opens the ones it shows.
         /// </summary>
         public void ChangeState(string stateId)
         {
@@ -70,7 +72,7 @@ namespace BrataRen.Framework.GUI
             List<string> shown = states[stateId];
             foreach (KeyValuePair<string, GramGUIPanelView> panel in new List<KeyValuePair<string, GramGUIPanelView>>(panels))
             {
-                if (!shown.Contains(panel.Key) && panel.Value != null)
+                if (!shown.Contains(panel.Key) && !keptOpen.Contains(panel.Key) && panel.Value != null)
                 {
                     ClosePanelView(panel.Key);
                 }
@@ -82,12 +84,16 @@ namespace BrataRen.Framework.GUI
         }
 
         /// <summary>
-        /// Opens the panel over the others (a popup passes true) and tells its controller; an open
-        /// panel stays as it is.
+        /// Opens the panel and tells its controller; an open panel stays as it is. A panel opened
+        /// with keepOnStateChange stays open when the UI state changes, until it is closed.
         /// </summary>
-        public void OpenPanelView(string panelId, bool popup = false)
+        public void OpenPanelView(string panelId, bool keepOnStateChange = false)
         {
             GramGUIPanelView panel = GetPanelView(panelId);
+            if (keepOnStateChange)
+            {
+                keptOpen.Add(panelId);
+            }
             if (!panel.gameObject.activeSelf)
             {
                 panel.gameObject.SetActive(true);
@@ -100,6 +106,7 @@ namespace BrataRen.Framework.GUI
 
         public void ClosePanelView(string panelId)
         {
+            keptOpen.Remove(panelId);
             GramGUIPanelView panel = GetPanelView(panelId);
             if (panel.gameObject.activeSelf)
             {

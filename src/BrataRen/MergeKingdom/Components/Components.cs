@@ -319,6 +319,8 @@ namespace BrataRen.MergeKingdom.Components
 
     public enum MissionState
     {
+        ACTIVE,
+        COMPLETED
     }
 
     public class Ingredient

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Services;
 using BrataRen.MergeKingdom.Controllers.Grid;
 using BrataRen.MergeKingdom.Data;
@@ -14,6 +15,11 @@ namespace BrataRen.MergeKingdom.Controllers
     public class ActionController
     {
         private readonly WorldController worldController;
+
+        /// <summary>
+        /// Runs the healing of the HEAL actions, set by whoever builds the world.
+        /// </summary>
+        public HealController healController;
 
         public ActionController(WorldController worldController)
         {
@@ -69,7 +75,8 @@ namespace BrataRen.MergeKingdom.Controllers
         /// SPAWN and PURCHASE_SHOP_ITEM put resultCount objects on the empty cells nearest to the
         /// trigger cell (or position), as long as there are any, and return them; the trigger is
         /// destroyed first when the action says so. COLLECT_SC_OVERFLOW adds resultCount soft
-        /// currency, even past the capacity.
+        /// currency, even past the capacity. HEAL sends the trigger spirit's healing power to the
+        /// dead land nearest to the trigger cell.
         /// </summary>
         public List<Entity> HandleAction(ActionData actionData, Cell triggerCell, Vector3 triggerPos, Entity triggerEntity = null)
         {
@@ -97,6 +104,14 @@ namespace BrataRen.MergeKingdom.Controllers
                         objectFactory.CreateParticleFX(actionData.resultFX, entity.GetPosition());
                     }
                     created.Add(entity);
+                }
+                break;
+            case ActionType.HEAL:
+                ObjectDataVO spirit = Data.GetObject(triggerEntity.gameObject.id);
+                SceneAttachment.AttachCoroutine(healController.Heal(spirit, spirit.landHealingPower, triggerCell));
+                if (actionData.destroyTrigger)
+                {
+                    ServiceLocator.Instance.GetService<ObjectFactory>().DestroyGameEntity(triggerEntity);
                 }
                 break;
             case ActionType.COLLECT_SC_OVERFLOW:

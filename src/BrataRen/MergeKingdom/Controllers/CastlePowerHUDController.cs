@@ -6,15 +6,10 @@ using BrataRen.Framework.Tutorial;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.MergeKingdom.Tracker;
-using BrataRen.Framework.Utility.Logging;
-using BrataRen.Framework.Services.MetricsCollection;
 using BrataRen.Framework.Services.GameBackend;
 using Newtonsoft.Json;
 using BrataRen.MergeKingdom.Data;
-using Entitas.Unity;
 using UnityEngine.UI;
-using BrataRen.Framework.Utility;
-using I2.Loc;
 
 namespace BrataRen.MergeKingdom.Controllers
 {

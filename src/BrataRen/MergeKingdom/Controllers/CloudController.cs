@@ -2,7 +2,6 @@ using System;
 using Entitas;
 using UnityEngine;
 using BrataRen.Framework;
-using BrataRen.Framework.Utility;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.MergeKingdom.Tracker;
@@ -11,7 +10,6 @@ using System.Collections.Generic;
 using BrataRen.MergeKingdom.Data;
 using BrataRen.MergeKingdom.UI.Context;
 using BrataRen.MergeKingdom.Managers;
-using BrataRen.Framework.States;
 using BrataRen.MergeKingdom.Rendering;
 
 namespace BrataRen.MergeKingdom.Controllers

@@ -2,7 +2,6 @@ using Entitas;
 using UnityEngine;
 using System.Collections.Generic;
 using BrataRen.Framework;
-using BrataRen.Framework.Utility;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.MergeKingdom.Data;

@@ -4,24 +4,24 @@ using UnityEngine;
 namespace BrataRen.MergeKingdom.Controllers
 {
     /// <summary>
-    /// Puts context UI (prefabs gui/context/ID) over objects of the world and takes it away again.
+    /// Puts context UI (prefabs gui/context/ID) over objects of the world, one at an object: the
+    /// same id again keeps the one there, another id takes its place.
     /// </summary>
     public class ContextUIController
     {
-        private readonly Dictionary<Transform, List<GameObject>> assigned = new Dictionary<Transform, List<GameObject>>();
+        private readonly Dictionary<Transform, GameObject> assigned = new Dictionary<Transform, GameObject>();
 
         public T AssignContextUI<T>(string contextUIId, Transform anchor) where T : MonoBehaviour
         {
-            GameObject ui = Object.Instantiate(Resources.Load<GameObject>("gui/context/" + contextUIId));
-            ui.name = contextUIId;
-            ui.transform.SetParent(anchor, false);
-            List<GameObject> atAnchor;
-            if (!assigned.TryGetValue(anchor, out atAnchor))
+            GameObject ui;
+            if (!assigned.TryGetValue(anchor, out ui) || ui == null || ui.name != contextUIId)
             {
-                atAnchor = new List<GameObject>();
-                assigned[anchor] = atAnchor;
+                DisableContextUI(anchor);
+                ui = Object.Instantiate(Resources.Load<GameObject>("gui/context/" + contextUIId));
+                ui.name = contextUIId;
+                ui.transform.SetParent(anchor, false);
+                assigned[anchor] = ui;
             }
-            atAnchor.Add(ui);
             return ui.GetComponent<T>();
         }
 
@@ -32,13 +32,10 @@ namespace BrataRen.MergeKingdom.Controllers
 
         public void DisableContextUI(Transform anchor)
         {
-            List<GameObject> atAnchor;
-            if (assigned.TryGetValue(anchor, out atAnchor))
+            GameObject ui;
+            if (assigned.TryGetValue(anchor, out ui))
             {
-                foreach (GameObject ui in atAnchor)
-                {
-                    Object.Destroy(ui);
-                }
+                Object.Destroy(ui);
                 assigned.Remove(anchor);
             }
         }

@@ -4,7 +4,6 @@ using BrataRen.Framework.Services;
 using BrataRen.MergeKingdom.Data;
 using BrataRen.MergeKingdom.UI;
 using BrataRen.MergeKingdom.UI.Context;
-using BrataRen.MergeKingdom.UI.Context.Stove;
 using UnityEngine;
 
 namespace BrataRen.MergeKingdom.Controllers

@@ -79,6 +79,11 @@ namespace BrataRen.MergeKingdom.Data
             return objectId != null && objects.TryGetValue(objectId, out objectData) ? objectData : null;
         }
 
+        public ObjectDataVO GetObjectFast(string objectId)
+        {
+            return GetObject(objectId);
+        }
+
         public List<ObjectDataVO> GetObjects(GameObjectType type)
         {
             return GetData<ObjectDataRoot>("object_data").root.FindAll(o => o.objectType == type);
@@ -227,6 +232,32 @@ namespace BrataRen.MergeKingdom.Data
         public bool HasDiscoveredItem(string objectId)
         {
             return playerData.discoveredItems.Contains(objectId);
+        }
+
+        /// <summary>
+        /// The shop opens once the player has the start coin amount.
+        /// </summary>
+        public bool IsShopEnabled()
+        {
+            return playerData.softCurrency >= GetGameConfig().startCoinAmount;
+        }
+
+        /// <summary>
+        /// True once, when the player first reaches the review level.
+        /// </summary>
+        public bool GetAskForReview()
+        {
+            if (playerData.hasAskedForReview || GetPlayerLevel() < GetGameConfig().askForReviewAtLevel)
+            {
+                return false;
+            }
+            playerData.hasAskedForReview = true;
+            return true;
+        }
+
+        public string GetTileHealEffectPathForTile(string tileTypeId)
+        {
+            return GetGameConfig().tileHealEffects[tileTypeId];
         }
         #endregion
 

@@ -73,4 +73,42 @@ namespace BrataRen.MergeKingdom.Data
     {
         public string version;
     }
+
+    /// <summary>
+    /// Names of the tutorial events the game sends (data/tutorial_events).
+    /// </summary>
+    public class TutorialEvents
+    {
+        public string unlockCloud;
+    }
+
+    /// <summary>
+    /// A chain of the discovery journal: the objects it is made of, in order.
+    /// </summary>
+    public class DiscoveryChain
+    {
+        public string id;
+        public List<string> elementsId;
+    }
+
+    public class DiscoveryChainRoot
+    {
+        public List<DiscoveryChain> root;
+    }
+
+    /// <summary>
+    /// A mission (data/missions): reach goalCount events of its type for the experience reward.
+    /// </summary>
+    public class MissionData
+    {
+        public string id;
+        public MissionType missionType;
+        public int goalCount;
+        public int rewardExperience;
+    }
+
+    public class MissionDataRoot
+    {
+        public List<MissionData> root;
+    }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace BrataRen.MergeKingdom.Data
@@ -36,5 +37,20 @@ namespace BrataRen.MergeKingdom.Data
         public int timedShopItemsPerSlot;
         public Vector2 landIsFullCameraOffset;
         public Vector2 shopCameraScrollOffset;
+        /// <summary>
+        /// Seconds over which a cloud zone's clouds are cleared one by one.
+        /// </summary>
+        public float cloudClearTime;
+        /// <summary>
+        /// Gold from which the shop is open to the player.
+        /// </summary>
+        public double startCoinAmount;
+        public int unlockMissionAtPlayerLevel;
+        public int displayKingdomNameAtLevel;
+        public int askForReviewAtLevel;
+        /// <summary>
+        /// The effect (fx id) shown when land of each tile type is healed.
+        /// </summary>
+        public Dictionary<string, string> tileHealEffects;
     }
 }

@@ -55,6 +55,16 @@ namespace BrataRen.MergeKingdom.Data
         /// For a hero hut: the object id of the hero that lives in it.
         /// </summary>
         public string harvestersId;
+        /// <summary>
+        /// For a hero pedestal: the hero object it charges towards, and the charges that takes.
+        /// </summary>
+        public string pedestalObject;
+        public int pedestalCharges;
+        /// <summary>
+        /// For a container: the object it holds, and how many fit.
+        /// </summary>
+        public string containedObjectId;
+        public int containerSize;
         public bool requestSellConfirmation;
         public bool isDiscoverable;
         public List<ContainerState> containerStates;
@@ -80,7 +90,11 @@ namespace BrataRen.MergeKingdom.Data
     {
         SPAWN,
         COLLECT_SC_OVERFLOW,
-        PURCHASE_SHOP_ITEM
+        PURCHASE_SHOP_ITEM,
+        /// <summary>
+        /// The trigger, a spirit, heals the dead land nearest to the trigger cell.
+        /// </summary>
+        HEAL
     }
 
     /// <summary>

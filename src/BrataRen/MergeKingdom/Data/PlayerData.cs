@@ -29,5 +29,18 @@ namespace BrataRen.MergeKingdom.Data
         public List<string> unlockedShopItems = new List<string>();
         public List<TimedShopSlotData> timedShopSlots = new List<TimedShopSlotData>();
         public float timedShopRemainingTime;
+        public bool hasShownStarterPack;
+        public bool hasAskedForReview;
+        public List<PlayerHeroQuestObject> heroQuestObjects = new List<PlayerHeroQuestObject>();
+        public List<string> completedMissions = new List<string>();
+    }
+
+    /// <summary>
+    /// One hero quest of the player and its state ("in_progress", "completed").
+    /// </summary>
+    public class PlayerHeroQuestObject
+    {
+        public string questId;
+        public string questState;
     }
 }

@@ -9,8 +9,8 @@ namespace BrataRen.MergeKingdom.Rendering
 {
     /// <summary>
     /// Draws the grid: one CellController view per non-void cell, built from prefabs/cell, with
-    /// the tile state "alive" or "dead", an HP bar (prefabs/hpBar) for dead cells, and the
-    /// colouring of entities that stand on dead land.
+    /// the tile state "alive" or "dead", an HP bar (prefabs/hpBar, "HPBar" under the cell's view)
+    /// for dead cells, and the colouring of entities that stand on dead land.
     /// </summary>
     public class GridRenderController
     {
@@ -93,8 +93,8 @@ namespace BrataRen.MergeKingdom.Rendering
             if (!hpBars.TryGetValue(cell, out bar))
             {
                 bar = Object.Instantiate(Resources.Load<GameObject>("prefabs/hpBar"));
-                bar.transform.SetParent(root.transform, false);
-                bar.transform.position = isoTransform.CartToIsoCenter(cell.row, cell.column);
+                bar.name = "HPBar";
+                bar.transform.SetParent(GetCellController(cell).transform, false);
                 hpBars[cell] = bar;
             }
             float full;
