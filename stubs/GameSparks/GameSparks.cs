@@ -1,5 +1,5 @@
 // Stand-in for the GameSparks SDK and the game's server behind it, answered in process from what
-// it is sent. Not GameSparks's code. The SDK part: GS (availability, authentication), the device
+// it is sent; as with the SDK, a reply reaches its callback on a later frame. Not GameSparks's code. The SDK part: GS (availability, authentication), the device
 // authentication and event requests, and the team chat message. The server part, GameSparksServer,
 // keeps per player what it was sent (chat, player data, healed knights), checks purchase receipts
 // with the billing stand-in, and holds its settings as plain values that a run or a test can set.
@@ -79,7 +79,7 @@ namespace GameSparks.Api.Requests
             {
                 response.UserId = GameSparksServer.Authenticate(deviceId);
             }
-            callback(response);
+            GameSparksServer.Reply(() => callback(response));
         }
     }
 
@@ -120,7 +120,7 @@ namespace GameSparks.Api.Requests
                     response.ScriptData = new GSData(reply);
                 }
             }
-            callback(response);
+            GameSparksServer.Reply(() => callback(response));
         }
     }
 }
@@ -130,6 +130,31 @@ namespace GameSparks
     /// <summary>The game's server, in process.</summary>
     public static class GameSparksServer
     {
+        /// <summary>Hands the replies to their callbacks on the next frame.</summary>
+        private class Replies : UnityEngine.MonoBehaviour
+        {
+            internal readonly Queue<Action> queue = new Queue<Action>();
+
+            private void Update()
+            {
+                for (int count = queue.Count; count > 0; count--)
+                {
+                    queue.Dequeue()();
+                }
+            }
+        }
+
+        private static Replies replies;
+
+        internal static void Reply(Action reply)
+        {
+            if (replies == null)
+            {
+                replies = new UnityEngine.GameObject("~GameSparks").AddComponent<Replies>();
+            }
+            replies.queue.Enqueue(reply);
+        }
+
         public class ChatEntry
         {
             public string who;
@@ -226,6 +251,15 @@ namespace GameSparks
             case "savePlayerData":
                 playerData[player] = (string)attributes["data"];
                 return new Dictionary<string, object>();
+            case "getBotForCombat":
+                // An AI opponent whose knight grows with the player's campaign progression.
+                int progression = (int)attributes["campaignProgression"];
+                return new Dictionary<string, object>
+                {
+                    { "id", "bot" + progression }, { "isAI", true }, { "trophiesReward", 10 + 5 * progression }, { "kingdomLevel", progression + 1 }, { "keepId", "keep" },
+                    { "team", new[] { "knight_1" } },
+                    { "combatData", new[] { new Dictionary<string, object> { { "id", "knight_1" }, { "experience", 50 * progression }, { "promotionLevel", 0 }, { "starLevel", 0 }, { "equipmentIds", new string[0] }, { "uniqueId", -1 } } } }
+                };
             case "verifyPurchase":
                 return new Dictionary<string, object> { { "verified", Prime31.GoogleIAB.IsPaidOrder((string)attributes["productId"], (string)attributes["orderId"]) } };
             case "loadPlayerData":

@@ -63,6 +63,7 @@ public class BackendTests
         GameSparksServer.Chat.Add(new GameSparksServer.ChatEntry { who = "ann", message = "first", when = 1000 });
 
         gui.OpenPanelView("chat_popup");
+        Frames(1);
         Assert.Equal("game.ui.chat.items_list.0,game.ui.chat.items_list.1", context.GetValue<string>("game.ui.chat.items"));
         Assert.Equal("first", context.GetValue<string>("game.ui.chat.items_list.0.message"));
         Assert.Equal("Bartholome", context.GetValue<string>("game.ui.chat.items_list.1.who"));
