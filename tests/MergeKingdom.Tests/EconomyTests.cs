@@ -35,7 +35,7 @@ public class EconomyTests
         Assert.Equal(40, data.GetSoftCurrency());
         data.AddSoftCurrency(2000, true);
         Assert.Equal(1000, data.GetSoftCurrency());
-        TestGame.Service<ObjectFactory>().CreateGameEntity("treasury_1", world.GetCell(2, 3));
+        TestGame.Service<ObjectFactory>().CreateGameEntity("treasury_1", world.GetCell(3, 2));
         Assert.Equal(1500, data.GetMaxSoftCurrCapacity());
         data.AddSoftCurrency(800, true);
         Assert.Equal(1500, data.GetSoftCurrency());

@@ -104,6 +104,13 @@ namespace BrataRen.MergeKingdom
             inputDispatcher.AddDragHandler(selectionController);
             inputDispatcher.AddDoubleTapHandler(selectionController);
 
+            BattleController battleController = new BattleController();
+            BattleRemoteController battleRemoteController = new BattleRemoteController();
+            BattleRewardPanelController battleRewardPanelController = new BattleRewardPanelController(actionController, battleController, battleRemoteController, persistenceManager, new TopBarController(persistenceManager));
+            battleController.dungeonCampaignRewardPanelController = new DungeonCampaignRewardPanelController(actionController, worldController, battleRemoteController, new DungeonCampaignPanelController(battleController));
+            new FindOpponentDialogController(battleController);
+            inputDispatcher.AddTapHandler(new BattleUIPanelController(worldController, battleController, battleRewardPanelController, new BattleAIController(), actionController, persistenceManager, new BattleAIController()));
+
             SystemsAdapter.Register("camp", new Systems()
                 .Add(inputDispatcher)
                 .Add(new PathFinderController(gridController))
@@ -119,6 +126,9 @@ namespace BrataRen.MergeKingdom
                 .Add(heroQuestController)
                 .Add(new DupePopupController(actionController))
                 .Add(castlePowerController));
+            SystemsAdapter.Register("battle", new Systems()
+                .Add(inputDispatcher)
+                .Add(new TweenSystem()));
             SystemsAdapter.SetCurrent("camp");
             GramGUI gramGUI = services.GetService<GramGUI>();
             SceneAttachment.AttachCoroutine(connectionManager.SetupGame(() => gramGUI.ChangeState("game"), OnSessionCreated));

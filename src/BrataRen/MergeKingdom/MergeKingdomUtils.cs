@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using BrataRen.Framework.SceneAttach;
+using UnityEngine;
 using BrataRen.MergeKingdom.Data;
 
 namespace BrataRen.MergeKingdom
@@ -54,6 +57,27 @@ namespace BrataRen.MergeKingdom
         {
             TimeSpan time = TimeSpan.FromSeconds(Math.Max(0, Math.Ceiling(seconds)));
             return time.TotalHours >= 1 ? string.Format("{0}:{1:D2}:{2:D2}", (int)time.TotalHours, time.Minutes, time.Seconds) : string.Format("{0}:{1:D2}", time.Minutes, time.Seconds);
+        }
+
+        /// <summary>
+        /// Calls back after the delay, in game time or, with realTime, in real time.
+        /// </summary>
+        public static void DelayedCall(float delay, Action callback, bool realTime)
+        {
+            SceneAttachment.AttachCoroutine(Delayed(delay, callback, realTime));
+        }
+
+        private static IEnumerator Delayed(float delay, Action callback, bool realTime)
+        {
+            if (realTime)
+            {
+                yield return new WaitForSecondsRealtime(delay);
+            }
+            else
+            {
+                yield return new WaitForSeconds(delay);
+            }
+            callback();
         }
     }
 }

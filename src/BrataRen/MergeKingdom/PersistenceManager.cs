@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BrataRen.Framework.Services.Database;
 using BrataRen.MergeKingdom.Controllers;
 using BrataRen.MergeKingdom.Data;
@@ -90,6 +91,8 @@ namespace BrataRen.MergeKingdom
             {
                 softCurrency = config.startSoftCurrency,
                 hardCurrency = config.startHardCurrency,
+                battleTokens = config.startBattleTokens,
+                teamHeroes = new List<string>(config.startTeamHeroes),
                 rankId = dataProvider.GetCurrentRank(0).rankId
             };
         }

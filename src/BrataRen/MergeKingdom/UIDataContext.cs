@@ -254,5 +254,14 @@ namespace BrataRen.MergeKingdom
             instance.SetValue("game.ui.journal.chain", chain.id);
             instance.SetValue("game.ui.journal.chain.elements", string.Join(",", chain.elementsId));
         }
+
+        public static void SetOpponentFindOpponentPanelData(string displayName, int trophiesReward, int trophiesLoss, int kingdomLevel, string keepImagePath)
+        {
+            instance.SetValue("ui.popup.attack.opponent.name", displayName);
+            instance.SetValue("ui.popup.attack.opponent.trophies_reward", trophiesReward);
+            instance.SetValue("ui.popup.attack.opponent.trophies_loss", trophiesLoss);
+            instance.SetValue("ui.popup.attack.opponent.level", kingdomLevel);
+            instance.SetValue("ui.popup.attack.opponent.keep", keepImagePath);
+        }
     }
 }

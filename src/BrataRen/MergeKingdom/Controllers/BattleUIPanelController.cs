@@ -1,10 +1,6 @@
 using BrataRen.Framework.GUI;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Api;
-using BrataRen.Framework.Services.Mobile;
 using BrataRen.MergeKingdom.Data;
-using BrataRen.MergeKingdom.Grid;
-using BrataRen.MergeKingdom.Battle.Processor;
 using BrataRen.MergeKingdom.Controllers;
 
 namespace BrataRen.MergeKingdom.Controllers

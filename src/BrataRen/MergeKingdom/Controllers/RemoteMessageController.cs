@@ -27,6 +27,14 @@ namespace BrataRen.MergeKingdom.Controllers
             });
         }
 
+        /// <summary>
+        /// The reply is an opponent (MemberAttackDetails) for the player's campaign progression.
+        /// </summary>
+        public static void GetBotForCombat(int campaignProgression, Action<GSData> OnResponse, Action<GameBackendServiceException> OnFail)
+        {
+            Send(new LogEventRequest().SetEventKey("getBotForCombat").SetEventAttribute("campaignProgression", campaignProgression), OnResponse, OnFail);
+        }
+
         public static void SendGlobalChatMessage(string message, Action<GSData> OnResponse, Action<GameBackendServiceException> OnFail)
         {
             Send(new LogEventRequest().SetEventKey("sendGlobalChat").SetEventAttribute("message", message), OnResponse, OnFail);

@@ -376,5 +376,53 @@ namespace BrataRen.MergeKingdom.Data
             playerData.timedShopRemainingTime = config.timedShopDuration;
         }
         #endregion
+
+        #region Battles
+        /// <summary>
+        /// The dungeon level the player is at.
+        /// </summary>
+        public int GetPlayerCampaignProgression()
+        {
+            return playerData.playerDungeonCampaignData.currentLevel;
+        }
+
+        public void ConsumeBattleToken()
+        {
+            playerData.battleTokens = Math.Max(0, playerData.battleTokens - 1);
+        }
+
+        /// <summary>
+        /// A reward drawn by weight.
+        /// </summary>
+        public BattleReward GetWeightedBattleReward()
+        {
+            List<BattleReward> rewards = GetData<BattleRewardRoot>("battle_rewards").root;
+            int total = 0;
+            rewards.ForEach(r => total += r.weight);
+            int roll = UnityEngine.Random.Range(0, total);
+            foreach (BattleReward reward in rewards)
+            {
+                roll -= reward.weight;
+                if (roll < 0)
+                {
+                    return reward;
+                }
+            }
+            return null;
+        }
+
+        public DungeonCampaignData GetDungeonCampaignData(int level)
+        {
+            return GetData<DungeonCampaignDataRoot>("dungeon_levels").root.Find(d => d.level == level);
+        }
+
+        /// <summary>
+        /// Null for an unknown loot id.
+        /// </summary>
+        public LootData GetLootData(string lootId)
+        {
+            return GetData<LootDataRoot>("loot").root.Find(l => l.id == lootId);
+        }
+        #endregion
     }
 }

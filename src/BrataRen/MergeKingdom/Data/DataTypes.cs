@@ -80,6 +80,7 @@ namespace BrataRen.MergeKingdom.Data
     public class TutorialEvents
     {
         public string unlockCloud;
+        public string enterRegionMap;
     }
 
     /// <summary>

@@ -52,5 +52,14 @@ namespace BrataRen.MergeKingdom.Data
         /// The effect (fx id) shown when land of each tile type is healed.
         /// </summary>
         public Dictionary<string, string> tileHealEffects;
+        public string[] battleNames;
+        /// <summary>
+        /// Seconds the versus dialog shows before the battle.
+        /// </summary>
+        public float battleUIWaitTime;
+        public int startBattleTokens;
+        public List<string> startTeamHeroes;
+        public BattleReward tutorialBattleFirstReward;
+        public BattleReward tutorialBattleSecondReward;
     }
 }

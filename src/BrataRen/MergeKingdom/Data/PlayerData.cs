@@ -33,6 +33,12 @@ namespace BrataRen.MergeKingdom.Data
         public bool hasAskedForReview;
         public List<PlayerHeroQuestObject> heroQuestObjects = new List<PlayerHeroQuestObject>();
         public List<string> completedMissions = new List<string>();
+        /// <summary>
+        /// The hero object ids of the battle team.
+        /// </summary>
+        public List<string> teamHeroes = new List<string>();
+        public int battleTokens;
+        public PlayerDungeonCampaignData playerDungeonCampaignData = new PlayerDungeonCampaignData();
     }
 
     /// <summary>

@@ -1,0 +1,189 @@
+using System.Linq;
+using BrataRen.Framework.GUI;
+using BrataRen.MergeKingdom;
+using BrataRen.MergeKingdom.Data;
+using Entitas;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+    static GramGUI Gui
+    {
+        get { return TestGame.Service<GramGUI>(); }
+    }
+
+    static DataProvider Data
+    {
+        get { return TestGame.Service<DataProvider>(); }
+    }
+
+    static UIDataContext Context
+    {
+        get { return UIDataContext.instance; }
+    }
+
+    static void Click(string panel, string button)
+    {
+        Gui.GetPanelView(panel).GetView<GramGUIButtonView>(button).button.onClick.Invoke();
+    }
+
+    static void Frames(int count, float seconds = 0.3f)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineHost.Step(seconds);
+        }
+    }
+
+    static Entity Hut()
+    {
+        return Pools.sharedInstance.game.GetEntities(GameMatcher.Hut).First(h => h.gameObject.id == "knight_hut");
+    }
+
+    static GameObject Versus()
+    {
+        return Gui.GetPanelView("find_opponent_panel").GetView<GramGUIRectView>("versusDialog").gameObject;
+    }
+
+    /// <summary>
+    /// From the camp to the battle screen against the server's opponent.
+    /// </summary>
+    static void EnterBattle()
+    {
+        Click("top_bar", "attack");
+        Frames(1);
+        Frames(8);
+    }
+
+    [Fact]
+    public void FindingAnOpponentEntersTheBattleUnlessCancelledOrDisconnected()
+    {
+        TestGame.Start();
+        Click("top_bar", "attack");
+        Assert.Equal("battle", SystemsAdapter.CurrentId);
+        Assert.True(Gui.IsPanelOpen("find_opponent_panel"));
+        Frames(1);
+        Assert.True(Versus().activeSelf);
+        Assert.Contains(Context.GetValue<string>("ui.popup.attack.opponent.name"), Data.GetGameConfig().battleNames);
+        Assert.Equal(15, Context.GetValue<int>("ui.popup.attack.opponent.trophies_reward"));
+        Frames(8);
+        Assert.Equal("battle", Gui.CurrentState);
+        Assert.Equal(4, Data.GetPlayerData().battleTokens);
+
+        Click("battle", "camp");
+        Click("top_bar", "attack");
+        Click("find_opponent_panel", "cancelButton");
+        Frames(10);
+        Assert.False(Versus().activeSelf);
+        Assert.Equal("game", Gui.CurrentState);
+        Assert.Equal("camp", SystemsAdapter.CurrentId);
+
+        Click("top_bar", "attack");
+        Frames(1);
+        EngineHost.internetReachability = NetworkReachability.NotReachable;
+        Frames(8);
+        Assert.NotEqual("battle", Gui.CurrentState);
+        EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Frames(10);
+        Assert.Equal("game", Gui.CurrentState);
+        Assert.Equal(4, Data.GetPlayerData().battleTokens);
+    }
+
+    [Fact]
+    public void TheBattleScreenDeploysTheTeamsAndFightsByPower()
+    {
+        TestGame.Start();
+        EnterBattle();
+        Assert.Equal("120", Context.GetValue<string>("game.ui.battle.player.power"));
+        Assert.Equal("134", Context.GetValue<string>("game.ui.battle.enemy.power"));
+        Assert.Equal("knight_1", Context.GetValue<string>("game.ui.battle.skills"));
+
+        Hut().heroLevel.experience = 100;
+        Context.SetValue("game.ui.battle.skills", null);
+        Click("battle", "reset");
+        Assert.Equal("148", Context.GetValue<string>("game.ui.battle.player.power"));
+        Assert.Equal("knight_1", Context.GetValue<string>("game.ui.battle.skills"));
+        Click("battle", "battle");
+        Assert.Equal("battle_reward", Gui.CurrentState);
+        Assert.Equal(15, Data.GetPlayerData().trophies);
+        Assert.True(Context.GetValue<bool>("ui.popup.attack.battle.success"));
+
+        TestGame.Start();
+        EnterBattle();
+        Click("battle", "camp");
+        Assert.Equal("game", Gui.CurrentState);
+        Assert.Equal("camp", SystemsAdapter.CurrentId);
+    }
+
+    [Fact]
+    public void ABattleRewardIsGrantedItemByItemAndARankUpOpensTheRankPanel()
+    {
+        TestGame.Start();
+        Data.GetPlayerData().trophies = 95;
+        Hut().heroLevel.experience = 100;
+        int objects = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Length;
+        EnterBattle();
+        Click("battle", "battle");
+        for (int i = 0; i < 3 && Gui.CurrentState == "battle_reward"; i++)
+        {
+            Click("battle_reward", "bl_close");
+        }
+        Assert.True(Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Length > objects);
+        Assert.Equal("rank", Gui.CurrentState);
+        Assert.Equal("silver", Data.GetPlayerData().rankId);
+        Assert.Equal("silver", Context.GetValue<string>("game.ui.rank.focus"));
+        Assert.Equal("up", Context.GetValue<string>("game.ui.rank.move"));
+        Assert.Contains("silver", Data.GetPlayerData().passedRanks);
+
+        Gui.ChangeState("game");
+        EnterBattle();
+        Hut().heroLevel.experience = 0;
+        Click("battle", "reset");
+        Click("battle", "battle");
+        Assert.False(Context.GetValue<bool>("ui.popup.attack.battle.success"));
+        Click("battle_reward", "bl_close");
+        Assert.Equal("game", Gui.CurrentState);
+        Assert.Equal(103, Data.GetPlayerData().trophies);
+    }
+
+    [Fact]
+    public void ADungeonWinSpawnsItsLootChestOrCachesIt()
+    {
+        MainSceneStart game = TestGame.Start();
+        Hut().heroLevel.experience = 100;
+        Click("top_bar", "dungeonCampaign");
+        Click("dungeon_campaign", "fight");
+        Assert.Equal("battle", Gui.CurrentState);
+        Click("battle", "battle");
+        Assert.Equal("dungeon_campaign_reward", Gui.CurrentState);
+        Assert.Equal("icons/dungeon_1_loot", Context.GetValue<string>("game.ui.dungeon_reward.rewardImage"));
+        Assert.Equal(2, Data.GetPlayerCampaignProgression());
+
+        Click("dungeon_campaign_reward_panel", "move_next");
+        Assert.Equal("x2", Context.GetValue<string>("game.ui.dungeon_reward.loot.item.0.amount"));
+        Click("dungeon_campaign_reward_panel", "move_next");
+        Entity box = Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer).Single();
+        Assert.Equal(new[] { "tree_1", "tree_1", "chest_1" }, box.lootContainer.loot);
+        Assert.Equal("dungeon_campaign", Gui.CurrentState);
+        Assert.Contains("bossWin", Gui.GetPanelView("dungeon_campaign").GetComponent<Animator>().triggers);
+
+        Click("dungeon_campaign", "fight");
+        Click("battle", "battle");
+        Assert.Equal("lose", Context.GetValue<string>("game.ui.dungeon_reward.state"));
+        Click("dungeon_campaign_reward_panel", "move_next");
+        Assert.Equal("dungeon_campaign", Gui.CurrentState);
+
+        ObjectFactory objects = TestGame.Service<ObjectFactory>();
+        for (var cell = game.worldController.GetClosestEmptyCell(Vector3.zero); cell != null; cell = game.worldController.GetClosestEmptyCell(Vector3.zero))
+        {
+            objects.CreateGameEntity("tree_1", cell);
+        }
+        Data.GetPlayerData().playerDungeonCampaignData.currentLevel = 1;
+        Click("dungeon_campaign", "fight");
+        Click("battle", "battle");
+        Click("dungeon_campaign_reward_panel", "move_next");
+        Click("dungeon_campaign_reward_panel", "move_next");
+        Assert.Equal(new[] { "dungeon_1" }, Data.GetPlayerData().playerDungeonCampaignData.cachedLevelRewards);
+    }
+}
