@@ -48,11 +48,6 @@ namespace Entitas
             _groupsForIndex = new List<Group>[totalComponents];
         }
 
-        public int count
-        {
-            get { return _entities.Count; }
-        }
-
         public Entity CreateEntity()
         {
             Entity entity = new Entity(_totalComponents, _componentPools, _metaData);
@@ -76,19 +71,6 @@ namespace Entitas
             entity.destroy();
             entity.Release(this);
             entity.removeAllOnEntityReleasedHandlers();
-        }
-
-        public void DestroyAllEntities()
-        {
-            foreach (Entity entity in GetEntities())
-            {
-                DestroyEntity(entity);
-            }
-        }
-
-        public bool HasEntity(Entity entity)
-        {
-            return _entities.Contains(entity);
         }
 
         public Entity[] GetEntities()
@@ -152,11 +134,6 @@ namespace Entitas
         public Group(IMatcher matcher)
         {
             this.matcher = matcher;
-        }
-
-        public int count
-        {
-            get { return _entities.Count; }
         }
 
         internal void HandleEntity(Entity entity)

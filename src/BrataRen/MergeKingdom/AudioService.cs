@@ -57,11 +57,12 @@ namespace BrataRen.MergeKingdom
 
         public void ToggleAudio()
         {
+            bool mute = !IsMuted();
             foreach (AudioSource source in effects.gameObject.GetComponentsInChildren<AudioSource>(true))
             {
                 if (source != music)
                 {
-                    source.mute = !IsMuted();
+                    source.mute = mute;
                 }
             }
         }

@@ -7,8 +7,6 @@ namespace Entitas.Serialization.Blueprints
 {
     public class Blueprint
     {
-        public string poolIdentifier;
-        public string name;
         public ComponentBlueprint[] components;
     }
 

@@ -11,7 +11,7 @@ namespace BrataRen.Framework.IsoMath
     /// </summary>
     public class IsoTransform : IService
     {
-        public const float TILE_WIDTH = 1f;
+        private const float TILE_WIDTH = 1f;
 
         private const float HALF_WIDTH = TILE_WIDTH / 2f;
         private const float HALF_HEIGHT = TILE_WIDTH / 4f;
@@ -24,7 +24,7 @@ namespace BrataRen.Framework.IsoMath
         {
         }
 
-        public Vector2 CartToIso(float row, float column)
+        private Vector2 CartToIso(float row, float column)
         {
             return new Vector2((column - row) * HALF_WIDTH, -(column + row) * HALF_HEIGHT);
         }
