@@ -10,21 +10,10 @@ using GameSparks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 public class BackendTests
 {
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            EngineHost.Step(0.3f);
-        }
-    }
-
-    static void Click(string panel, string button)
-    {
-        TestGame.Service<GramGUI>().GetPanelView(panel).GetView<GramGUIButtonView>(button).button.onClick.Invoke();
-    }
 
     [Fact]
     public void ALostConnectionShowsTheErrorAndAFoundOneStartsASession()
@@ -34,14 +23,14 @@ public class BackendTests
         GameSparksServer.RequiredClientVersion = "2.0.0";
 
         EngineHost.internetReachability = NetworkReachability.NotReachable;
-        Frames(3);
+        Frames(3, 0.3f);
         Assert.True(gui.IsPanelOpen("connection_error"));
         Assert.False(ConnectionManager.IsConnected());
         game.persistenceManager.SavedTime = 1000;
         UIDataContext.instance.SetValue("game.ui.online", false);
 
         EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Frames(6);
+        Frames(6, 0.3f);
         Assert.False(gui.IsPanelOpen("connection_error"));
         Assert.True(ConnectionManager.IsConnected());
         Assert.Equal("game", gui.CurrentState);
@@ -63,7 +52,7 @@ public class BackendTests
         GameSparksServer.Chat.Add(new GameSparksServer.ChatEntry { who = "ann", message = "first", when = 1000 });
 
         gui.OpenPanelView("chat_popup");
-        Frames(1);
+        Frames(1, 0.3f);
         Assert.Equal("game.ui.chat.items_list.0,game.ui.chat.items_list.1", context.GetValue<string>("game.ui.chat.items"));
         Assert.Equal("first", context.GetValue<string>("game.ui.chat.items_list.0.message"));
         Assert.Equal("Bartholome", context.GetValue<string>("game.ui.chat.items_list.1.who"));
@@ -94,7 +83,7 @@ public class BackendTests
         Entity hut = objects.CreateGameEntity("empty_knight_hut", game.gridController.GetCell(3, 2));
 
         objects.DestroyGameEntity(hut);
-        Frames(1);
+        Frames(1, 0.3f);
 
         Assert.Contains("knight_1", GameSparksServer.HealedKnights[GameBackendServiceUtils.GetGameSparksDeviceAuthPlayerID()]);
     }

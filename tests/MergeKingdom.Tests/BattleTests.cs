@@ -5,6 +5,7 @@ using BrataRen.MergeKingdom.Data;
 using Entitas;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class BattleTests
 {
@@ -23,19 +24,6 @@ public class BattleTests
         get { return UIDataContext.instance; }
     }
 
-    static void Click(string panel, string button)
-    {
-        Gui.GetPanelView(panel).GetView<GramGUIButtonView>(button).button.onClick.Invoke();
-    }
-
-    static void Frames(int count, float seconds = 0.3f)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            EngineHost.Step(seconds);
-        }
-    }
-
     static Entity Hut()
     {
         return Pools.sharedInstance.game.GetEntities(GameMatcher.Hut).First(h => h.gameObject.id == "knight_hut");
@@ -52,8 +40,8 @@ public class BattleTests
     static void EnterBattle()
     {
         Click("top_bar", "attack");
-        Frames(1);
-        Frames(8);
+        Frames(1, 0.3f);
+        Frames(8, 0.3f);
     }
 
     [Fact]
@@ -63,29 +51,29 @@ public class BattleTests
         Click("top_bar", "attack");
         Assert.Equal("battle", SystemsAdapter.CurrentId);
         Assert.True(Gui.IsPanelOpen("find_opponent_panel"));
-        Frames(1);
+        Frames(1, 0.3f);
         Assert.True(Versus().activeSelf);
         Assert.Contains(Context.GetValue<string>("ui.popup.attack.opponent.name"), Data.GetGameConfig().battleNames);
         Assert.Equal(15, Context.GetValue<int>("ui.popup.attack.opponent.trophies_reward"));
-        Frames(8);
+        Frames(8, 0.3f);
         Assert.Equal("battle", Gui.CurrentState);
         Assert.Equal(4, Data.GetPlayerData().battleTokens);
 
         Click("battle", "camp");
         Click("top_bar", "attack");
         Click("find_opponent_panel", "cancelButton");
-        Frames(10);
+        Frames(10, 0.3f);
         Assert.False(Versus().activeSelf);
         Assert.Equal("game", Gui.CurrentState);
         Assert.Equal("camp", SystemsAdapter.CurrentId);
 
         Click("top_bar", "attack");
-        Frames(1);
+        Frames(1, 0.3f);
         EngineHost.internetReachability = NetworkReachability.NotReachable;
-        Frames(8);
+        Frames(8, 0.3f);
         Assert.NotEqual("battle", Gui.CurrentState);
         EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Frames(10);
+        Frames(10, 0.3f);
         Assert.Equal("game", Gui.CurrentState);
         Assert.Equal(4, Data.GetPlayerData().battleTokens);
     }

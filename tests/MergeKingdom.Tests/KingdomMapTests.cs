@@ -11,6 +11,7 @@ using Entitas;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 public class KingdomMapTests
 {
@@ -31,14 +32,6 @@ public class KingdomMapTests
         EngineHost.Step(0.05f);
     }
 
-    static void Frames(int count, float seconds = 0.1f)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            EngineHost.Step(seconds);
-        }
-    }
-
     static Entity Place(string objectId, int row, int column)
     {
         return TestGame.Service<ObjectFactory>().CreateGameEntity(objectId, game.gridController.GetCell(row, column));
@@ -54,11 +47,6 @@ public class KingdomMapTests
         return Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == objectId);
     }
 
-    static void Click(string panel, string button)
-    {
-        TestGame.Service<GramGUI>().GetPanelView(panel).GetView<GramGUIButtonView>(button).button.onClick.Invoke();
-    }
-
     static UIDataContext Context
     {
         get { return UIDataContext.instance; }
@@ -69,12 +57,12 @@ public class KingdomMapTests
     {
         game = TestGame.Start();
         TutorialSystem.Begin(new[] { "unlock_cloud" });
-        Frames(1);
+        Frames(1, 0.1f);
         Entity zoneOneAnchor = Pools.sharedInstance.game.GetEntities(GameMatcher.Cloud).Single(c => c.cloud.row == 6 && c.cloud.col == 1);
         Assert.Equal("2", zoneOneAnchor.transform.Find("cloudLevel").GetComponentInChildren<Text>().text);
 
         TestGame.Service<DataProvider>().GetPlayerData().experience = 100;
-        Frames(1);
+        Frames(1, 0.1f);
         Entity zoneTwoAnchor = Pools.sharedInstance.game.GetEntities(GameMatcher.Cloud).Single(c => c.cloud.row == 6 && c.cloud.col == 5);
         Assert.Equal("3", zoneTwoAnchor.transform.Find("cloudLevel").GetComponentInChildren<Text>().text);
         Context.SetValue("game.ui.selectionPopup.item", false);
@@ -83,10 +71,10 @@ public class KingdomMapTests
 
         zoneOneAnchor.transform.Find("cloudUnlockButton").GetComponent<Button>().onClick.Invoke();
         Assert.False(TutorialSystem.IsTutorialActive());
-        Frames(3);
+        Frames(3, 0.1f);
         int left = Pools.sharedInstance.game.GetEntities(GameMatcher.Cloud).Count(c => c.cloud.castleLevel == 1);
         Assert.InRange(left, 1, 6);
-        Frames(20);
+        Frames(20, 0.1f);
         Assert.Equal(0, Pools.sharedInstance.game.GetEntities(GameMatcher.Cloud).Count(c => c.cloud.castleLevel == 1));
         Assert.Equal(7, Pools.sharedInstance.game.GetEntities(GameMatcher.Cloud).Length);
     }
@@ -101,18 +89,18 @@ public class KingdomMapTests
         int chests = Count("chest_1");
 
         EngineHost.SetPointer(Screen(0, 2), true);
-        Frames(1);
+        Frames(1, 0.1f);
         EngineHost.SetPointer(Screen(0, 4), true);
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.True(Highlighted(1, 4, "Heal"));
         Assert.True(Highlighted(4, 0, "Heal"));
         Assert.False(Highlighted(5, 1, "Heal"));
         EngineHost.SetPointer(Screen(0, 4), false);
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.False(Highlighted(1, 4, "Heal"));
         Assert.Null(game.gridController.GetCell(0, 2).GetOccupant());
 
-        Frames(30);
+        Frames(30, 0.1f);
         Cell healed = game.gridController.GetCell(0, 4);
         Assert.False(healed.IsDead());
         Assert.True(healed.GetOccupant().isEntityIsHealed);
@@ -144,27 +132,27 @@ public class KingdomMapTests
     {
         game = TestGame.Start();
         EngineHost.SetPointer(Screen(3, 0), true);
-        Frames(1);
+        Frames(1, 0.1f);
         EngineHost.SetPointer(Screen(3, 1), true);
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.True(Highlighted(3, 1, "Drag"));
         Assert.False(Highlighted(3, 0, "Drag"));
         EngineHost.SetPointer(Screen(4, 1), true);
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.True(Highlighted(4, 1, "InvalidDrag"));
         Assert.False(Highlighted(3, 1, "Drag"));
         EngineHost.SetPointer(Screen(4, 1), false);
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.False(Highlighted(4, 1, "InvalidDrag"));
 
         Place("chest_1", 3, 3);
         EngineHost.SetPointer(Screen(3, 3), true);
-        Frames(1);
+        Frames(1, 0.1f);
         EngineHost.SetPointer(Screen(3, 2), true);
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.True(Highlighted(3, 2, "UnMergable"));
         EngineHost.SetPointer(Screen(3, 2), false);
-        Frames(1);
+        Frames(1, 0.1f);
     }
 
     [Fact]
@@ -188,7 +176,7 @@ public class KingdomMapTests
         Entity guild = Place("hero_quest_building", 3, 2);
         Entity deadPedestal = Place("hero_pedestal", 5, 0);
         TestGame.Service<DataProvider>().GetPlayerData().heroQuestObjects.Add(new PlayerHeroQuestObject { questState = "in_progress" });
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.Equal("0/3", pedestal.transform.Find("heroPedestal").GetComponentInChildren<Text>().text);
         Assert.Equal("icons/knight_1", pedestal.transform.Find("heroPedestal").GetComponentInChildren<SpriteRenderer>().sprite.name);
         Assert.Null(deadPedestal.transform.Find("heroPedestal"));
@@ -234,11 +222,11 @@ public class KingdomMapTests
         Assert.Equal("trees", Context.GetValue<string>("game.ui.journal.chain"));
 
         Click("top_bar", "openSelectionPopup");
-        Frames(4);
+        Frames(4, 0.1f);
         RectTransform popup = TestGame.Service<GramGUI>().GetPanelView("top_bar").GetView("selectionPopup").GetComponent<RectTransform>();
         Assert.Equal(0f, popup.localPosition.y);
         Click("top_bar", "closeSelectionPopup");
-        Frames(4);
+        Frames(4, 0.1f);
         Assert.Equal(-180f, popup.localPosition.y);
     }
 
@@ -252,7 +240,7 @@ public class KingdomMapTests
         int trees = Count("tree_2");
 
         gui.OpenPanelView("dupe_popup");
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.Equal("Tree", Context.GetValue<string>("ui.popup.dupe.title"));
         Assert.Equal("0:30", Context.GetValue<string>("ui.popup.dupe.time.text"));
         Assert.Equal(0.25f, Context.GetValue<float>("ui.popup.dupe.time.slider"));
@@ -270,7 +258,7 @@ public class KingdomMapTests
 
         gui.OpenPanelView("dupe_popup");
         costly.RemoveDupe();
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.False(gui.IsPanelOpen("dupe_popup"));
     }
 
@@ -280,7 +268,7 @@ public class KingdomMapTests
         game = TestGame.Start();
         GramGUI gui = TestGame.Service<GramGUI>();
         TestGame.Service<DataProvider>().GetPlayerData().experience = 100;
-        Frames(1);
+        Frames(1, 0.1f);
         Assert.True(Context.GetValue<bool>("game.ui.castle_power.show"));
         Assert.Equal(100, Context.GetValue<int>("game.ui.castle_power.experience"));
 

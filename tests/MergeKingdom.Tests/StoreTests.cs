@@ -11,17 +11,13 @@ using Prime31;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 public class StoreTests
 {
     static UIDataContext Context
     {
         get { return UIDataContext.instance; }
-    }
-
-    static void Click(string panel, string button)
-    {
-        TestGame.Service<GramGUI>().GetPanelView(panel).GetView<GramGUIButtonView>(button).button.onClick.Invoke();
     }
 
     static ListItemComponentBinding[] Items(string panel)

@@ -72,4 +72,17 @@ static class TestGame
     {
         return ServiceLocator.Instance.GetService<T>();
     }
+
+    public static void Click(string panel, string button)
+    {
+        Service<GramGUI>().GetPanelView(panel).GetView<GramGUIButtonView>(button).button.onClick.Invoke();
+    }
+
+    public static void Frames(int count, float seconds)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineHost.Step(seconds);
+        }
+    }
 }

@@ -62,7 +62,7 @@ namespace BrataRen.MergeKingdom.Controllers
         /// </summary>
         public bool IsValidCellForFootprint(Cell cell, Entity entity)
         {
-            foreach (Cell covered in GetCellsUnder(cell, entity.hasFootprint ? entity.footprint.footprint : null))
+            foreach (Cell covered in gridController.GetCellsUnder(cell, entity.hasFootprint ? entity.footprint.footprint : null))
             {
                 if (!IsFreeLand(covered))
                 {
@@ -72,35 +72,9 @@ namespace BrataRen.MergeKingdom.Controllers
             return IsFreeLand(cell);
         }
 
-        /// <summary>
-        /// The cells a footprint covers from the cell (a null footprint covers the cell alone); a
-        /// cell outside the grid is listed as null.
-        /// </summary>
-        private List<Cell> GetCellsUnder(Cell cell, FootprintDataVO footprint)
-        {
-            List<Cell> covered = new List<Cell>();
-            if (footprint == null)
-            {
-                covered.Add(cell);
-                return covered;
-            }
-            for (int r = 0; r < footprint.Rows; r++)
-            {
-                for (int c = 0; c < footprint.Cols; c++)
-                {
-                    if (footprint.IsOccupiedOrAreaOfEffect(r, c))
-                    {
-                        covered.Add(gridController.GetCell(MergeKingdomUtils.FootprintColToCartCoord(cell.row, c, footprint),
-                                                           MergeKingdomUtils.FootprintRowToCartCoord(cell.column, r, footprint)));
-                    }
-                }
-            }
-            return covered;
-        }
-
         private bool IsEmptyLand(Cell cell, FootprintDataVO footprint)
         {
-            foreach (Cell covered in GetCellsUnder(cell, footprint))
+            foreach (Cell covered in gridController.GetCellsUnder(cell, footprint))
             {
                 if (!IsFreeLand(covered) || !covered.IsEmpty())
                 {

@@ -108,8 +108,8 @@ namespace BrataRen.MergeKingdom.Controllers.Grid
         }
 
         /// <summary>
-        /// The cells that the entity's footprint covers from its anchor cell, as HighlightController
-        /// lays a footprint out; null when the entity has no grid cell or no footprint.
+        /// The cells that the entity's footprint covers from its anchor cell; null when the entity
+        /// has no grid cell or no footprint.
         /// </summary>
         public List<Cell> GetFootprintCells(Entity entity)
         {
@@ -117,20 +117,30 @@ namespace BrataRen.MergeKingdom.Controllers.Grid
             {
                 return null;
             }
-            FootprintDataVO footprint = entity.footprint.footprint;
+            return GetCellsUnder(entity.cell, entity.footprint.footprint).FindAll(cell => cell != null);
+        }
+
+        /// <summary>
+        /// The cells a footprint covers from the anchor cell, laid out as HighlightController lays
+        /// a footprint out (a null footprint covers the anchor alone); a cell outside the grid is
+        /// listed as null.
+        /// </summary>
+        public List<Cell> GetCellsUnder(Cell anchor, FootprintDataVO footprint)
+        {
             List<Cell> covered = new List<Cell>();
+            if (footprint == null)
+            {
+                covered.Add(anchor);
+                return covered;
+            }
             for (int r = 0; r < footprint.Rows; r++)
             {
                 for (int c = 0; c < footprint.Cols; c++)
                 {
                     if (footprint.IsOccupiedOrAreaOfEffect(r, c))
                     {
-                        Cell cell = GetCell(MergeKingdomUtils.FootprintColToCartCoord(entity.cell.row, c, footprint),
-                                            MergeKingdomUtils.FootprintRowToCartCoord(entity.cell.column, r, footprint));
-                        if (cell != null)
-                        {
-                            covered.Add(cell);
-                        }
+                        covered.Add(GetCell(MergeKingdomUtils.FootprintColToCartCoord(anchor.row, c, footprint),
+                                            MergeKingdomUtils.FootprintRowToCartCoord(anchor.column, r, footprint)));
                     }
                 }
             }
