@@ -274,7 +274,8 @@ namespace UnityEngine
                     Component clone = (Component)c.MemberwiseCopy();
                     clone.awoken = false;
                     clone.started = false;
-                    // A copy gets events of its own, without the original's listeners.
+                    // A copy gets events of its own, without the original's listeners, and lists of
+                    // its own, as Unity copies what it serializes.
                     for (Type t = clone.GetType(); t != typeof(Component); t = t.BaseType)
                     {
                         foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -282,6 +283,10 @@ namespace UnityEngine
                             if (typeof(Events.UnityEventBase).IsAssignableFrom(field.FieldType))
                             {
                                 field.SetValue(clone, Activator.CreateInstance(field.FieldType));
+                            }
+                            else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>) && field.GetValue(clone) != null)
+                            {
+                                field.SetValue(clone, Activator.CreateInstance(field.FieldType, field.GetValue(clone)));
                             }
                         }
                     }

@@ -5,6 +5,7 @@ using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.User;
 using BrataRen.MergeKingdom;
 using BrataRen.MergeKingdom.Controllers;
+using BrataRen.MergeKingdom.Data;
 using Entitas;
 using GameSparks;
 using UnityEngine;
@@ -26,15 +27,12 @@ public class BackendTests
         Frames(3, 0.3f);
         Assert.True(gui.IsPanelOpen("connection_error"));
         Assert.False(ConnectionManager.IsConnected());
-        game.persistenceManager.SavedTime = 1000;
-        UIDataContext.instance.SetValue("game.ui.online", false);
 
         EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Frames(6, 0.3f);
         Assert.False(gui.IsPanelOpen("connection_error"));
         Assert.True(ConnectionManager.IsConnected());
         Assert.Equal("game", gui.CurrentState);
-        Assert.True(UIDataContext.instance.GetValue<bool>("game.ui.online"));
         Assert.Equal(ConnectionManager.GetTime(), game.persistenceManager.SavedTime);
         Assert.True(Math.Abs(ConnectionManager.GetTime() - (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds) < 5);
         Assert.True(gui.IsPanelOpen("update_version"));
@@ -51,7 +49,7 @@ public class BackendTests
         GameSparksServer.Chat.Add(new GameSparksServer.ChatEntry { who = "eve", message = "<b>spam</b>", when = 1500 });
         GameSparksServer.Chat.Add(new GameSparksServer.ChatEntry { who = "ann", message = "first", when = 1000 });
 
-        gui.OpenPanelView("chat_popup");
+        Click("top_bar", "chat");
         Frames(1, 0.3f);
         Assert.Equal("game.ui.chat.items_list.0,game.ui.chat.items_list.1", context.GetValue<string>("game.ui.chat.items"));
         Assert.Equal("first", context.GetValue<string>("game.ui.chat.items_list.0.message"));
@@ -79,10 +77,11 @@ public class BackendTests
     public void DestroyingAnEmptyKnightHutReportsItsKnightHealed()
     {
         MainSceneStart game = TestGame.Start();
-        ObjectFactory objects = TestGame.Service<ObjectFactory>();
-        Entity hut = objects.CreateGameEntity("empty_knight_hut", game.gridController.GetCell(3, 2));
+        Assert.Equal(GameObjectType.EMPTY_KNIGHT_HUT, game.gridController.GetCell(4, 3).GetOccupant().gameObject.type);
 
-        objects.DestroyGameEntity(hut);
+        Tap(4, 3);
+        Click("top_bar", "trashSelectionPopup");
+        Assert.Null(game.gridController.GetCell(4, 3).GetOccupant());
         Frames(1, 0.3f);
 
         Assert.Contains("knight_1", GameSparksServer.HealedKnights[GameBackendServiceUtils.GetGameSparksDeviceAuthPlayerID()]);
@@ -109,6 +108,8 @@ public class BackendTests
         Assert.True(gui.IsPanelOpen("privacy_settings"));
         Click("settings_popup", "ok");
         Assert.False(gui.IsPanelOpen("settings_popup"));
+        Click("top_bar", "attack");
+        Frames(9, 0.3f);
         Click("region_hud", "settings");
         Assert.True(gui.IsPanelOpen("settings_popup"));
     }

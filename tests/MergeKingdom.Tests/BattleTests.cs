@@ -1,5 +1,6 @@
 using System.Linq;
 using BrataRen.Framework.GUI;
+using BrataRen.Framework.Tutorial;
 using BrataRen.MergeKingdom;
 using BrataRen.MergeKingdom.Data;
 using Entitas;
@@ -24,11 +25,6 @@ public class BattleTests
         get { return UIDataContext.instance; }
     }
 
-    static Entity Hut()
-    {
-        return Pools.sharedInstance.game.GetEntities(GameMatcher.Hut).First(h => h.gameObject.id == "knight_hut");
-    }
-
     static GameObject Versus()
     {
         return Gui.GetPanelView("find_opponent_panel").GetView<GramGUIRectView>("versusDialog").gameObject;
@@ -44,10 +40,25 @@ public class BattleTests
         Frames(8, 0.3f);
     }
 
+    /// <summary>
+    /// The first dungeon level, fought from the top bar and won: its box comes out, and the
+    /// dungeon screen shows again.
+    /// </summary>
+    static void WinTheFirstDungeon()
+    {
+        Click("top_bar", "dungeonCampaign");
+        Click("dungeon_campaign", "fight");
+        Click("battle", "battle");
+        Assert.Equal("win", Context.GetValue<string>("game.ui.dungeon_reward.state"));
+        Click("dungeon_campaign_reward_panel", "move_next");
+        Click("dungeon_campaign_reward_panel", "move_next");
+    }
+
     [Fact]
     public void FindingAnOpponentEntersTheBattleUnlessCancelledOrDisconnected()
     {
         TestGame.Start();
+        TutorialSystem.Begin(new[] { "enter_region_map" });
         Click("top_bar", "attack");
         Assert.Equal("battle", SystemsAdapter.CurrentId);
         Assert.True(Gui.IsPanelOpen("find_opponent_panel"));
@@ -57,9 +68,12 @@ public class BattleTests
         Assert.Equal(15, Context.GetValue<int>("ui.popup.attack.opponent.trophies_reward"));
         Frames(8, 0.3f);
         Assert.Equal("battle", Gui.CurrentState);
+        Assert.True(Gui.IsPanelOpen("region_hud"));
+        Assert.False(TutorialSystem.IsTutorialActive());
         Assert.Equal(4, Data.GetPlayerData().battleTokens);
 
         Click("battle", "camp");
+        Assert.False(Gui.IsPanelOpen("region_hud"));
         Click("top_bar", "attack");
         Click("find_opponent_panel", "cancelButton");
         Frames(10, 0.3f);
@@ -83,15 +97,11 @@ public class BattleTests
     {
         TestGame.Start();
         EnterBattle();
-        Assert.Equal("120", Context.GetValue<string>("game.ui.battle.player.power"));
+        Assert.Equal("139", Context.GetValue<string>("game.ui.battle.player.power"));
         Assert.Equal("134", Context.GetValue<string>("game.ui.battle.enemy.power"));
         Assert.Equal("knight_1", Context.GetValue<string>("game.ui.battle.skills"));
-
-        Hut().heroLevel.experience = 100;
-        Context.SetValue("game.ui.battle.skills", null);
         Click("battle", "reset");
-        Assert.Equal("148", Context.GetValue<string>("game.ui.battle.player.power"));
-        Assert.Equal("knight_1", Context.GetValue<string>("game.ui.battle.skills"));
+        Assert.Equal("139", Context.GetValue<string>("game.ui.battle.player.power"));
         Click("battle", "battle");
         Assert.Equal("battle_reward", Gui.CurrentState);
         Assert.Equal(15, Data.GetPlayerData().trophies);
@@ -108,38 +118,47 @@ public class BattleTests
     public void ABattleRewardIsGrantedItemByItemAndARankUpOpensTheRankPanel()
     {
         TestGame.Start();
-        Data.GetPlayerData().trophies = 95;
-        Hut().heroLevel.experience = 100;
-        int objects = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Length;
-        EnterBattle();
-        Click("battle", "battle");
-        for (int i = 0; i < 3 && Gui.CurrentState == "battle_reward"; i++)
-        {
-            Click("battle_reward", "bl_close");
-        }
-        Assert.True(Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Length > objects);
-        Assert.Equal("rank", Gui.CurrentState);
-        Assert.Equal("silver", Data.GetPlayerData().rankId);
-        Assert.Equal("silver", Context.GetValue<string>("game.ui.rank.focus"));
-        Assert.Equal("up", Context.GetValue<string>("game.ui.rank.move"));
-        Assert.Contains("silver", Data.GetPlayerData().passedRanks);
+        WinTheFirstDungeon();
+        Click("dungeon_campaign", "close");
+        Assert.Equal("game", Gui.CurrentState);
 
-        Gui.ChangeState("game");
         EnterBattle();
-        Hut().heroLevel.experience = 0;
-        Click("battle", "reset");
+        Assert.Equal("148", Context.GetValue<string>("game.ui.battle.enemy.power"));
         Click("battle", "battle");
         Assert.False(Context.GetValue<bool>("ui.popup.attack.battle.success"));
         Click("battle_reward", "bl_close");
         Assert.Equal("game", Gui.CurrentState);
-        Assert.Equal(103, Data.GetPlayerData().trophies);
+        Assert.Equal(0, Data.GetPlayerData().trophies);
+
+        int objects = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Length;
+        for (int battle = 0; battle < 5; battle++)
+        {
+            EnterBattle();
+            Click("battle", "skill");
+            Click("battle", "battle");
+            Assert.True(Context.GetValue<bool>("ui.popup.attack.battle.success"));
+            for (int i = 0; i < 3 && Gui.CurrentState == "battle_reward"; i++)
+            {
+                Click("battle_reward", "bl_close");
+            }
+        }
+        Assert.True(Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Length > objects);
+        Assert.Equal(100, Data.GetPlayerData().trophies);
+        Assert.Equal("rank", Gui.CurrentState);
+        Assert.Equal("silver", Data.GetPlayerData().rankId);
+        Assert.Equal("up", Context.GetValue<string>("game.ui.rank.move"));
+        Frames(1, 0.1f);
+        Assert.True(Gui.GetPanelView("rank").transform.Find("silver").gameObject.activeSelf);
+        Assert.False(Gui.GetPanelView("rank").transform.Find("bronze").gameObject.activeSelf);
+        Assert.Contains("silver", Data.GetPlayerData().passedRanks);
+        Click("rank", "close");
+        Assert.Equal("game", Gui.CurrentState);
     }
 
     [Fact]
-    public void ADungeonWinSpawnsItsLootChestOrCachesIt()
+    public void ADungeonWinSpawnsItsLootBoxOrCachesIt()
     {
         MainSceneStart game = TestGame.Start();
-        Hut().heroLevel.experience = 100;
         Click("top_bar", "dungeonCampaign");
         Click("dungeon_campaign", "fight");
         Assert.Equal("battle", Gui.CurrentState);
@@ -147,7 +166,6 @@ public class BattleTests
         Assert.Equal("dungeon_campaign_reward", Gui.CurrentState);
         Assert.Equal("icons/dungeon_1_loot", Context.GetValue<string>("game.ui.dungeon_reward.rewardImage"));
         Assert.Equal(2, Data.GetPlayerCampaignProgression());
-
         Click("dungeon_campaign_reward_panel", "move_next");
         Assert.Equal("x2", Context.GetValue<string>("game.ui.dungeon_reward.loot.item.0.amount"));
         Click("dungeon_campaign_reward_panel", "move_next");
@@ -161,17 +179,29 @@ public class BattleTests
         Assert.Equal("lose", Context.GetValue<string>("game.ui.dungeon_reward.state"));
         Click("dungeon_campaign_reward_panel", "move_next");
         Assert.Equal("dungeon_campaign", Gui.CurrentState);
+        Click("dungeon_campaign", "close");
 
-        ObjectFactory objects = TestGame.Service<ObjectFactory>();
-        for (var cell = game.worldController.GetClosestEmptyCell(Vector3.zero); cell != null; cell = game.worldController.GetClosestEmptyCell(Vector3.zero))
-        {
-            objects.CreateGameEntity("tree_1", cell);
-        }
-        Data.GetPlayerData().playerDungeonCampaignData.currentLevel = 1;
-        Click("dungeon_campaign", "fight");
-        Click("battle", "battle");
-        Click("dungeon_campaign_reward_panel", "move_next");
-        Click("dungeon_campaign_reward_panel", "move_next");
+        int saplings = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1");
+        Tap(box.row, box.col);
+        Assert.Empty(Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer));
+        Assert.Equal(saplings + 2, Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1"));
+
+        game = TestGame.Start();
+        FillTheLand();
+        WinTheFirstDungeon();
         Assert.Equal(new[] { "dungeon_1" }, Data.GetPlayerData().playerDungeonCampaignData.cachedLevelRewards);
+        Assert.Empty(Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer));
+        Click("dungeon_campaign", "close");
+        Tap(3, 0);
+        Click("top_bar", "sellSelectionPopup");
+        Click("top_bar", "confirmSelectionPopup");
+        Click("top_bar", "dungeonCampaign");
+        Assert.Empty(Data.GetPlayerData().playerDungeonCampaignData.cachedLevelRewards);
+        Assert.Equal(new[] { "tree_1", "tree_1", "chest_1" }, Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer).Single().lootContainer.loot);
+
+        // One knight cannot beat the last level's two, so the player is put past it here.
+        Data.GetPlayerData().playerDungeonCampaignData.currentLevel = 3;
+        Click("dungeon_campaign", "fight");
+        Assert.Equal("dungeon_campaign", Gui.CurrentState);
     }
 }

@@ -63,9 +63,9 @@ public class EconomyTests
     [Fact]
     public void EquippingGearReturnsTheOldGearAndShowsTheStatGain()
     {
-        WorldController world = TestGame.Start().worldController;
+        TestGame.Start();
         ObjectFactory objects = TestGame.Service<ObjectFactory>();
-        Entity hut = objects.CreateGameEntity("knight_hut", world.GetCell(3, 3));
+        Entity hut = Pools.sharedInstance.game.GetEntities(GameMatcher.Hut).Single(h => h.gameObject.id == "knight_hut");
         List<GearData> gear = TestGame.Service<DataProvider>().GetData<GearDataRoot>("gear_data").root;
         AudioSource.played.Clear();
 
@@ -76,7 +76,7 @@ public class EconomyTests
         Assert.Equal(new[] { "iron_sword" }, hut.gearHolder.GetAllGearsId(true));
         Assert.Equal(new[] { "audio/equip_blade", "audio/equip_blade" }, AudioSource.played);
         Text[] texts = Object.FindObjectsOfType<AddedStatFX>().Last().GetComponentsInChildren<Text>(true);
-        Assert.Equal("15 > 18", texts[1].text);
+        Assert.Equal("17 > 20", texts[1].text);
         Assert.Equal("+6", texts[3].text);
     }
 

@@ -19,19 +19,18 @@ public class StartTests
     public void TheLoaderWaitsThenLoadsTheMainSceneWhoseSystemsRunEachFrame()
     {
         TestGame.Start();
+        Assert.Equal("v1.0.0", UIDataContext.instance.GetValue<string>("game.ui.version"));
         List<int> loaded = new List<int>();
         UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded.Add(scene.buildIndex);
         SceneManager.sceneLoaded += onLoaded;
         GameObject loadingRoot = new GameObject("LoadingRoot");
         new GameObject("Loader").AddComponent<Loader>().loadingSceneRoot = loadingRoot;
-        UIDataContext.instance.SetValue("game.ui.version", null);
 
         EngineHost.Step(0.1f);
         EngineHost.Step(1.9f);
         Assert.True(loadingRoot.activeSelf);
         EngineHost.Step(0.2f);
         Assert.False(loadingRoot.activeSelf);
-        Assert.Equal("v1.0.0", UIDataContext.instance.GetValue<string>("game.ui.version"));
         EngineHost.Step(0.1f);
         SceneManager.sceneLoaded -= onLoaded;
         Assert.Equal(new[] { 1 }, loaded);

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Framework.DataBinding.UnityComponents;
 using BrataRen.Framework.GUI;
+using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Store;
 using BrataRen.MergeKingdom;
-using BrataRen.MergeKingdom.Controllers;
 using BrataRen.MergeKingdom.Data;
 using Entitas;
 using Prime31;
@@ -20,15 +20,25 @@ public class StoreTests
         get { return UIDataContext.instance; }
     }
 
-    static ListItemComponentBinding[] Items(string panel)
+    static GramGUI Gui
     {
-        EngineHost.Step(0.2f);
-        return TestGame.Service<GramGUI>().GetPanelView(panel).GetView("shopListComponentBindingRect").GetComponentsInChildren<ListItemComponentBinding>(false);
+        get { return TestGame.Service<GramGUI>(); }
     }
 
-    static void Buy(ListItemComponentBinding item)
+    static DataProvider Data
     {
-        item.GetComponentInChildren<Button>().onClick.Invoke();
+        get { return TestGame.Service<DataProvider>(); }
+    }
+
+    static ListItemComponentBinding Pack(string id)
+    {
+        return Items("currency_shop_panel").Single(i => Context.GetValue<string>(i.ContextPath + ".id") == id);
+    }
+
+    static float CurrencyShopSlide()
+    {
+        Frames(5, 0.1f);
+        return Gui.GetPanelView("currency_shop_panel").GetView("shopListComponentBindingRect").transform.localPosition.x;
     }
 
     [Fact]
@@ -40,6 +50,8 @@ public class StoreTests
         string order = null;
         List<string> restored = new List<string>();
         GoogleIAB.Prices["gems_small"] = "$0.99";
+        Assert.Equal(EnumServiceStatus.STARTED, ServiceLocator.Instance.GetServiceStatus(typeof(StoreProvider)));
+        Assert.True(ServiceLocator.Instance.IsServiceStarted(typeof(StoreProvider)));
 
         store.FetchStoreItem(ok => Assert.True(ok));
         Assert.Equal("$0.99", store.GetStoreItemWithID("gems_small").priceText);
@@ -64,6 +76,7 @@ public class StoreTests
 
         AndroidStoreAdapter unfetched = new AndroidStoreAdapter();
         unfetched.Awake();
+        Assert.Equal(EnumServiceStatus.NOT_STARTED, unfetched.Status);
         unfetched.PurchaseStoreItemWithID("gems_small", item => true, e => error = e, (item, orderId) => { });
         Assert.Equal(StoreError.PRODUCTS_NOT_FETCHED, error);
     }
@@ -72,103 +85,115 @@ public class StoreTests
     public void TheCurrencyShopListsPacksAndSellsGoldForGems()
     {
         TestGame.Start();
-        GramGUI gui = TestGame.Service<GramGUI>();
-        DataProvider data = TestGame.Service<DataProvider>();
         Click("top_bar", "openCurrencyShopSC");
-        Click("currency_shop_panel", "close");
-        ShopCurrencyPanelController.SlideToFirstType(StoreItemType.CoinPack);
-
-        Click("top_bar", "openCurrencyShopSC");
-        ListItemComponentBinding[] items = Items("currency_shop_panel");
-        Assert.Equal(3, items.Length);
+        Assert.Equal(3, Items("currency_shop_panel").Length);
         Assert.Equal(250, Context.GetValue<int>("game.ui.currency_shop.items_list.2.amount"));
-        EngineHost.Step(0.5f);
-        Transform list = gui.GetPanelView("currency_shop_panel").GetView("shopListComponentBindingRect").transform;
-        Assert.Equal(-15f - 125f - 125f, list.localPosition.x, 3);
 
-        Buy(items[0]);
-        Assert.Equal(20, data.GetPlayerData().hardCurrency);
-        Buy(items[2]);
-        Assert.Equal(350, data.GetSoftCurrency());
-        Assert.Equal(10, data.GetPlayerData().hardCurrency);
-        Assert.Equal("game", gui.CurrentState);
+        Buy(Pack("coins_small"));
+        Assert.Equal(350, Data.GetSoftCurrency());
+        Assert.Equal(10, Data.GetPlayerData().hardCurrency);
+        Assert.Equal("game", Gui.CurrentState);
 
-        data.GetPlayerData().hardCurrency = 0;
-        data.GetPlayerData().packsPurchaseCount["gems_chest"] = 1;
+        GoogleIAB.ApproveNextPurchase();
+        Click("top_bar", "openCurrencyShop");
+        Buy(Pack("gems_chest"));
+        Frames(5, 0.1f);
+        Assert.Equal(310, Data.GetPlayerData().hardCurrency);
         Click("top_bar", "openCurrencyShopSC");
-        items = Items("currency_shop_panel");
-        Assert.Equal(2, items.Length);
-        EngineHost.Step(0.5f);
-        Buy(items[1]);
-        EngineHost.Step(0.5f);
-        Assert.Equal(-15f, list.localPosition.x, 3);
-        Assert.Equal(350, data.GetSoftCurrency());
+        Assert.Equal(2, Items("currency_shop_panel").Length);
+        Assert.Null(Items("currency_shop_panel").FirstOrDefault(i => Context.GetValue<string>(i.ContextPath + ".id") == "gems_chest"));
+        Click("currency_shop_panel", "close");
+
+        TestGame.Start();
+        for (int i = 0; i < 2; i++)
+        {
+            Click("top_bar", "openCurrencyShopSC");
+            Buy(Pack("coins_small"));
+        }
+        Click("top_bar", "openCurrencyShopSC");
+        Buy(Pack("coins_small"));
+        Assert.Equal(-15f, CurrencyShopSlide(), 3);
+        Assert.Equal(600, Data.GetSoftCurrency());
     }
 
     [Fact]
     public void TheStarterPackMatchesDiscoveriesCountsDownAndGoesToBilling()
     {
-        MainSceneStart game = TestGame.Start();
-        GramGUI gui = TestGame.Service<GramGUI>();
-        DataProvider data = TestGame.Service<DataProvider>();
+        TestGame.Start();
         GoogleIAB.Prices["starter_pack"] = "$4.99";
-        data.GetPlayerData().starterPackRemainingTime = 100f;
-
-        EngineHost.Step(10f);
-        Assert.True(Context.GetValue<bool>("game.ui.starter_pack.enabled"));
-        Assert.Equal("1:30", Context.GetValue<string>("game.ui.starter_pack.time"));
-
-        Click("top_bar", "open_starter_pack");
-        Assert.Equal("starter_pack_0", gui.CurrentState);
+        Assert.False(Gui.GetPanelView("top_bar").GetView<GramGUIButtonView>("open_starter_pack").gameObject.activeSelf);
+        ReachLevelTwo();
+        Click("levelup_popup", "close");
+        Assert.Equal("starter_pack_0", Gui.CurrentState);
         Assert.Equal("$4.99", Context.GetValue<string>("game.ui.starter_pack.price"));
-        data.DiscoverItem("dragoon_hut_0");
+        Click("starter_pack_0", "close_1");
+
+        float left = Data.GetPlayerData().starterPackRemainingTime;
+        Frames(1, 10f);
+        Assert.True(Context.GetValue<bool>("game.ui.starter_pack.enabled"));
+        Assert.Equal(MergeKingdomUtils.GetFormattedTime(left - 10f), Context.GetValue<string>("game.ui.starter_pack.time"));
+        Entity spirit = BuySpirit();
+        Drag(spirit.row, spirit.col, 4, 2);
+        Frames(30, 0.1f);
+        Assert.True(Data.HasDiscoveredItem("dragoon_hut_0"));
         Click("top_bar", "open_starter_pack");
-        Assert.Equal("starter_pack_1", gui.CurrentState);
+        Assert.Equal("starter_pack_1", Gui.CurrentState);
 
         Click("starter_pack_1", "buy");
-        Assert.False(data.GetPlayerData().starterPackPurchase);
-        Assert.False(gui.IsPanelOpen("loading_transparent"));
-        Assert.Equal("starter_pack_1", gui.CurrentState);
+        Assert.False(Data.GetPlayerData().starterPackPurchase);
+        Assert.False(Gui.IsPanelOpen("loading_transparent"));
+        Assert.Equal("starter_pack_1", Gui.CurrentState);
     }
 
     [Fact]
     public void TheItemShopSellsUnlocksAndRestocks()
     {
-        MainSceneStart game = TestGame.Start();
-        GramGUI gui = TestGame.Service<GramGUI>();
-        DataProvider data = TestGame.Service<DataProvider>();
-        data.GetPlayerData().timedShopRemainingTime = 0.05f;
-        EngineHost.Step(0.1f);
-        Assert.Equal(3, data.GetTimedShopSlotData().Count);
-        Assert.Equal(3600f, data.GetTimedShopItemsRemainingTime());
+        TestGame.Start();
+        Assert.Equal(3, Data.GetTimedShopSlotData().Count);
+        Assert.InRange(Data.GetTimedShopItemsRemainingTime(), 3590f, 3600f);
 
         Click("top_bar", "shopButton");
         Assert.Equal(3, Items("shop_popup").Length);
-        gui.GetPanelView("shop_popup").GetView<GramGUIToggleView>("itemGroupToggle").toggle.onValueChanged.Invoke(true);
+        Assert.True(Gui.GetPanelView("shop_popup").transform.Find("timedShopTimer").gameObject.activeSelf);
+        Buy(Items("shop_popup")[0]);
+        Assert.Equal(1, Data.GetNumTimedObjectRemaining(0));
+        Click("shop_popup", "close");
+        Frames(1, 3600f);
+        Assert.All(Data.GetTimedShopSlotData(), slot => Assert.Equal(2, slot.remaining));
+        Assert.InRange(Data.GetTimedShopItemsRemainingTime(), 3590f, 3600f);
+
+        Click("top_bar", "shopButton");
+        Tab("shop_popup", "itemGroupToggle");
+        Assert.False(Gui.GetPanelView("shop_popup").transform.Find("timedShopTimer").gameObject.activeSelf);
+        Assert.True(Gui.GetPanelView("shop_popup").transform.Find("itemGroupToggle").Find("selected").gameObject.activeSelf);
+        double gold = Data.GetSoftCurrency();
         int trees = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1");
         Buy(Items("shop_popup")[0]);
-        Assert.Equal(80, data.GetSoftCurrency());
-        Assert.Equal(25, data.GetPurchaseCostOfObjectId("tree_1"));
+        Assert.Equal(gold - 20, Data.GetSoftCurrency());
+        Assert.Equal(25, Data.GetPurchaseCostOfObjectId("tree_1"));
         Assert.Equal(trees + 1, Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1"));
 
-        data.GetPlayerData().experience = 100;
-        gui.GetPanelView("shop_popup").GetView<GramGUIToggleView>("chestGroupToggle").toggle.onValueChanged.Invoke(true);
-        Assert.Equal("waitingForUnlock", Context.GetValue<string>("game.ui.shop.items_list.0.itemState"));
+        Tab("shop_popup", "buildingGroupToggle");
+        Assert.Equal("cantAfford", Context.GetValue<string>("game.ui.shop.items_list.0.itemState"));
+        Assert.Equal("Material/Greyscale", Items("shop_popup")[0].transform.Find("image").GetComponent<Image>().material.name);
         Buy(Items("shop_popup")[0]);
-        Assert.Equal("available", Context.GetValue<string>("game.ui.shop.items_list.0.itemState"));
+        Assert.Equal("currency_shop_popup", Gui.CurrentState);
+        Assert.Equal(-15f - 125f - 125f, CurrencyShopSlide(), 3);
 
-        data.GetPlayerData().hardCurrency = 0;
-        Buy(Items("shop_popup")[0]);
-        Assert.Equal("currency_shop_popup", gui.CurrentState);
-
-        ObjectFactory objects = TestGame.Service<ObjectFactory>();
-        for (var cell = game.worldController.GetClosestEmptyCell(Vector3.zero); cell != null; cell = game.worldController.GetClosestEmptyCell(Vector3.zero))
-        {
-            objects.CreateGameEntity("treasury_1", cell);
-        }
-        Assert.Equal(data.GetSoftCurrency(), Context.GetValue<double>("game.ui.shop.available_sc"));
+        Click("currency_shop_panel", "close");
         Click("top_bar", "shopButton");
-        gui.GetPanelView("shop_popup").GetView<GramGUIToggleView>("itemGroupToggle").toggle.onValueChanged.Invoke(true);
+        Tab("shop_popup", "heroGroupToggle");
+        int gems = Data.GetPlayerData().hardCurrency;
+        Buy(Items("shop_popup")[0]);
+        Assert.Equal(gems - 15, Data.GetPlayerData().hardCurrency);
+        Buy(Items("shop_popup")[0]);
+        Assert.Equal("currency_shop_popup", Gui.CurrentState);
+        Assert.Equal(-15f, CurrencyShopSlide(), 3);
+
+        TestGame.Start();
+        FillTheLand();
+        Click("top_bar", "shopButton");
+        Tab("shop_popup", "itemGroupToggle");
         Buy(Items("shop_popup")[0]);
         Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == "Land is full!");
     }

@@ -54,7 +54,15 @@ namespace BrataRen.MergeKingdom
             objectFactory.gridController = gridController;
             foreach (TiledMap.MapObject mapObject in map.objects)
             {
-                objectFactory.CreateGameEntity(mapObject.id, gridController.GetCell(mapObject.row, mapObject.column));
+                Entity entity = objectFactory.CreateGameEntity(mapObject.id, gridController.GetCell(mapObject.row, mapObject.column));
+                if (entity.hasObjectContainer)
+                {
+                    entity.objectContainer.currObjectCount = mapObject.count;
+                }
+                if (!string.IsNullOrEmpty(mapObject.dupedObjectId))
+                {
+                    entity.AddDupe(mapObject.dupedObjectId, mapObject.dupePrice).AddTimedAction(true, mapObject.dupeTime, mapObject.dupeTime, 0);
+                }
             }
             for (int row = 0; row < map.rows; row++)
             {
@@ -82,6 +90,7 @@ namespace BrataRen.MergeKingdom
             new ShopHUDController();
 
             missionController = new MissionController(dataProvider);
+            missionController.TryAddMission();
             healController = new HealController(gridController, gridRenderController, worldController, missionController, persistenceManager);
             healController.actionController = actionController;
             healController.vialOfKnowledgeController = new VialOfKnowledgeController(objectFactory);
@@ -91,6 +100,7 @@ namespace BrataRen.MergeKingdom
             HeroPedestalContextController pedestalController = new HeroPedestalContextController(contextUIController);
             HeroQuestContextController heroQuestController = new HeroQuestContextController(worldController, contextUIController);
             SelectionPopupController selectionController = new SelectionPopupController();
+            DupePopupController dupePopupController = new DupePopupController(actionController);
             CastlePowerHUDController castlePowerController = new CastlePowerHUDController(persistenceManager, missionController);
             castlePowerController.starterPackPanelController = starterPackPanelController;
             inputDispatcher.AddTapHandler(cloudController);
@@ -98,6 +108,7 @@ namespace BrataRen.MergeKingdom
             inputDispatcher.AddTapHandler(pedestalController);
             inputDispatcher.AddTapHandler(heroQuestController);
             inputDispatcher.AddTapHandler(selectionController);
+            inputDispatcher.AddTapHandler(dupePopupController);
             inputDispatcher.AddDragHandler(healController);
             inputDispatcher.AddDragHandler(highlightController);
             inputDispatcher.AddDragHandler(pedestalController);
@@ -108,7 +119,9 @@ namespace BrataRen.MergeKingdom
             BattleRemoteController battleRemoteController = new BattleRemoteController();
             BattleRewardPanelController battleRewardPanelController = new BattleRewardPanelController(actionController, battleController, battleRemoteController, persistenceManager, new TopBarController(persistenceManager));
             battleController.dungeonCampaignRewardPanelController = new DungeonCampaignRewardPanelController(actionController, worldController, battleRemoteController, new DungeonCampaignPanelController(battleController));
+            inputDispatcher.AddTapHandler(battleController.dungeonCampaignRewardPanelController);
             new FindOpponentDialogController(battleController);
+            new RankPanelController();
             inputDispatcher.AddTapHandler(new BattleUIPanelController(worldController, battleController, battleRewardPanelController, new BattleAIController(), actionController, persistenceManager, new BattleAIController()));
 
             SystemsAdapter.Register("camp", new Systems()
@@ -124,19 +137,15 @@ namespace BrataRen.MergeKingdom
                 .Add(new ContainerStateController(gridRenderController, gridController))
                 .Add(pedestalController)
                 .Add(heroQuestController)
-                .Add(new DupePopupController(actionController))
+                .Add(new TimedActionSystem())
+                .Add(dupePopupController)
                 .Add(castlePowerController));
             SystemsAdapter.Register("battle", new Systems()
                 .Add(inputDispatcher)
                 .Add(new TweenSystem()));
             SystemsAdapter.SetCurrent("camp");
             GramGUI gramGUI = services.GetService<GramGUI>();
-            SceneAttachment.AttachCoroutine(connectionManager.SetupGame(() => gramGUI.ChangeState("game"), OnSessionCreated));
-        }
-
-        private void OnSessionCreated()
-        {
-            UIDataContext.instance.SetValue("game.ui.online", true);
+            SceneAttachment.AttachCoroutine(connectionManager.SetupGame(() => gramGUI.ChangeState("game"), null));
         }
 
         void Update()

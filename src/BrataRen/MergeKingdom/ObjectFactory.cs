@@ -52,7 +52,8 @@ namespace BrataRen.MergeKingdom
 
         /// <summary>
         /// An entity of the object standing on the cell: its data, position, view, footprint and,
-        /// for a hero hut, the hero's level and gear. It occupies every cell of its footprint.
+        /// for a hero hut, the hero's level (from promotion and star 1, the base stats) and gear.
+        /// It occupies every cell of its footprint, and counts as healed when they all live.
         /// </summary>
         public Entity CreateGameEntity(string objectId, Cell cell)
         {
@@ -67,7 +68,7 @@ namespace BrataRen.MergeKingdom
             if (!string.IsNullOrEmpty(data.harvestersId))
             {
                 entity.AddHut(0, data.harvestersId)
-                    .AddHeroLevel(0f, 0, 0, 0)
+                    .AddHeroLevel(0f, 1, 1, 0)
                     .AddGearHolder(new List<GearSlot>());
             }
             if (!string.IsNullOrEmpty(data.pedestalObject))
@@ -85,6 +86,7 @@ namespace BrataRen.MergeKingdom
             {
                 covered.SetOccupant(entity);
             }
+            entity.isEntityIsHealed = gridController.AreAllCellsInFootprintHealed(cell);
             if (OnCreateGridEntity != null)
             {
                 OnCreateGridEntity(entity);

@@ -86,7 +86,7 @@ namespace BrataRen.MergeKingdom.Controllers
     }
 
     /// <summary>
-    /// The top bar's player counters.
+    /// The top bar's player counters, and its chat button.
     /// </summary>
     public class TopBarController
     {
@@ -95,6 +95,8 @@ namespace BrataRen.MergeKingdom.Controllers
         public TopBarController(PersistenceManager persistenceManager)
         {
             this.persistenceManager = persistenceManager;
+            GramGUI gramGUI = ServiceLocator.Instance.GetService<GramGUI>();
+            gramGUI.GetPanelView("top_bar").GetView<GramGUIButtonView>("chat").AddListener(() => gramGUI.OpenPanelView("chat_popup"));
             RefreshTrophies();
         }
 
@@ -106,7 +108,9 @@ namespace BrataRen.MergeKingdom.Controllers
 
     /// <summary>
     /// The dungeon campaign screen, opened from the top bar: its fight button sends the player
-    /// against the level reached. After a boss is beaten the screen plays its win animation.
+    /// against the level reached, while there is one, and its close button goes back to the game.
+    /// After a boss is beaten the screen plays its win animation. Loot cached for want of a free
+    /// cell comes out as the screen opens.
     /// </summary>
     public class DungeonCampaignPanelController : IGramGUIController
     {
@@ -123,6 +127,7 @@ namespace BrataRen.MergeKingdom.Controllers
             panelView = gramGUI.GetPanelView("dungeon_campaign");
             panelView.AssignController(this);
             panelView.GetView<GramGUIButtonView>("fight").AddListener(Fight);
+            panelView.GetView<GramGUIButtonView>("close").AddListener(() => gramGUI.ChangeState("game"));
             gramGUI.GetPanelView("top_bar").GetView<GramGUIButtonView>("dungeonCampaign").AddListener(() => gramGUI.ChangeState("dungeon_campaign"));
         }
 
@@ -130,8 +135,13 @@ namespace BrataRen.MergeKingdom.Controllers
         {
             DataProvider dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
             int level = dataProvider.GetPlayerCampaignProgression();
+            DungeonCampaignData levelData = dataProvider.GetDungeonCampaignData(level);
+            if (levelData == null)
+            {
+                return;
+            }
             MemberAttackDetails opponent = new MemberAttackDetails { id = "dungeon_" + level, displayName = "Dungeon " + level };
-            opponent.SetDungeonData(dataProvider.GetDungeonCampaignData(level));
+            opponent.SetDungeonData(levelData);
             battleController.memberToAttack = opponent;
             SystemsAdapter.SetCurrent("battle");
             gramGUI.ChangeState("battle");
@@ -143,6 +153,7 @@ namespace BrataRen.MergeKingdom.Controllers
 
         public void OnAppear()
         {
+            battleController.dungeonCampaignRewardPanelController.SpawnCachedRewards();
             if (triggerBossWinAnimation)
             {
                 triggerBossWinAnimation = false;

@@ -86,11 +86,7 @@ namespace BrataRen.MergeKingdom.Controllers
         /// </summary>
         protected void SetupPlayerSkillExecutionButton()
         {
-            panelView.GetView<GramGUIButtonView>("skill").AddListener(() =>
-            {
-                skillUsed = true;
-                UIDataContext.instance.SetValue("game.ui.battle.skill_used", true);
-            });
+            panelView.GetView<GramGUIButtonView>("skill").AddListener(() => skillUsed = true);
         }
 
         /// <summary>
@@ -118,8 +114,8 @@ namespace BrataRen.MergeKingdom.Controllers
                     id = heroId,
                     equipmentIds = hut != null ? hut.gearHolder.GetAllGearsId(true) : new List<string>(),
                     experience = hut != null ? hut.heroLevel.experience : 0f,
-                    promotionLevel = hut != null ? hut.heroLevel.promotionLevel : 0,
-                    starLevel = hut != null ? hut.heroLevel.starLevel : 0,
+                    promotionLevel = hut != null ? hut.heroLevel.promotionLevel : 1,
+                    starLevel = hut != null ? hut.heroLevel.starLevel : 1,
                     uniqueId = hut != null ? hut.gameObject.uniqueId : -1
                 });
             }

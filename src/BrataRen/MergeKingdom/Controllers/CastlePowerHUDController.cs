@@ -25,6 +25,11 @@ namespace BrataRen.MergeKingdom.Controllers
         /// never expected to be negative.
         /// </summary>
         private int cachedExperience = -1;
+        /// <summary>
+        /// The level seen last; -1 until the first Execute, so the level the game starts at opens
+        /// no popup.
+        /// </summary>
+        private int cachedLevel = -1;
         PersistenceManager persistanceManager;
         MissionController missionController;
 
@@ -61,6 +66,13 @@ namespace BrataRen.MergeKingdom.Controllers
             {
                 cachedExperience = playerData.experience;
                 UIDataContext.SetPlayerExperience(playerData.experience);
+                // The level-up popup opens when the level rises.
+                int level = dataProvider.GetPlayerLevel();
+                if (cachedLevel >= 0 && level > cachedLevel)
+                {
+                    gramGUI.OpenPanelView("levelup_popup");
+                }
+                cachedLevel = level;
             }
         }
 

@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using BrataRen.Framework.GUI;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Tutorial;
+using BrataRen.MergeKingdom.Controllers.Grid;
 using BrataRen.MergeKingdom.Data;
 using BrataRen.MergeKingdom.Tracker;
+using Entitas;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 
@@ -12,9 +14,9 @@ namespace BrataRen.MergeKingdom.Controllers
     /// <summary>
     /// Drives the dungeon battle result popup as a small state machine: a win goes ShowWinChest,
     /// then ShowLootContent, then closes; a loss goes Lost, then closes. Each state reaches Close
-    /// only through the "move_next" button.
+    /// only through the "move_next" button. A tap on a loot box spawns its loot.
     /// </summary>
-    public class DungeonCampaignRewardPanelController : IGramGUIController
+    public class DungeonCampaignRewardPanelController : IGramGUIController, TapHandler
     {
         public enum BattleEndState
         {
@@ -126,8 +128,7 @@ namespace BrataRen.MergeKingdom.Controllers
 
 
         /// <summary>
-        /// Expands the loot into one entry per unit. For example, items [a, b] with counts [2, 1]
-        /// become [a, a, b]. All of them go into a single chest spawned from the dungeon.
+        /// The completed level's loot goes into a box, or into the cache when no cell is free.
         /// </summary>
         private void SpawnLootInMap()
         {
@@ -138,35 +139,7 @@ namespace BrataRen.MergeKingdom.Controllers
             var emptyCell = worldController.GetRandomEmptyCell(null);
             if (emptyCell != null)
             {
-                if (lootData != null)
-                {
-                    List<string> allItems = new List<string>();
-                    for (int i = 0; i < lootData.item.Count; i++)
-                    {
-                        var item = lootData.item[i];
-                        var count = lootData.count[i];
-                        for (int j = 0; j < count; j++)
-                        {
-                            allItems.Add(item);
-                        }
-                    }
-
-                    if (allItems.Count > 0)
-                    {
-                        var actionData = new ActionData();
-                        actionData.resultCount = 1;
-                        actionData.resultId = "dungeon_campaign_box";
-                        actionData.type = ActionType.SPAWN;
-                        actionData.destroyTrigger = false;
-                        actionData.resultFX = "orbSpawn";
-
-                        var dungeon = worldController.GetEntityOfType(GameObjectType.DUNGEON, false);
-
-                        // Only the first spawned entity is used, which matches resultCount = 1.
-                        var itemChest = actionController.HandleAction(actionData, dungeon, null)[0];
-                        itemChest.AddLootContainer(allItems);
-                    }
-                }
+                SpawnLootBox(lootData);
             }
             else
             {
@@ -176,6 +149,85 @@ namespace BrataRen.MergeKingdom.Controllers
             }
         }
 
+        /// <summary>
+        /// Expands the loot into one entry per unit. For example, items [a, b] with counts [2, 1]
+        /// become [a, a, b]. All of them go into a single chest spawned from the dungeon.
+        /// </summary>
+        private void SpawnLootBox(LootData lootData)
+        {
+            if (lootData != null)
+            {
+                List<string> allItems = new List<string>();
+                for (int i = 0; i < lootData.item.Count; i++)
+                {
+                    var item = lootData.item[i];
+                    var count = lootData.count[i];
+                    for (int j = 0; j < count; j++)
+                    {
+                        allItems.Add(item);
+                    }
+                }
+
+                if (allItems.Count > 0)
+                {
+                    var actionData = new ActionData();
+                    actionData.resultCount = 1;
+                    actionData.resultId = "dungeon_campaign_box";
+                    actionData.type = ActionType.SPAWN;
+                    actionData.destroyTrigger = false;
+                    actionData.resultFX = "orbSpawn";
+
+                    var dungeon = worldController.GetEntityOfType(GameObjectType.DUNGEON, false);
+
+                    // Only the first spawned entity is used, which matches resultCount = 1.
+                    var itemChest = actionController.HandleAction(actionData, dungeon, null)[0];
+                    itemChest.AddLootContainer(allItems);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Cached loot comes out as boxes, oldest first, while there is a free cell; each spawned
+        /// loot leaves the cache.
+        /// </summary>
+        public void SpawnCachedRewards()
+        {
+            List<string> cached = dataProvider.GetPlayerData().playerDungeonCampaignData.cachedLevelRewards;
+            while (cached.Count > 0 && worldController.GetRandomEmptyCell(null) != null)
+            {
+                SpawnLootBox(dataProvider.GetLootData(cached[0]));
+                cached.RemoveAt(0);
+            }
+        }
+
+        public bool TapDown(Vector2 touchPos, Entity tapped)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// A tap on a box holding loot: the box goes and its items come out on the free cells
+        /// nearest to where it stood.
+        /// </summary>
+        public bool TapUp(Vector2 touchPos, Entity tapped)
+        {
+            if (tapped != null && tapped.hasLootContainer)
+            {
+                Cell boxCell = tapped.cell;
+                List<string> loot = tapped.lootContainer.loot;
+                ServiceLocator.Instance.GetService<ObjectFactory>().DestroyGameEntity(tapped);
+                foreach (var item in loot)
+                {
+                    var actionData = new ActionData();
+                    actionData.type = ActionType.SPAWN;
+                    actionData.resultId = item;
+                    actionData.resultCount = 1;
+                    actionData.resultFX = "spawn";
+                    actionController.HandleAction(actionData, boxCell, Vector3.zero);
+                }
+            }
+            return false;
+        }
 
         /// <summary>
         /// completedLevel is kept for MoveNext and SpawnLootInMap, which look up the loot again

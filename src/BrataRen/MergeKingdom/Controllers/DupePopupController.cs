@@ -4,14 +4,16 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Tutorial;
 using BrataRen.MergeKingdom.Data;
 using BrataRen.MergeKingdom.Tracker;
+using UnityEngine;
 
 namespace BrataRen.MergeKingdom.Controllers
 {
     /// <summary>
     /// Shows the gem purchase for a pending duplicate. As an execute system it refreshes the timer
-    /// every frame and closes itself once the entity loses its dupe or timed action.
+    /// every frame and closes itself once the entity loses its dupe or timed action. A tap on a
+    /// dupe opens it.
     /// </summary>
-    public class DupePopupController : IGramGUIController, IExecuteSystem
+    public class DupePopupController : IGramGUIController, IExecuteSystem, TapHandler
     {
         private DataProvider dataProvider;
         private GramGUI gramGui;
@@ -65,6 +67,21 @@ namespace BrataRen.MergeKingdom.Controllers
 
         public void OnDisappear()
         {
+        }
+
+        public bool TapDown(Vector2 touchPos, Entity tapped)
+        {
+            return false;
+        }
+
+        public bool TapUp(Vector2 touchPos, Entity tapped)
+        {
+            if (tapped != null && tapped.hasDupe)
+            {
+                UIDataContext.instance.SetValue("ui.popup.dupe.selected", tapped);
+                gramGui.OpenPanelView("dupe_popup");
+            }
+            return false;
         }
 
         public void Execute()

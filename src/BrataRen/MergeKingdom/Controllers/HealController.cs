@@ -392,8 +392,8 @@ namespace BrataRen.MergeKingdom.Controllers
         }
 
         /// <summary>
-        /// True for a dead cell with at least one living four-way neighbour. Only neighbours inside
-        /// MAP_ROWS × MAP_COLS count.
+        /// True for a dead cell with at least one living four-way neighbour; a void cell is not
+        /// living land. Only neighbours inside MAP_ROWS × MAP_COLS count.
         /// </summary>
         private bool IsCellDeadAndAdjentToHealedLand(Cell cell)
         {
@@ -405,10 +405,10 @@ namespace BrataRen.MergeKingdom.Controllers
                 var down = gridController.GetCell(cell.row + 1, cell.column);
                 var up = gridController.GetCell(cell.row - 1, cell.column);
 
-                return (right != null && !right.IsDead() && right.row < PersistenceManager.MAP_ROWS && right.column < PersistenceManager.MAP_COLS) ||
-                        (left != null && !left.IsDead() && left.row < PersistenceManager.MAP_ROWS && left.column < PersistenceManager.MAP_COLS) ||
-                        (down != null && !down.IsDead() && down.row < PersistenceManager.MAP_ROWS && down.column < PersistenceManager.MAP_COLS) ||
-                        (up != null && !up.IsDead() && up.row < PersistenceManager.MAP_ROWS && up.column < PersistenceManager.MAP_COLS);
+                return (right != null && !right.IsDead() && !right.IsVoidCell() && right.row < PersistenceManager.MAP_ROWS && right.column < PersistenceManager.MAP_COLS) ||
+                        (left != null && !left.IsDead() && !left.IsVoidCell() && left.row < PersistenceManager.MAP_ROWS && left.column < PersistenceManager.MAP_COLS) ||
+                        (down != null && !down.IsDead() && !down.IsVoidCell() && down.row < PersistenceManager.MAP_ROWS && down.column < PersistenceManager.MAP_COLS) ||
+                        (up != null && !up.IsDead() && !up.IsVoidCell() && up.row < PersistenceManager.MAP_ROWS && up.column < PersistenceManager.MAP_COLS);
             }
             return false;
         }

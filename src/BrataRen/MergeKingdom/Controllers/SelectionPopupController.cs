@@ -36,6 +36,7 @@ namespace BrataRen.MergeKingdom.Controllers
             topBarView.GetView<GramGUIButtonView>("trashSelectionPopup").AddListener(DestroyItem);
             topBarView.GetView<GramGUIButtonView>("confirmSelectionPopup").AddListener(ConfirmAction);
             topBarView.GetView<GramGUIButtonView>("infoSelectionPopup").AddListener(OpenItemInfo);
+            gramGUI.GetPanelView("discovery_journal_object_details").GetView<GramGUIButtonView>("close").AddListener(() => gramGUI.ChangeState("game"));
 
             selectionPopup = topBarView.GetView("selectionPopup").GetComponent<RectTransform>();
             UIDataContext.SetSelectionPopupItemState(false);

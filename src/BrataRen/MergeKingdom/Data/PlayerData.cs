@@ -46,7 +46,6 @@ namespace BrataRen.MergeKingdom.Data
     /// </summary>
     public class PlayerHeroQuestObject
     {
-        public string questId;
         public string questState;
     }
 }

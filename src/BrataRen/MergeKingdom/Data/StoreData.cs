@@ -3,12 +3,15 @@ using Prime31;
 
 namespace BrataRen.MergeKingdom.Data
 {
+    /// <summary>
+    /// The kind of a store item; the hard and soft currency are the gem and coin packs.
+    /// </summary>
     public enum StoreItemType
     {
         GemPack,
         CoinPack,
-        CURRENCY_HARD,
-        CURRENCY_SOFT
+        CURRENCY_HARD = GemPack,
+        CURRENCY_SOFT = CoinPack
     }
 
     /// <summary>

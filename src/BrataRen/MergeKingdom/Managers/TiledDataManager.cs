@@ -14,11 +14,19 @@ namespace BrataRen.MergeKingdom.Managers
     /// </summary>
     public class TiledMap
     {
+        /// <summary>
+        /// An object on the map: a container may hold count objects, and a dupe names the object
+        /// it copies, its gem price and its time in seconds.
+        /// </summary>
         public class MapObject
         {
             public string id;
             public int row;
             public int column;
+            public int count;
+            public string dupedObjectId;
+            public int dupePrice;
+            public float dupeTime;
         }
 
         public int rows;

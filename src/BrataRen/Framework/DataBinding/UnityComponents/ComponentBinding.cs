@@ -7,7 +7,8 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
     /// <summary>
     /// Follows one UIDataContext key (contextPath) and hands each new value to OnValueChanged,
     /// starting with the value already there. component is the bound Unity component of this
-    /// object, or the object itself for a GameObject binding.
+    /// object, or the object itself for a GameObject binding. Inside a list item, a key that
+    /// starts with "." is one of the item's own (".itemState" is "ITEM_PATH.itemState").
     /// </summary>
     public abstract class ComponentBinding<TComponent, TValue> : MonoBehaviour where TComponent : UnityEngine.Object
     {
@@ -26,6 +27,14 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
         /// </summary>
         protected virtual void Start()
         {
+            for (Transform t = transform; t != null && contextPath.StartsWith("."); t = t.parent)
+            {
+                ListItemComponentBinding item = t.GetComponent<ListItemComponentBinding>();
+                if (item != null)
+                {
+                    contextPath = item.ContextPath + contextPath;
+                }
+            }
             UIDataContext.instance.AddListener(contextPath, OnContextValue);
             object current = UIDataContext.instance.GetValue<object>(contextPath);
             if (current != null)

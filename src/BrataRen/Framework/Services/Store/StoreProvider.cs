@@ -15,7 +15,8 @@ namespace BrataRen.Framework.Services.Store
 
     /// <summary>
     /// The in-app store: the game's store items (data/store_items) and a queue of store requests
-    /// that run one at a time, each until it reports complete.
+    /// that run one at a time, each until it reports complete. The service has started once its
+    /// products are fetched.
     /// </summary>
     public abstract class StoreProvider : AbstractService
     {
@@ -74,6 +75,7 @@ namespace BrataRen.Framework.Services.Store
             if (query != null && query.fetched)
             {
                 didFetchProducts = true;
+                Status = EnumServiceStatus.STARTED;
             }
             current = null;
             RunNext();
