@@ -16,7 +16,7 @@ using Xunit;
 /// <summary>
 /// Starts the game as the host does: the Loader in the loading scene, scene 1 filled with the
 /// main-scene start, until the game's UI shows. Each start has a new player on a server that has
-/// forgotten the last one, saving into a new folder, and UI values of its own.
+/// forgotten the last one, saving into a new folder, UI values of its own and the pointer up.
 /// </summary>
 static class TestGame
 {
@@ -28,6 +28,7 @@ static class TestGame
         Stop();
         GameSparks.GameSparksServer.Reset();
         UIDataContext.instance = new UIDataContext();
+        EngineHost.SetPointer(Vector3.zero, false);
         EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         EngineHost.persistentDataPath = Path.Combine(Path.GetTempPath(), "mk-tests-" + Guid.NewGuid());
         if (!hooked)
@@ -108,7 +109,7 @@ static class TestGame
 
     public static void Press(Button button)
     {
-        Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.gameObject.name + " cannot be pressed: active " + button.gameObject.activeInHierarchy);
+        Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.gameObject.name + " cannot be pressed");
         button.onClick.Invoke();
     }
 
@@ -162,12 +163,12 @@ static class TestGame
     }
 
     /// <summary>
-    /// Buys a spirit in the timed shop, waiting an hour for the restock while no slot offers one,
-    /// and gives the spirit that came out on the map.
+    /// Buys a spirit in the timed shop, waiting an hour for the restock while no slot offers one
+    /// (each restock draws the slots anew), and gives the spirit that came out on the map.
     /// </summary>
     public static Entity BuySpirit()
     {
-        while (true)
+        for (int hour = 0; hour < 20; hour++)
         {
             Click("top_bar", "shopButton");
             Tab("shop_popup", "timedItemGroupToggle");
@@ -183,6 +184,7 @@ static class TestGame
             Click("shop_popup", "close");
             Frames(1, 3600f);
         }
+        throw new Xunit.Sdk.XunitException("No restock offered a spirit");
     }
 
     /// <summary>
