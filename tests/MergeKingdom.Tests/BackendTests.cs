@@ -106,6 +106,8 @@ public class BackendTests
         Assert.Equal(!musicMuted, audio.IsMusicMuted());
         Click("settings_popup", "privacy");
         Assert.True(gui.IsPanelOpen("privacy_settings"));
+        Click("privacy_settings", "close");
+        Assert.False(gui.IsPanelOpen("privacy_settings"));
         Click("settings_popup", "ok");
         Assert.False(gui.IsPanelOpen("settings_popup"));
         Click("top_bar", "attack");

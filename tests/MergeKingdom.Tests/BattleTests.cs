@@ -90,6 +90,14 @@ public class BattleTests
         Frames(10, 0.3f);
         Assert.Equal("game", Gui.CurrentState);
         Assert.Equal(4, Data.GetPlayerData().battleTokens);
+
+        // The searches are over: a later drop of the connection leaves an open shop as it is.
+        Click("top_bar", "shopButton");
+        EngineHost.internetReachability = NetworkReachability.NotReachable;
+        Frames(3, 0.3f);
+        EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Frames(10, 0.3f);
+        Assert.True(Gui.IsPanelOpen("shop_popup"));
     }
 
     [Fact]
@@ -203,5 +211,22 @@ public class BattleTests
         Data.GetPlayerData().playerDungeonCampaignData.currentLevel = 3;
         Click("dungeon_campaign", "fight");
         Assert.Equal("dungeon_campaign", Gui.CurrentState);
+
+        // With no free cell the box keeps its loot; the last item takes the box's own cell.
+        Click("dungeon_campaign", "close");
+        box = Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer).Single();
+        int row = box.row, column = box.col;
+        saplings = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1");
+        for (int sold = 1; sold <= 2; sold++)
+        {
+            Entity sapling = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).First(e => e.gameObject.id == "tree_1");
+            Tap(sapling.row, sapling.col);
+            Click("top_bar", "sellSelectionPopup");
+            Click("top_bar", "confirmSelectionPopup");
+            Tap(row, column);
+            Assert.Equal(saplings, Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1"));
+        }
+        Assert.Empty(Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer));
+        Assert.Equal("chest_1", game.gridController.GetCell(row, column).GetOccupant().gameObject.id);
     }
 }

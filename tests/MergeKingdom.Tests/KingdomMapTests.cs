@@ -31,6 +31,11 @@ public class KingdomMapTests
         return Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).First(e => e.gameObject.id == objectId);
     }
 
+    static float Tint(int row, int column)
+    {
+        return game.gridController.GetCell(row, column).GetOccupant().viewObject.GetComponent<SpriteRenderer>().color.r;
+    }
+
     static UIDataContext Context
     {
         get { return UIDataContext.instance; }
@@ -63,6 +68,12 @@ public class KingdomMapTests
         Click("levelup_popup", "close");
         Assert.False(Gui.IsPanelOpen("levelup_popup"));
         Assert.True(Gui.IsPanelOpen("kingdom_name"));
+        Click("kingdom_name", "ok");
+        Assert.True(Gui.IsPanelOpen("kingdom_name"));
+        Gui.GetPanelView("kingdom_name").GetView<GramGUIRectView>("nameField").GetComponent<InputField>().text = "Avalon";
+        Click("kingdom_name", "ok");
+        Assert.False(Gui.IsPanelOpen("kingdom_name"));
+        Assert.Contains("\"Avalon\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "player.json")));
         Assert.Equal("starter_pack_0", Gui.CurrentState);
         Assert.False(Gui.IsPanelOpen("ask_for_review"));
         Assert.Equal("heal_land_5", Pools.sharedInstance.game.GetEntities(GameMatcher.Mission).Single().mission.id);
@@ -73,6 +84,18 @@ public class KingdomMapTests
         Assert.Equal("waitingForUnlock", Context.GetValue<string>("game.ui.shop.items_list.0.itemState"));
         Buy(Items("shop_popup")[0]);
         Assert.Equal("available", Context.GetValue<string>("game.ui.shop.items_list.0.itemState"));
+        Click("shop_popup", "close");
+
+        // Five more revived cells complete the second mission; the next level-up asks for a review.
+        foreach (var (row, column) in new[] { (1, 4), (1, 6), (2, 4), (2, 5) })
+        {
+            Entity spirit = BuySpirit();
+            Drag(spirit.row, spirit.col, row, column);
+            Frames(30, 0.1f);
+        }
+        Click("levelup_popup", "close");
+        Click("ask_for_review", "close");
+        Assert.False(Gui.IsPanelOpen("ask_for_review"));
     }
 
     [Fact]
@@ -108,6 +131,7 @@ public class KingdomMapTests
     public void ASpiritDroppedOnDeadLandHealsItAndItsOccupant()
     {
         game = TestGame.Start();
+        Assert.Equal(0.5f, Tint(0, 4));
         int chests = Count("chest_1");
         Entity spirit = BuySpirit();
         Cell bought = spirit.cell;
@@ -135,6 +159,7 @@ public class KingdomMapTests
         Cell healed = game.gridController.GetCell(0, 4);
         Assert.False(healed.IsDead());
         Assert.True(healed.GetOccupant().isEntityIsHealed);
+        Assert.Equal(1f, Tint(0, 4));
         Assert.Equal(chests + 1, Count("chest_1"));
         Assert.True(TestGame.Service<DataProvider>().HasDiscoveredItem("tree_2"));
         Assert.Equal(1, Pools.sharedInstance.game.GetEntities(GameMatcher.Mission)[0].mission.currentGoalCount);
@@ -142,6 +167,21 @@ public class KingdomMapTests
 
         Tap(1, 4);
         Assert.True(game.gridRenderController.GetCellController(game.gridController.GetCell(1, 4)).transform.Find("HPBar").gameObject.activeSelf);
+
+        // Wisps still flying to the tree when a spirit revives it: the tree gives one chest.
+        game = TestGame.Start();
+        chests = Count("chest_1");
+        Entity first = BuySpirit();
+        Entity second = BuySpirit();
+        Drag(first.row, first.col, 1, 4);
+        for (int frame = 0; frame < 20 && game.gridController.GetCell(0, 4).deadHP == 3f; frame++)
+        {
+            Frames(1, 0.1f);
+        }
+        Drag(second.row, second.col, 0, 4);
+        Frames(30, 0.1f);
+        Assert.False(game.gridController.GetCell(0, 4).IsDead());
+        Assert.Equal(chests + 1, Count("chest_1"));
     }
 
     [Fact]
@@ -191,6 +231,8 @@ public class KingdomMapTests
         Tap(guild.row, guild.col);
         Assert.True(Gui.IsPanelOpen("hero_quest_panel_popup"));
         Assert.NotNull(pedestal.transform.Find("heroPedestal"));
+        Click("hero_quest_panel_popup", "close");
+        Assert.False(Gui.IsPanelOpen("hero_quest_panel_popup"));
     }
 
     [Fact]

@@ -53,9 +53,6 @@ static class TestGame
         {
             EngineHost.Step(0.5f);
         }
-        // The matchmaking panels of earlier games still hear the connection come back, and go
-        // back to the game state a second later.
-        Frames(3, 0.5f);
         return main.GetComponent<MainSceneStart>();
     }
 

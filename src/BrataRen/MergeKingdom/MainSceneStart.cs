@@ -63,6 +63,7 @@ namespace BrataRen.MergeKingdom
                 {
                     entity.AddDupe(mapObject.dupedObjectId, mapObject.dupePrice).AddTimedAction(true, mapObject.dupeTime, mapObject.dupeTime, 0);
                 }
+                gridRenderController.UpdateEntityColorOnCell(entity.cell);
             }
             for (int row = 0; row < map.rows; row++)
             {

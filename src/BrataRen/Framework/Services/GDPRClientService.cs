@@ -20,9 +20,16 @@ namespace BrataRen.Framework.Services
         {
         }
 
+        /// <summary>
+        /// The panel stays open over state changes until its close button is pressed.
+        /// </summary>
         public void ShowPrivacyPolicySettings()
         {
-            ServiceLocator.Instance.GetService<GramGUI>().OpenPanelView("privacy_settings", true);
+            GramGUI gramGUI = ServiceLocator.Instance.GetService<GramGUI>();
+            UnityEngine.UI.Button close = gramGUI.GetPanelView("privacy_settings").GetView<GramGUIButtonView>("close").button;
+            close.onClick.RemoveAllListeners();
+            close.onClick.AddListener(() => gramGUI.ClosePanelView("privacy_settings"));
+            gramGUI.OpenPanelView("privacy_settings", true);
         }
     }
 }

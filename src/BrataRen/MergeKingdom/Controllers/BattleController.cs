@@ -188,7 +188,7 @@ namespace BrataRen.MergeKingdom.Controllers
             wasCanceled = false;
             OnSearchOpponentClicked();
             versusDialog.gameObject.SetActive(false);
-            // These handlers are added on every appearance, and nothing shown here removes them.
+            // These handlers are added on every appearance and removed when the panel disappears.
             ConnectionManager.OnConnectionLost += ConnectionManagerOnOnConnectionLost;
             ConnectionManager.OnConnectionFound += ConnectionManagerOnOnConnectionFound;
         }
@@ -214,6 +214,8 @@ namespace BrataRen.MergeKingdom.Controllers
         {
             cancelButton.interactable = true;
             mock = false;
+            ConnectionManager.OnConnectionLost -= ConnectionManagerOnOnConnectionLost;
+            ConnectionManager.OnConnectionFound -= ConnectionManagerOnOnConnectionFound;
         }
     }
 }

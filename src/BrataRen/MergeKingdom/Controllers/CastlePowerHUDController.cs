@@ -46,6 +46,10 @@ namespace BrataRen.MergeKingdom.Controllers
             panel.AssignController(this);
 
             panel.GetView<GramGUIButtonView>("close").button.onClick.AddListener(Close);
+            GramGUIPanelView kingdomNamePanel = gramGUI.GetPanelView("kingdom_name");
+            InputField kingdomNameField = kingdomNamePanel.GetView<GramGUIRectView>("nameField").GetComponent<InputField>();
+            kingdomNamePanel.GetView<GramGUIButtonView>("ok").AddListener(() => SetKingdomName(kingdomNameField.text));
+            gramGUI.GetPanelView("ask_for_review").GetView<GramGUIButtonView>("close").AddListener(() => gramGUI.ClosePanelView("ask_for_review"));
             showCastleBar = false;
         }
 
@@ -124,6 +128,18 @@ namespace BrataRen.MergeKingdom.Controllers
             if (dataProvider.GetPlayerLevel () == dataProvider.GetGameConfig ().displayKingdomNameAtLevel && !persistanceManager.IsKingdomNameSet ()) {
                 gramGUI.OpenPanelView ("kingdom_name", true);
             }
+        }
+
+        /// <summary>
+        /// An empty name is refused and the panel stays open; a name is saved and closes it.
+        /// </summary>
+        private void SetKingdomName(string kingdomName)
+        {
+            if (string.IsNullOrEmpty(kingdomName))
+                return;
+            dataProvider.GetPlayerData().kingdomName = kingdomName;
+            persistanceManager.SavePlayerData();
+            gramGUI.ClosePanelView("kingdom_name");
         }
 
         public void CheckStarterPack()

@@ -206,8 +206,9 @@ namespace BrataRen.MergeKingdom.Controllers
         }
 
         /// <summary>
-        /// A tap on a box holding loot: the box goes and its items come out on the free cells
-        /// nearest to where it stood.
+        /// A tap on a box holding loot: its items come out on the free cells nearest to it, and
+        /// what finds no free cell stays in the box. The box goes with its last item, which may
+        /// take the box's own cell.
         /// </summary>
         public bool TapUp(Vector2 touchPos, Entity tapped)
         {
@@ -215,15 +216,19 @@ namespace BrataRen.MergeKingdom.Controllers
             {
                 Cell boxCell = tapped.cell;
                 List<string> loot = tapped.lootContainer.loot;
-                ServiceLocator.Instance.GetService<ObjectFactory>().DestroyGameEntity(tapped);
-                foreach (var item in loot)
+                while (loot.Count > 0)
                 {
                     var actionData = new ActionData();
                     actionData.type = ActionType.SPAWN;
-                    actionData.resultId = item;
+                    actionData.resultId = loot[0];
                     actionData.resultCount = 1;
                     actionData.resultFX = "spawn";
-                    actionController.HandleAction(actionData, boxCell, Vector3.zero);
+                    actionData.destroyTrigger = loot.Count == 1;
+                    if (actionController.HandleAction(actionData, boxCell, Vector3.zero, tapped).Count == 0)
+                    {
+                        break;
+                    }
+                    loot.RemoveAt(0);
                 }
             }
             return false;

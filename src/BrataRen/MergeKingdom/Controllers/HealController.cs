@@ -106,10 +106,11 @@ namespace BrataRen.MergeKingdom.Controllers
                     // Leftover power is split into new spirits before the cell is checked, so
                     // extra power flows on even when this cell stays dead.
                     AnimateSpiritSplit(phoenix.phoenix.leftoverHealingPower, healingCell, targetPos);
-                    if (!healingCell.IsDead())
+                    if (!healingCell.IsDead() && !Array.Exists(phoenixs, other => other != phoenix && other.hasPhoenix && other.phoenix.healingCell == healingCell))
                     {
-                        // Heal actions and the HEAL_LAND mission count only fire when this hit
-                        // fully revived the cell.
+                        // The power is taken off the cell when a spirit is sent, so heal actions
+                        // and the HEAL_LAND mission count fire once, when the last spirit sent to
+                        // the revived cell lands.
                         ExecuteOnHealAction(healingCell, targetPos);
                         missionController.HandleMissionEvent(MissionType.HEAL_LAND, 1, string.Empty, GameObjectType.NONE, targetPos);
                     }

@@ -33,6 +33,7 @@ namespace BrataRen.MergeKingdom.Controllers
             dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
 
             gramGui = ServiceLocator.Instance.GetService<GramGUI>();
+            gramGui.GetPanelView("hero_quest_panel_popup").GetView<GramGUIButtonView>("close").AddListener(() => gramGui.ClosePanelView("hero_quest_panel_popup"));
 
             playerData = dataProvider.GetData<PlayerData>("playerData"); 
         }
