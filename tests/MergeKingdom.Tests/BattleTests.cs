@@ -189,10 +189,10 @@ public class BattleTests
         Assert.Equal("dungeon_campaign", Gui.CurrentState);
         Click("dungeon_campaign", "close");
 
-        int saplings = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1");
+        int saplings = Count("tree_1");
         Tap(box.row, box.col);
         Assert.Empty(Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer));
-        Assert.Equal(saplings + 2, Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1"));
+        Assert.Equal(saplings + 2, Count("tree_1"));
 
         game = TestGame.Start();
         FillTheLand();
@@ -216,15 +216,15 @@ public class BattleTests
         Click("dungeon_campaign", "close");
         box = Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer).Single();
         int row = box.row, column = box.col;
-        saplings = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1");
+        saplings = Count("tree_1");
         for (int sold = 1; sold <= 2; sold++)
         {
-            Entity sapling = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).First(e => e.gameObject.id == "tree_1");
+            Entity sapling = OnMap("tree_1");
             Tap(sapling.row, sapling.col);
             Click("top_bar", "sellSelectionPopup");
             Click("top_bar", "confirmSelectionPopup");
             Tap(row, column);
-            Assert.Equal(saplings, Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1"));
+            Assert.Equal(saplings, Count("tree_1"));
         }
         Assert.Empty(Pools.sharedInstance.game.GetEntities(GameMatcher.LootContainer));
         Assert.Equal("chest_1", game.gridController.GetCell(row, column).GetOccupant().gameObject.id);

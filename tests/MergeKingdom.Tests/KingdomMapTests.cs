@@ -21,16 +21,6 @@ public class KingdomMapTests
         return game.gridRenderController.GetCellController(game.gridController.GetCell(row, column)).transform.Find("Highlights").Find(type).gameObject.activeSelf;
     }
 
-    static int Count(string objectId)
-    {
-        return Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == objectId);
-    }
-
-    static Entity OnMap(string objectId)
-    {
-        return Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).First(e => e.gameObject.id == objectId);
-    }
-
     static float Tint(int row, int column)
     {
         return game.gridController.GetCell(row, column).GetOccupant().viewObject.GetComponent<SpriteRenderer>().color.r;

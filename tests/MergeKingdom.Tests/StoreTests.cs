@@ -167,11 +167,11 @@ public class StoreTests
         Assert.False(Gui.GetPanelView("shop_popup").transform.Find("timedShopTimer").gameObject.activeSelf);
         Assert.True(Gui.GetPanelView("shop_popup").transform.Find("itemGroupToggle").Find("selected").gameObject.activeSelf);
         double gold = Data.GetSoftCurrency();
-        int trees = Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1");
+        int trees = Count("tree_1");
         Buy(Items("shop_popup")[0]);
         Assert.Equal(gold - 20, Data.GetSoftCurrency());
         Assert.Equal(25, Data.GetPurchaseCostOfObjectId("tree_1"));
-        Assert.Equal(trees + 1, Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == "tree_1"));
+        Assert.Equal(trees + 1, Count("tree_1"));
 
         Tab("shop_popup", "buildingGroupToggle");
         Assert.Equal("cantAfford", Context.GetValue<string>("game.ui.shop.items_list.0.itemState"));

@@ -89,6 +89,19 @@ static class TestGame
         }
     }
 
+    /// <summary>
+    /// How many objects of the id are on the map.
+    /// </summary>
+    public static int Count(string objectId)
+    {
+        return Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).Count(e => e.gameObject.id == objectId);
+    }
+
+    public static Entity OnMap(string objectId)
+    {
+        return Pools.sharedInstance.game.GetEntities(GameMatcher.GameObject).First(e => e.gameObject.id == objectId);
+    }
+
     public static T Service<T>()
     {
         return ServiceLocator.Instance.GetService<T>();
