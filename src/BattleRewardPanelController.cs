@@ -288,7 +288,7 @@ public class BattleRewardPanelController : IGramGUIController
 
 		ObjectDataVO displayObject = dataProvider.GetObject (rewardId);
 		// Tutorial rewards are left out of chest analytics.
-		if (!mock) {
+		if (!mock && displayObject != null) {
 			if (displayObject.objectType.Equals(GameObjectType.CHEST) 
 				&& displayObject.HCunlockCost > 0) 
 			{

@@ -1623,8 +1623,8 @@ namespace Entitas {
             throw new EntityIsNotRetainedByOwnerException(this, owner);
         }
 
+        _toStringCache = null;
         if (owners.Count == 0) {
-            _toStringCache = null;
             if (OnEntityReleased != null) {
                 OnEntityReleased(this);
             }

@@ -18,7 +18,7 @@ public class EconomyTests
         TestGame.Start();
 
         Assert.Equal(2, MetaHelpers.CalculateGemSpeedUpCostPerMinute(119, 2f));
-        Assert.Equal(7, MetaHelpers.CalculateGemSpeedUpCost("tree_1", 1250f));
+        Assert.Equal(43, MetaHelpers.CalculateGemSpeedUpCost("tree_1", 1250f));
         Assert.Equal(5, MetaHelpers.GetTimedCost(120f, 1.5f));
     }
 

@@ -55,6 +55,13 @@ public class ServiceLocatorTests
         second.callback(second, typeof(SecondKey), EnumCriticalServiceStatus.READY);
         Assert.True(done);
         Assert.Same(second, locator.GetService(typeof(SecondKey)));
+
+        // A service already registered under its key, or none at all, is skipped and the load ends.
+        Critical again = new Critical();
+        done = false;
+        Assert.True(locator.LoadCriticalServices(new Dictionary<Type, ICriticalService> { { typeof(SecondKey), again }, { typeof(Missing), null } }, () => done = true));
+        Assert.True(done);
+        Assert.False(again.started);
     }
 
     [Fact]
@@ -79,7 +86,7 @@ public class ServiceLocatorTests
 
         locator.Destroy();
         Assert.True(versioned.destroyed);
-        Assert.True(locator.HasService<Versioned>());
+        Assert.False(locator.HasService<Versioned>());
         Assert.False(locator.IsServiceStarted(typeof(Versioned)));
         Assert.False(locator.isBooted);
     }

@@ -92,7 +92,9 @@ namespace BrataRen.Framework.Services
 				criticalServiceStates [kv.Key] = false;
 
 				// set state change callback
-				kv.Value.SetServiceStatusChangeCallback (OnCriticalServiceStatusChanged);
+				if (kv.Value != null) {
+					kv.Value.SetServiceStatusChangeCallback (OnCriticalServiceStatusChanged);
+				}
 			}
 			// Stored before the first load, since a service that reports READY synchronously can
 			// finish the whole chain inside this call.
@@ -127,7 +129,11 @@ namespace BrataRen.Framework.Services
 					logger.Debug ("All critical services needs be ready until finishes.");
 				} else {
 					KeyValuePair<Type, ICriticalService> kv = criticalServiceLoadQueue.Dequeue ();
-					BootService (kv.Key, kv.Value);
+					if (!BootService (kv.Key, kv.Value)) {
+						// A skipped service never reports READY, so it leaves this load.
+						criticalServiceStates.Remove (kv.Key);
+						LoadNextCriticalService ();
+					}
 				}
 			}
 		}
@@ -206,6 +212,7 @@ namespace BrataRen.Framework.Services
 					startService (i_serviceKey, temp_service);
 
 					serviceDict.Add (i_serviceKey, temp_service);
+					flag = true;
 
 				} else {
 					logger.Log (LogLevel.Custom, i_serviceKey == null ? "Service key is null! Skipping in this load operation." : "Service already loaded with service key \"" + i_serviceKey.FullName + "\". Skipping in this load operation.", "#ff0000");
@@ -310,11 +317,11 @@ namespace BrataRen.Framework.Services
 		/// </summary>
 		public void Destroy ()
 		{
-			// The decorators are destroyed but stay in serviceDict, so HasService still reports
-			// them.
+			// The decorators are destroyed and leave serviceDict, so a later load registers them anew.
 			foreach(KeyValuePair<System.Type, ServiceDecorator> kv in serviceDict) {
 				kv.Value.Destroy ();
 			}
+			serviceDict.Clear ();
 			isBooted = false;
 		}
 

@@ -181,9 +181,10 @@ namespace BrataRen.MergeKingdom.Controllers
                 }
                 else
                 {
-                    RemoteMessageController.SendGlobalChatMessage(this.message, /*OnRespond*/ (GSData data) => 
+                    string sentMessage = this.message;
+                    RemoteMessageController.SendGlobalChatMessage(sentMessage, /*OnRespond*/ (GSData data) => 
                         {
-                            Debug.Log("Send chat message success " + this.message);
+                            Debug.Log("Send chat message success " + sentMessage);
                         },
                         /*OnFail*/ (GameBackendServiceException exception) => 
                         {

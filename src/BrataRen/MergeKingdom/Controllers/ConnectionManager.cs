@@ -213,11 +213,11 @@ namespace BrataRen.MergeKingdom.Controllers
 				OnFail: (GameBackendServiceException exception) => 
 				{
 					Debug.LogError(exception.Message);
+					didServerRespond = true;
 				}
 			);
 
-			// Waits until a response; on failure this loop never ends and the data save after it
-			// does not run.
+			// Waits until a response or a failure; the data save after it runs either way.
 			while(!didServerRespond)
 				yield return null;
 		}

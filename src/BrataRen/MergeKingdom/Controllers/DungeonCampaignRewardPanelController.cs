@@ -141,10 +141,10 @@ namespace BrataRen.MergeKingdom.Controllers
             {
                 SpawnLootBox(lootData);
             }
-            else
+            else if (lootData != null)
             {
                 // With no free cell, the loot id is cached on the player data instead of being
-                // spawned. This line reads lootData.id without the null check used above.
+                // spawned.
                 dataProvider.GetPlayerData().playerDungeonCampaignData.cachedLevelRewards.Add(lootData.id);
             }
         }

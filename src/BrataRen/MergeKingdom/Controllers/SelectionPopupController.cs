@@ -45,7 +45,7 @@ namespace BrataRen.MergeKingdom.Controllers
 
         ~SelectionPopupController()
         {
-            ObjectFactory.OnCreateGridEntity -= UpdateSelectionPopupWhenDestroyingEntity;
+            ObjectFactory.OnDestroyEntity -= UpdateSelectionPopupWhenDestroyingEntity;
         }
 
         private void UpdateSelectionPopupWhenDestroyingEntity(Entity entity)

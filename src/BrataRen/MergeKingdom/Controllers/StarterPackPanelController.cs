@@ -76,7 +76,10 @@ namespace BrataRen.MergeKingdom.Controllers
 			EconomyTracker.TrackStoreFunnel("starterPackOpen", gameConfig.starterPackId, "in_game" + funnelSuffix, (int)playerData.starterPackRemainingTime);
 			// ITA
 			StoreItemData itaData = this.storeProvider.GetStoreItemWithID(this.gameConfig.starterPackId);
-			EconomyTracker.TrackOfferFunnel("click", itaData.id, playerData.starterPackRemainingTime);
+			if (itaData != null)
+			{
+				EconomyTracker.TrackOfferFunnel("click", itaData.id, playerData.starterPackRemainingTime);
+			}
 			// ITA
 		}
 

@@ -24,16 +24,16 @@ namespace BrataRen.MergeKingdom.Meta
         }
 
         /// <summary>
-        /// Divides by 600 and not by SECONDS_PER_MINUTE, so remainingTime is counted in 600-unit
-        /// steps. For example, 1250 gives (int)2.08 + 1 = 3 steps.
+        /// Counts remainingTime in whole minutes plus one. For example, 1250 gives (int)20.8 + 1 = 21
+        /// minutes.
         /// </summary>
         public static int CalculateGemSpeedUpCost(string id, float remainingTime)
         {
             var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
 
-            var remainingMinutesCeil = (int)(remainingTime / 600f) + 1;
+            var remainingMinutesCeil = (int)(remainingTime / TimeUtils.SECONDS_PER_MINUTE) + 1;
 
-            // The +1 keeps the cost at 1 or more even when the per-step rate is 0.
+            // The +1 keeps the cost at 1 or more even when the per-minute rate is 0.
             var cost = (int)(dataProvider.GetHCPerMinuteCost(id) * remainingMinutesCeil) + 1;
             return cost;
         }

@@ -14,6 +14,7 @@ namespace BrataRen.MergeKingdom.DataBinding.UnityComponents
         public List<string> normalStates;
 
         private Material greyScaleMaterial;
+        private Material defaultMaterial;
 
         private void Awake()
         {
@@ -61,9 +62,12 @@ namespace BrataRen.MergeKingdom.DataBinding.UnityComponents
 
         public void SetFullColor()
         {
-            // A new material is created on every call and shared by all images under this object,
+            // The material is created on the first call and shared by all images under this object,
             // including inactive ones.
-            Material defaultMaterial = new Material(Shader.Find("UI/Default"));
+            if(defaultMaterial == null)
+            {
+                defaultMaterial = new Material(Shader.Find("UI/Default"));
+            }
 
             Image[] images = gameObject.GetComponentsInChildren<Image>(true);
             foreach(Image image in images)

@@ -195,7 +195,10 @@ namespace BrataRen.MergeKingdom.UI.Controller
         {
             dataProvider.SetTimedShopItemsRemainingTime(0f);
             dataProvider.ClearTimedShopItems();
-            OnTimedItemGroupToggled(true, false);
+            if (lastSelectedTab == ShopItemCategory.TIMED_ITEM)
+            {
+                OnTimedItemGroupToggled(true, false);
+            }
         }
 
         void AwardPurchaseItem(ShopItemDataVO shopItem, double costAmount, BrataRen.MergeKingdom.Controllers.Grid.Cell emptyCell, string purchaseId)
