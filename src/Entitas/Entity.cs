@@ -21,7 +21,7 @@ namespace Entitas {
         internal int _creationIndex;
         private readonly int _totalComponents;
         /// <summary>
-        /// The component slot array is sized once in the constructor. Every accessor's hardcoded
+        /// The component slot array is sized once in the constructor. Every accessor's constant
         /// index must fall inside totalComponents.
         /// </summary>
         private readonly IComponent[] _components;
@@ -233,16 +233,16 @@ namespace Entitas {
             /// </summary>
             private static readonly Game.Scripts.Components.DirtyCloudComponent dirtyCloudComponent = new Game.Scripts.Components.DirtyCloudComponent();
             public bool isDirtyCloud {
-        get { return HasComponent(3); }
+        get { return HasComponent(GameComponentIds.DirtyCloud); }
         set {
             // The guard makes setting the current value a no-op. Assigning true twice, or false
             // when the flag is absent, never throws the way AddComponent and RemoveComponent
             // would.
             if (value != isDirtyCloud) {
                 if (value) {
-                        AddComponent(3, dirtyCloudComponent);
+                        AddComponent(GameComponentIds.DirtyCloud, dirtyCloudComponent);
                 } else {
-                        RemoveComponent(3);
+                        RemoveComponent(GameComponentIds.DirtyCloud);
                 }
             }
         }
@@ -260,13 +260,13 @@ namespace Entitas {
 
             private static readonly Game.Scripts.Components.DirtyObjectComponent dirtyObjectComponent = new Game.Scripts.Components.DirtyObjectComponent();
             public bool isDirtyObject {
-        get { return HasComponent(4); }
+        get { return HasComponent(GameComponentIds.DirtyObject); }
         set {
             if (value != isDirtyObject) {
                 if (value) {
-                        AddComponent(4, dirtyObjectComponent);
+                        AddComponent(GameComponentIds.DirtyObject, dirtyObjectComponent);
                 } else {
-                        RemoveComponent(4);
+                        RemoveComponent(GameComponentIds.DirtyObject);
                 }
             }
         }
@@ -284,13 +284,13 @@ namespace Entitas {
             /// MoveToPosition sets this flag whenever it starts a move.
             /// </summary>
             public bool isDirtyTween {
-        get { return HasComponent(5); }
+        get { return HasComponent(GameComponentIds.DirtyTween); }
         set {
             if (value != isDirtyTween) {
                 if (value) {
-                        AddComponent(5, dirtyTweenComponent);
+                        AddComponent(GameComponentIds.DirtyTween, dirtyTweenComponent);
                 } else {
-                        RemoveComponent(5);
+                        RemoveComponent(GameComponentIds.DirtyTween);
                 }
             }
         }
@@ -305,13 +305,13 @@ namespace Entitas {
 
             private static readonly Game.Scripts.Components.DungeonBossComponent dungeonBossComponent = new Game.Scripts.Components.DungeonBossComponent();
             public bool isDungeonBoss {
-        get { return HasComponent(6); }
+        get { return HasComponent(GameComponentIds.DungeonBoss); }
         set {
             if (value != isDungeonBoss) {
                 if (value) {
-                        AddComponent(6, dungeonBossComponent);
+                        AddComponent(GameComponentIds.DungeonBoss, dungeonBossComponent);
                 } else {
-                        RemoveComponent(6);
+                        RemoveComponent(GameComponentIds.DungeonBoss);
                 }
             }
         }
@@ -326,13 +326,13 @@ namespace Entitas {
 
             private static readonly Game.Scripts.Components.DungeonCampaign dungeonCampaignComponent = new Game.Scripts.Components.DungeonCampaign();
             public bool isDungeonCampaign {
-        get { return HasComponent(7); }
+        get { return HasComponent(GameComponentIds.DungeonCampaign); }
         set {
             if (value != isDungeonCampaign) {
                 if (value) {
-                        AddComponent(7, dungeonCampaignComponent);
+                        AddComponent(GameComponentIds.DungeonCampaign, dungeonCampaignComponent);
                 } else {
-                        RemoveComponent(7);
+                        RemoveComponent(GameComponentIds.DungeonCampaign);
                 }
             }
         }
@@ -347,13 +347,13 @@ namespace Entitas {
 
             private static readonly Game.Scripts.Components.EntityIsHealedComponent entityIsHealedComponent = new Game.Scripts.Components.EntityIsHealedComponent();
             public bool isEntityIsHealed {
-        get { return HasComponent(9); }
+        get { return HasComponent(GameComponentIds.EntityIsHealed); }
         set {
             if (value != isEntityIsHealed) {
                 if (value) {
-                        AddComponent(9, entityIsHealedComponent);
+                        AddComponent(GameComponentIds.EntityIsHealed, entityIsHealedComponent);
                 } else {
-                        RemoveComponent(9);
+                        RemoveComponent(GameComponentIds.EntityIsHealed);
                 }
             }
         }
@@ -371,13 +371,13 @@ namespace Entitas {
 
             private static readonly BrataRen.MergeKingdom.Components.ExpansionPieceComponent expansionPieceComponent = new BrataRen.MergeKingdom.Components.ExpansionPieceComponent();
             public bool isExpansionPiece {
-        get { return HasComponent(10); }
+        get { return HasComponent(GameComponentIds.ExpansionPiece); }
         set {
             if (value != isExpansionPiece) {
                 if (value) {
-                        AddComponent(10, expansionPieceComponent);
+                        AddComponent(GameComponentIds.ExpansionPiece, expansionPieceComponent);
                 } else {
-                        RemoveComponent(10);
+                        RemoveComponent(GameComponentIds.ExpansionPiece);
                 }
             }
         }
@@ -396,13 +396,13 @@ namespace Entitas {
 
             private static readonly Game.Scripts.Components.HeroQuestBuildingComponent heroQuestBuildingComponent = new Game.Scripts.Components.HeroQuestBuildingComponent();
             public bool isHeroQuestBuilding {
-        get { return HasComponent(24); }
+        get { return HasComponent(GameComponentIds.HeroQuestBuilding); }
         set {
             if (value != isHeroQuestBuilding) {
                 if (value) {
-                        AddComponent(24, heroQuestBuildingComponent);
+                        AddComponent(GameComponentIds.HeroQuestBuilding, heroQuestBuildingComponent);
                 } else {
-                        RemoveComponent(24);
+                        RemoveComponent(GameComponentIds.HeroQuestBuilding);
                 }
             }
         }
@@ -420,13 +420,13 @@ namespace Entitas {
 
             private static readonly BrataRen.MergeKingdom.Components.ShowUnselectSpeedUpHUD showUnselectSpeedUpHUDComponent = new BrataRen.MergeKingdom.Components.ShowUnselectSpeedUpHUD();
             public bool isShowUnselectSpeedUpHUD {
-        get { return HasComponent(37); }
+        get { return HasComponent(GameComponentIds.ShowUnselectSpeedUpHUD); }
         set {
             if (value != isShowUnselectSpeedUpHUD) {
                 if (value) {
-                        AddComponent(37, showUnselectSpeedUpHUDComponent);
+                        AddComponent(GameComponentIds.ShowUnselectSpeedUpHUD, showUnselectSpeedUpHUDComponent);
                 } else {
-                        RemoveComponent(37);
+                        RemoveComponent(GameComponentIds.ShowUnselectSpeedUpHUD);
                 }
             }
         }
@@ -444,13 +444,13 @@ namespace Entitas {
 
             private static readonly Game.Scripts.Components.TimedChestComponent timedChestComponent = new Game.Scripts.Components.TimedChestComponent();
             public bool isTimedChest {
-        get { return HasComponent(41); }
+        get { return HasComponent(GameComponentIds.TimedChest); }
         set {
             if (value != isTimedChest) {
                 if (value) {
-                        AddComponent(41, timedChestComponent);
+                        AddComponent(GameComponentIds.TimedChest, timedChestComponent);
                 } else {
-                        RemoveComponent(41);
+                        RemoveComponent(GameComponentIds.TimedChest);
                 }
             }
         }
@@ -470,8 +470,8 @@ namespace Entitas {
             /// Throws EntityDoesNotHaveComponentException when the entity has no battle knight.
             /// Check hasBattleKnight first.
             /// </summary>
-            public Game.Scripts.Components.BattleKnightComponent battleKnight { get { return (Game.Scripts.Components.BattleKnightComponent)GetComponent(0); } }
-        public bool hasBattleKnight { get { return HasComponent(0); } }
+            public Game.Scripts.Components.BattleKnightComponent battleKnight { get { return (Game.Scripts.Components.BattleKnightComponent)GetComponent(GameComponentIds.BattleKnight); } }
+        public bool hasBattleKnight { get { return HasComponent(GameComponentIds.BattleKnight); } }
 
         /// <summary>
         /// CreateComponent may hand back a pooled instance that still holds a previous owner's
@@ -479,14 +479,14 @@ namespace Entitas {
         /// values leak through.
         /// </summary>
         public Entity AddBattleKnight(string newHomeObjectId, long newHutUniqueId, Entity newTarget, float newMoveSpeed) {
-            var component = this.CreateComponent<Game.Scripts.Components.BattleKnightComponent>(0);
+            var component = this.CreateComponent<Game.Scripts.Components.BattleKnightComponent>(GameComponentIds.BattleKnight);
             component.homeObjectId = newHomeObjectId;
             component.hutUniqueId = newHutUniqueId;
             component.target = newTarget;
             component.moveSpeed = newMoveSpeed;
             // Throws when the entity already has a battle knight. Use ReplaceBattleKnight to
             // overwrite one.
-            return AddComponent(0, component);
+            return AddComponent(GameComponentIds.BattleKnight, component);
         }
 
         /// <summary>
@@ -495,12 +495,12 @@ namespace Entitas {
         /// the component is absent, it is added instead.
         /// </summary>
         public Entity ReplaceBattleKnight(string newHomeObjectId, long newHutUniqueId, Entity newTarget, float newMoveSpeed) {
-            var component = this.CreateComponent<Game.Scripts.Components.BattleKnightComponent>(0);
+            var component = this.CreateComponent<Game.Scripts.Components.BattleKnightComponent>(GameComponentIds.BattleKnight);
             component.homeObjectId = newHomeObjectId;
             component.hutUniqueId = newHutUniqueId;
             component.target = newTarget;
             component.moveSpeed = newMoveSpeed;
-            ReplaceComponent(0, component);
+            ReplaceComponent(GameComponentIds.BattleKnight, component);
             return this;
         }
 
@@ -508,133 +508,133 @@ namespace Entitas {
         /// Throws when the component is absent. The removed instance goes back to the index 0 pool.
         /// </summary>
         public Entity RemoveBattleKnight() {
-            return RemoveComponent(0);
+            return RemoveComponent(GameComponentIds.BattleKnight);
         }
 
-                        public BrataRen.MergeKingdom.Components.CloudComponent cloud { get { return (BrataRen.MergeKingdom.Components.CloudComponent)GetComponent(1); } }
-        public bool hasCloud { get { return HasComponent(1); } }
+                        public BrataRen.MergeKingdom.Components.CloudComponent cloud { get { return (BrataRen.MergeKingdom.Components.CloudComponent)GetComponent(GameComponentIds.Cloud); } }
+        public bool hasCloud { get { return HasComponent(GameComponentIds.Cloud); } }
 
         /// <summary>
         /// The covered cell is stored as given, alongside the separate row and col values.
         /// </summary>
         public Entity AddCloud(int newCastleLevel, int newRow, int newCol, bool newIsVisible, BrataRen.MergeKingdom.Controllers.Grid.Cell newCoveredCell) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.CloudComponent>(1);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.CloudComponent>(GameComponentIds.Cloud);
             component.castleLevel = newCastleLevel;
             component.row = newRow;
             component.col = newCol;
             component.isVisible = newIsVisible;
             component.coveredCell = newCoveredCell;
-            return AddComponent(1, component);
+            return AddComponent(GameComponentIds.Cloud, component);
         }
 
         public Entity ReplaceCloud(int newCastleLevel, int newRow, int newCol, bool newIsVisible, BrataRen.MergeKingdom.Controllers.Grid.Cell newCoveredCell) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.CloudComponent>(1);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.CloudComponent>(GameComponentIds.Cloud);
             component.castleLevel = newCastleLevel;
             component.row = newRow;
             component.col = newCol;
             component.isVisible = newIsVisible;
             component.coveredCell = newCoveredCell;
-            ReplaceComponent(1, component);
+            ReplaceComponent(GameComponentIds.Cloud, component);
             return this;
         }
 
         public Entity RemoveCloud() {
-            return RemoveComponent(1);
+            return RemoveComponent(GameComponentIds.Cloud);
         }
 
-                        public BrataRen.MergeKingdom.Components.CoinBagComponent coinBag { get { return (BrataRen.MergeKingdom.Components.CoinBagComponent)GetComponent(2); } }
-        public bool hasCoinBag { get { return HasComponent(2); } }
+                        public BrataRen.MergeKingdom.Components.CoinBagComponent coinBag { get { return (BrataRen.MergeKingdom.Components.CoinBagComponent)GetComponent(GameComponentIds.CoinBag); } }
+        public bool hasCoinBag { get { return HasComponent(GameComponentIds.CoinBag); } }
 
         public Entity AddCoinBag(double newHeldAmount) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.CoinBagComponent>(2);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.CoinBagComponent>(GameComponentIds.CoinBag);
             component.heldAmount = newHeldAmount;
-            return AddComponent(2, component);
+            return AddComponent(GameComponentIds.CoinBag, component);
         }
 
         public Entity ReplaceCoinBag(double newHeldAmount) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.CoinBagComponent>(2);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.CoinBagComponent>(GameComponentIds.CoinBag);
             component.heldAmount = newHeldAmount;
-            ReplaceComponent(2, component);
+            ReplaceComponent(GameComponentIds.CoinBag, component);
             return this;
         }
 
         public Entity RemoveCoinBag() {
-            return RemoveComponent(2);
+            return RemoveComponent(GameComponentIds.CoinBag);
         }
 
-                        public BrataRen.MergeKingdom.Components.DupeComponent dupe { get { return (BrataRen.MergeKingdom.Components.DupeComponent)GetComponent(8); } }
-        public bool hasDupe { get { return HasComponent(8); } }
+                        public BrataRen.MergeKingdom.Components.DupeComponent dupe { get { return (BrataRen.MergeKingdom.Components.DupeComponent)GetComponent(GameComponentIds.Dupe); } }
+        public bool hasDupe { get { return HasComponent(GameComponentIds.Dupe); } }
 
         public Entity AddDupe(string newDupedObjectId, int newDupePrice) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.DupeComponent>(8);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.DupeComponent>(GameComponentIds.Dupe);
             component.dupedObjectId = newDupedObjectId;
             component.dupePrice = newDupePrice;
-            return AddComponent(8, component);
+            return AddComponent(GameComponentIds.Dupe, component);
         }
 
         public Entity ReplaceDupe(string newDupedObjectId, int newDupePrice) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.DupeComponent>(8);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.DupeComponent>(GameComponentIds.Dupe);
             component.dupedObjectId = newDupedObjectId;
             component.dupePrice = newDupePrice;
-            ReplaceComponent(8, component);
+            ReplaceComponent(GameComponentIds.Dupe, component);
             return this;
         }
 
         public Entity RemoveDupe() {
-            return RemoveComponent(8);
+            return RemoveComponent(GameComponentIds.Dupe);
         }
 
-                        public BrataRen.MergeKingdom.Components.FloatingComponent floating { get { return (BrataRen.MergeKingdom.Components.FloatingComponent)GetComponent(13); } }
-        public bool hasFloating { get { return HasComponent(13); } }
+                        public BrataRen.MergeKingdom.Components.FloatingComponent floating { get { return (BrataRen.MergeKingdom.Components.FloatingComponent)GetComponent(GameComponentIds.Floating); } }
+        public bool hasFloating { get { return HasComponent(GameComponentIds.Floating); } }
 
         public Entity AddFloating(float newMoveSpeed, float newLifeTime, bool newCanTap) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.FloatingComponent>(13);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.FloatingComponent>(GameComponentIds.Floating);
             component.moveSpeed = newMoveSpeed;
             component.lifeTime = newLifeTime;
             component.canTap = newCanTap;
-            return AddComponent(13, component);
+            return AddComponent(GameComponentIds.Floating, component);
         }
 
         public Entity ReplaceFloating(float newMoveSpeed, float newLifeTime, bool newCanTap) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.FloatingComponent>(13);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.FloatingComponent>(GameComponentIds.Floating);
             component.moveSpeed = newMoveSpeed;
             component.lifeTime = newLifeTime;
             component.canTap = newCanTap;
-            ReplaceComponent(13, component);
+            ReplaceComponent(GameComponentIds.Floating, component);
             return this;
         }
 
         public Entity RemoveFloating() {
-            return RemoveComponent(13);
+            return RemoveComponent(GameComponentIds.Floating);
         }
 
-                        public BrataRen.MergeKingdom.Components.FootprintComponent footprint { get { return (BrataRen.MergeKingdom.Components.FootprintComponent)GetComponent(14); } }
-        public bool hasFootprint { get { return HasComponent(14); } }
+                        public BrataRen.MergeKingdom.Components.FootprintComponent footprint { get { return (BrataRen.MergeKingdom.Components.FootprintComponent)GetComponent(GameComponentIds.Footprint); } }
+        public bool hasFootprint { get { return HasComponent(GameComponentIds.Footprint); } }
 
         public Entity AddFootprint(BrataRen.MergeKingdom.Data.FootprintDataVO newFootprint, Entity newCurrOverride) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.FootprintComponent>(14);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.FootprintComponent>(GameComponentIds.Footprint);
             component.footprint = newFootprint;
             component.currOverride = newCurrOverride;
-            return AddComponent(14, component);
+            return AddComponent(GameComponentIds.Footprint, component);
         }
 
         public Entity ReplaceFootprint(BrataRen.MergeKingdom.Data.FootprintDataVO newFootprint, Entity newCurrOverride) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.FootprintComponent>(14);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.FootprintComponent>(GameComponentIds.Footprint);
             component.footprint = newFootprint;
             component.currOverride = newCurrOverride;
-            ReplaceComponent(14, component);
+            ReplaceComponent(GameComponentIds.Footprint, component);
             return this;
         }
 
         public Entity RemoveFootprint() {
-            return RemoveComponent(14);
+            return RemoveComponent(GameComponentIds.Footprint);
         }
 
-                        public BrataRen.MergeKingdom.Components.GameObjectComponent gameObject { get { return (BrataRen.MergeKingdom.Components.GameObjectComponent)GetComponent(15); } }
-        public bool hasGameObject { get { return HasComponent(15); } }
+                        public BrataRen.MergeKingdom.Components.GameObjectComponent gameObject { get { return (BrataRen.MergeKingdom.Components.GameObjectComponent)GetComponent(GameComponentIds.GameObject); } }
+        public bool hasGameObject { get { return HasComponent(GameComponentIds.GameObject); } }
 
         public Entity AddGameObject(string newId, bool newIsMergeable, bool newCanDrag, long newUniqueId, int newLevel, BrataRen.MergeKingdom.Data.GameObjectType newType, bool newExcludeFromSave) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GameObjectComponent>(15);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GameObjectComponent>(GameComponentIds.GameObject);
             component.id = newId;
             component.isMergeable = newIsMergeable;
             component.canDrag = newCanDrag;
@@ -642,11 +642,11 @@ namespace Entitas {
             component.level = newLevel;
             component.type = newType;
             component.excludeFromSave = newExcludeFromSave;
-            return AddComponent(15, component);
+            return AddComponent(GameComponentIds.GameObject, component);
         }
 
         public Entity ReplaceGameObject(string newId, bool newIsMergeable, bool newCanDrag, long newUniqueId, int newLevel, BrataRen.MergeKingdom.Data.GameObjectType newType, bool newExcludeFromSave) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GameObjectComponent>(15);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GameObjectComponent>(GameComponentIds.GameObject);
             component.id = newId;
             component.isMergeable = newIsMergeable;
             component.canDrag = newCanDrag;
@@ -654,111 +654,111 @@ namespace Entitas {
             component.level = newLevel;
             component.type = newType;
             component.excludeFromSave = newExcludeFromSave;
-            ReplaceComponent(15, component);
+            ReplaceComponent(GameComponentIds.GameObject, component);
             return this;
         }
 
         public Entity RemoveGameObject() {
-            return RemoveComponent(15);
+            return RemoveComponent(GameComponentIds.GameObject);
         }
 
-                        public BrataRen.MergeKingdom.Components.GearComponent gear { get { return (BrataRen.MergeKingdom.Components.GearComponent)GetComponent(16); } }
-        public bool hasGear { get { return HasComponent(16); } }
+                        public BrataRen.MergeKingdom.Components.GearComponent gear { get { return (BrataRen.MergeKingdom.Components.GearComponent)GetComponent(GameComponentIds.Gear); } }
+        public bool hasGear { get { return HasComponent(GameComponentIds.Gear); } }
 
         public Entity AddGear(string newId) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GearComponent>(16);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GearComponent>(GameComponentIds.Gear);
             component.id = newId;
-            return AddComponent(16, component);
+            return AddComponent(GameComponentIds.Gear, component);
         }
 
         public Entity ReplaceGear(string newId) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GearComponent>(16);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GearComponent>(GameComponentIds.Gear);
             component.id = newId;
-            ReplaceComponent(16, component);
+            ReplaceComponent(GameComponentIds.Gear, component);
             return this;
         }
 
         public Entity RemoveGear() {
-            return RemoveComponent(16);
+            return RemoveComponent(GameComponentIds.Gear);
         }
 
-                        public BrataRen.MergeKingdom.Components.GearHolderComponent gearHolder { get { return (BrataRen.MergeKingdom.Components.GearHolderComponent)GetComponent(17); } }
-        public bool hasGearHolder { get { return HasComponent(17); } }
+                        public BrataRen.MergeKingdom.Components.GearHolderComponent gearHolder { get { return (BrataRen.MergeKingdom.Components.GearHolderComponent)GetComponent(GameComponentIds.GearHolder); } }
+        public bool hasGearHolder { get { return HasComponent(GameComponentIds.GearHolder); } }
 
         /// <summary>
         /// The list is stored by reference, so later changes the caller makes to it show through
         /// this component.
         /// </summary>
         public Entity AddGearHolder(System.Collections.Generic.List<BrataRen.MergeKingdom.Components.GearSlot> newGearSlots) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GearHolderComponent>(17);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GearHolderComponent>(GameComponentIds.GearHolder);
             component.gearSlots = newGearSlots;
-            return AddComponent(17, component);
+            return AddComponent(GameComponentIds.GearHolder, component);
         }
 
         public Entity ReplaceGearHolder(System.Collections.Generic.List<BrataRen.MergeKingdom.Components.GearSlot> newGearSlots) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GearHolderComponent>(17);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GearHolderComponent>(GameComponentIds.GearHolder);
             component.gearSlots = newGearSlots;
-            ReplaceComponent(17, component);
+            ReplaceComponent(GameComponentIds.GearHolder, component);
             return this;
         }
 
         public Entity RemoveGearHolder() {
-            return RemoveComponent(17);
+            return RemoveComponent(GameComponentIds.GearHolder);
         }
 
                         /// <summary>
                         /// Read through the cell property, which returns null instead of throwing
                         /// when this component is missing.
                         /// </summary>
-                        public BrataRen.MergeKingdom.Components.GridComponent grid { get { return (BrataRen.MergeKingdom.Components.GridComponent)GetComponent(18); } }
-        public bool hasGrid { get { return HasComponent(18); } }
+                        public BrataRen.MergeKingdom.Components.GridComponent grid { get { return (BrataRen.MergeKingdom.Components.GridComponent)GetComponent(GameComponentIds.Grid); } }
+        public bool hasGrid { get { return HasComponent(GameComponentIds.Grid); } }
 
         public Entity AddGrid(BrataRen.MergeKingdom.Controllers.Grid.Cell newCell) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GridComponent>(18);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GridComponent>(GameComponentIds.Grid);
             component.cell = newCell;
-            return AddComponent(18, component);
+            return AddComponent(GameComponentIds.Grid, component);
         }
 
         public Entity ReplaceGrid(BrataRen.MergeKingdom.Controllers.Grid.Cell newCell) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GridComponent>(18);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.GridComponent>(GameComponentIds.Grid);
             component.cell = newCell;
-            ReplaceComponent(18, component);
+            ReplaceComponent(GameComponentIds.Grid, component);
             return this;
         }
 
         public Entity RemoveGrid() {
-            return RemoveComponent(18);
+            return RemoveComponent(GameComponentIds.Grid);
         }
 
-                        public BrataRen.MergeKingdom.Components.HarvestableComponent harvestable { get { return (BrataRen.MergeKingdom.Components.HarvestableComponent)GetComponent(19); } }
-        public bool hasHarvestable { get { return HasComponent(19); } }
+                        public BrataRen.MergeKingdom.Components.HarvestableComponent harvestable { get { return (BrataRen.MergeKingdom.Components.HarvestableComponent)GetComponent(GameComponentIds.Harvestable); } }
+        public bool hasHarvestable { get { return HasComponent(GameComponentIds.Harvestable); } }
 
         public Entity AddHarvestable(float newHarvestTime, int newMaxWorkingHarvester, int newHarvestCharges) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HarvestableComponent>(19);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HarvestableComponent>(GameComponentIds.Harvestable);
             component.harvestTime = newHarvestTime;
             component.maxWorkingHarvester = newMaxWorkingHarvester;
             component.harvestCharges = newHarvestCharges;
-            return AddComponent(19, component);
+            return AddComponent(GameComponentIds.Harvestable, component);
         }
 
         public Entity ReplaceHarvestable(float newHarvestTime, int newMaxWorkingHarvester, int newHarvestCharges) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HarvestableComponent>(19);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HarvestableComponent>(GameComponentIds.Harvestable);
             component.harvestTime = newHarvestTime;
             component.maxWorkingHarvester = newMaxWorkingHarvester;
             component.harvestCharges = newHarvestCharges;
-            ReplaceComponent(19, component);
+            ReplaceComponent(GameComponentIds.Harvestable, component);
             return this;
         }
 
         public Entity RemoveHarvestable() {
-            return RemoveComponent(19);
+            return RemoveComponent(GameComponentIds.Harvestable);
         }
 
-                        public BrataRen.MergeKingdom.Components.HarvesterComponent harvester { get { return (BrataRen.MergeKingdom.Components.HarvesterComponent)GetComponent(20); } }
-        public bool hasHarvester { get { return HasComponent(20); } }
+                        public BrataRen.MergeKingdom.Components.HarvesterComponent harvester { get { return (BrataRen.MergeKingdom.Components.HarvesterComponent)GetComponent(GameComponentIds.Harvester); } }
+        public bool hasHarvester { get { return HasComponent(GameComponentIds.Harvester); } }
 
         public Entity AddHarvester(string newHomeObjectId, long newHutUniqueId, Entity newTarget, float newIdleTime, float newMoveSpeed, float newHarvestSpeed, float newHarvestRemainingTime) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HarvesterComponent>(20);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HarvesterComponent>(GameComponentIds.Harvester);
             component.homeObjectId = newHomeObjectId;
             component.hutUniqueId = newHutUniqueId;
             component.target = newTarget;
@@ -766,11 +766,11 @@ namespace Entitas {
             component.moveSpeed = newMoveSpeed;
             component.harvestSpeed = newHarvestSpeed;
             component.harvestRemainingTime = newHarvestRemainingTime;
-            return AddComponent(20, component);
+            return AddComponent(GameComponentIds.Harvester, component);
         }
 
         public Entity ReplaceHarvester(string newHomeObjectId, long newHutUniqueId, Entity newTarget, float newIdleTime, float newMoveSpeed, float newHarvestSpeed, float newHarvestRemainingTime) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HarvesterComponent>(20);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HarvesterComponent>(GameComponentIds.Harvester);
             component.homeObjectId = newHomeObjectId;
             component.hutUniqueId = newHutUniqueId;
             component.target = newTarget;
@@ -778,310 +778,310 @@ namespace Entitas {
             component.moveSpeed = newMoveSpeed;
             component.harvestSpeed = newHarvestSpeed;
             component.harvestRemainingTime = newHarvestRemainingTime;
-            ReplaceComponent(20, component);
+            ReplaceComponent(GameComponentIds.Harvester, component);
             return this;
         }
 
         public Entity RemoveHarvester() {
-            return RemoveComponent(20);
+            return RemoveComponent(GameComponentIds.Harvester);
         }
 
-                        public BrataRen.MergeKingdom.Components.HeroControllerComponent heroController { get { return (BrataRen.MergeKingdom.Components.HeroControllerComponent)GetComponent(21); } }
-        public bool hasHeroController { get { return HasComponent(21); } }
+                        public BrataRen.MergeKingdom.Components.HeroControllerComponent heroController { get { return (BrataRen.MergeKingdom.Components.HeroControllerComponent)GetComponent(GameComponentIds.HeroController); } }
+        public bool hasHeroController { get { return HasComponent(GameComponentIds.HeroController); } }
 
         public Entity AddHeroController(BrataRen.MergeKingdom.Battle.HeroController newHeroController) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroControllerComponent>(21);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroControllerComponent>(GameComponentIds.HeroController);
             component.heroController = newHeroController;
-            return AddComponent(21, component);
+            return AddComponent(GameComponentIds.HeroController, component);
         }
 
         public Entity ReplaceHeroController(BrataRen.MergeKingdom.Battle.HeroController newHeroController) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroControllerComponent>(21);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroControllerComponent>(GameComponentIds.HeroController);
             component.heroController = newHeroController;
-            ReplaceComponent(21, component);
+            ReplaceComponent(GameComponentIds.HeroController, component);
             return this;
         }
 
         public Entity RemoveHeroController() {
-            return RemoveComponent(21);
+            return RemoveComponent(GameComponentIds.HeroController);
         }
 
-                        public BrataRen.MergeKingdom.Components.HeroLevelComponent heroLevel { get { return (BrataRen.MergeKingdom.Components.HeroLevelComponent)GetComponent(22); } }
-        public bool hasHeroLevel { get { return HasComponent(22); } }
+                        public BrataRen.MergeKingdom.Components.HeroLevelComponent heroLevel { get { return (BrataRen.MergeKingdom.Components.HeroLevelComponent)GetComponent(GameComponentIds.HeroLevel); } }
+        public bool hasHeroLevel { get { return HasComponent(GameComponentIds.HeroLevel); } }
 
         public Entity AddHeroLevel(float newExperience, int newPromotionLevel, int newStarLevel, int newNextLevelCap) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroLevelComponent>(22);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroLevelComponent>(GameComponentIds.HeroLevel);
             component.experience = newExperience;
             component.promotionLevel = newPromotionLevel;
             component.starLevel = newStarLevel;
             component.nextLevelCap = newNextLevelCap;
-            return AddComponent(22, component);
+            return AddComponent(GameComponentIds.HeroLevel, component);
         }
 
         public Entity ReplaceHeroLevel(float newExperience, int newPromotionLevel, int newStarLevel, int newNextLevelCap) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroLevelComponent>(22);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroLevelComponent>(GameComponentIds.HeroLevel);
             component.experience = newExperience;
             component.promotionLevel = newPromotionLevel;
             component.starLevel = newStarLevel;
             component.nextLevelCap = newNextLevelCap;
-            ReplaceComponent(22, component);
+            ReplaceComponent(GameComponentIds.HeroLevel, component);
             return this;
         }
 
         public Entity RemoveHeroLevel() {
-            return RemoveComponent(22);
+            return RemoveComponent(GameComponentIds.HeroLevel);
         }
 
-                        public BrataRen.MergeKingdom.Components.HeroPedestalComponent heroPedestal { get { return (BrataRen.MergeKingdom.Components.HeroPedestalComponent)GetComponent(23); } }
-        public bool hasHeroPedestal { get { return HasComponent(23); } }
+                        public BrataRen.MergeKingdom.Components.HeroPedestalComponent heroPedestal { get { return (BrataRen.MergeKingdom.Components.HeroPedestalComponent)GetComponent(GameComponentIds.HeroPedestal); } }
+        public bool hasHeroPedestal { get { return HasComponent(GameComponentIds.HeroPedestal); } }
 
         public Entity AddHeroPedestal(string newContainedObject, int newCurrentCharges, int newTargetCharges) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroPedestalComponent>(23);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroPedestalComponent>(GameComponentIds.HeroPedestal);
             component.containedObject = newContainedObject;
             component.currentCharges = newCurrentCharges;
             component.targetCharges = newTargetCharges;
-            return AddComponent(23, component);
+            return AddComponent(GameComponentIds.HeroPedestal, component);
         }
 
         public Entity ReplaceHeroPedestal(string newContainedObject, int newCurrentCharges, int newTargetCharges) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroPedestalComponent>(23);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HeroPedestalComponent>(GameComponentIds.HeroPedestal);
             component.containedObject = newContainedObject;
             component.currentCharges = newCurrentCharges;
             component.targetCharges = newTargetCharges;
-            ReplaceComponent(23, component);
+            ReplaceComponent(GameComponentIds.HeroPedestal, component);
             return this;
         }
 
         public Entity RemoveHeroPedestal() {
-            return RemoveComponent(23);
+            return RemoveComponent(GameComponentIds.HeroPedestal);
         }
 
-                        public BrataRen.MergeKingdom.Components.HutComponent hut { get { return (BrataRen.MergeKingdom.Components.HutComponent)GetComponent(25); } }
-        public bool hasHut { get { return HasComponent(25); } }
+                        public BrataRen.MergeKingdom.Components.HutComponent hut { get { return (BrataRen.MergeKingdom.Components.HutComponent)GetComponent(GameComponentIds.Hut); } }
+        public bool hasHut { get { return HasComponent(GameComponentIds.Hut); } }
 
         public Entity AddHut(int newWorkActionCapIncrease, string newHarvestersId) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HutComponent>(25);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HutComponent>(GameComponentIds.Hut);
             component.workActionCapIncrease = newWorkActionCapIncrease;
             component.harvestersId = newHarvestersId;
-            return AddComponent(25, component);
+            return AddComponent(GameComponentIds.Hut, component);
         }
 
         public Entity ReplaceHut(int newWorkActionCapIncrease, string newHarvestersId) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HutComponent>(25);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.HutComponent>(GameComponentIds.Hut);
             component.workActionCapIncrease = newWorkActionCapIncrease;
             component.harvestersId = newHarvestersId;
-            ReplaceComponent(25, component);
+            ReplaceComponent(GameComponentIds.Hut, component);
             return this;
         }
 
         public Entity RemoveHut() {
-            return RemoveComponent(25);
+            return RemoveComponent(GameComponentIds.Hut);
         }
 
-                        public BrataRen.MergeKingdom.Components.KnightComponent knight { get { return (BrataRen.MergeKingdom.Components.KnightComponent)GetComponent(26); } }
-        public bool hasKnight { get { return HasComponent(26); } }
+                        public BrataRen.MergeKingdom.Components.KnightComponent knight { get { return (BrataRen.MergeKingdom.Components.KnightComponent)GetComponent(GameComponentIds.Knight); } }
+        public bool hasKnight { get { return HasComponent(GameComponentIds.Knight); } }
 
         public Entity AddKnight(string newHomeObjectId, long newHutUniqueId, Entity newTarget, float newMoveSpeed) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.KnightComponent>(26);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.KnightComponent>(GameComponentIds.Knight);
             component.homeObjectId = newHomeObjectId;
             component.hutUniqueId = newHutUniqueId;
             component.target = newTarget;
             component.moveSpeed = newMoveSpeed;
-            return AddComponent(26, component);
+            return AddComponent(GameComponentIds.Knight, component);
         }
 
         public Entity ReplaceKnight(string newHomeObjectId, long newHutUniqueId, Entity newTarget, float newMoveSpeed) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.KnightComponent>(26);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.KnightComponent>(GameComponentIds.Knight);
             component.homeObjectId = newHomeObjectId;
             component.hutUniqueId = newHutUniqueId;
             component.target = newTarget;
             component.moveSpeed = newMoveSpeed;
-            ReplaceComponent(26, component);
+            ReplaceComponent(GameComponentIds.Knight, component);
             return this;
         }
 
         public Entity RemoveKnight() {
-            return RemoveComponent(26);
+            return RemoveComponent(GameComponentIds.Knight);
         }
 
-                        public BrataRen.MergeKingdom.Components.LootContainer lootContainer { get { return (BrataRen.MergeKingdom.Components.LootContainer)GetComponent(27); } }
-        public bool hasLootContainer { get { return HasComponent(27); } }
+                        public BrataRen.MergeKingdom.Components.LootContainer lootContainer { get { return (BrataRen.MergeKingdom.Components.LootContainer)GetComponent(GameComponentIds.LootContainer); } }
+        public bool hasLootContainer { get { return HasComponent(GameComponentIds.LootContainer); } }
 
         public Entity AddLootContainer(System.Collections.Generic.List<string> newLoot) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.LootContainer>(27);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.LootContainer>(GameComponentIds.LootContainer);
             component.loot = newLoot;
-            return AddComponent(27, component);
+            return AddComponent(GameComponentIds.LootContainer, component);
         }
 
         public Entity ReplaceLootContainer(System.Collections.Generic.List<string> newLoot) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.LootContainer>(27);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.LootContainer>(GameComponentIds.LootContainer);
             component.loot = newLoot;
-            ReplaceComponent(27, component);
+            ReplaceComponent(GameComponentIds.LootContainer, component);
             return this;
         }
 
         public Entity RemoveLootContainer() {
-            return RemoveComponent(27);
+            return RemoveComponent(GameComponentIds.LootContainer);
         }
 
-                        public BrataRen.MergeKingdom.Components.MissionComponent mission { get { return (BrataRen.MergeKingdom.Components.MissionComponent)GetComponent(28); } }
-        public bool hasMission { get { return HasComponent(28); } }
+                        public BrataRen.MergeKingdom.Components.MissionComponent mission { get { return (BrataRen.MergeKingdom.Components.MissionComponent)GetComponent(GameComponentIds.Mission); } }
+        public bool hasMission { get { return HasComponent(GameComponentIds.Mission); } }
 
         public Entity AddMission(string newId, BrataRen.MergeKingdom.Components.MissionState newCurrentState, BrataRen.MergeKingdom.Data.MissionType newMissionType, float newCooldownTime, int newCurrentGoalCount, float newProgressDuration) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.MissionComponent>(28);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.MissionComponent>(GameComponentIds.Mission);
             component.id = newId;
             component.currentState = newCurrentState;
             component.missionType = newMissionType;
             component.cooldownTime = newCooldownTime;
             component.currentGoalCount = newCurrentGoalCount;
             component.progressDuration = newProgressDuration;
-            return AddComponent(28, component);
+            return AddComponent(GameComponentIds.Mission, component);
         }
 
         public Entity ReplaceMission(string newId, BrataRen.MergeKingdom.Components.MissionState newCurrentState, BrataRen.MergeKingdom.Data.MissionType newMissionType, float newCooldownTime, int newCurrentGoalCount, float newProgressDuration) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.MissionComponent>(28);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.MissionComponent>(GameComponentIds.Mission);
             component.id = newId;
             component.currentState = newCurrentState;
             component.missionType = newMissionType;
             component.cooldownTime = newCooldownTime;
             component.currentGoalCount = newCurrentGoalCount;
             component.progressDuration = newProgressDuration;
-            ReplaceComponent(28, component);
+            ReplaceComponent(GameComponentIds.Mission, component);
             return this;
         }
 
         public Entity RemoveMission() {
-            return RemoveComponent(28);
+            return RemoveComponent(GameComponentIds.Mission);
         }
 
-                        public BrataRen.MergeKingdom.Components.ObjectContainerComponent objectContainer { get { return (BrataRen.MergeKingdom.Components.ObjectContainerComponent)GetComponent(29); } }
-        public bool hasObjectContainer { get { return HasComponent(29); } }
+                        public BrataRen.MergeKingdom.Components.ObjectContainerComponent objectContainer { get { return (BrataRen.MergeKingdom.Components.ObjectContainerComponent)GetComponent(GameComponentIds.ObjectContainer); } }
+        public bool hasObjectContainer { get { return HasComponent(GameComponentIds.ObjectContainer); } }
 
         public Entity AddObjectContainer(string newContainedObjectId, int newMaxSize, int newCurrObjectCount) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.ObjectContainerComponent>(29);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.ObjectContainerComponent>(GameComponentIds.ObjectContainer);
             component.containedObjectId = newContainedObjectId;
             component.maxSize = newMaxSize;
             component.currObjectCount = newCurrObjectCount;
-            return AddComponent(29, component);
+            return AddComponent(GameComponentIds.ObjectContainer, component);
         }
 
         public Entity ReplaceObjectContainer(string newContainedObjectId, int newMaxSize, int newCurrObjectCount) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.ObjectContainerComponent>(29);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.ObjectContainerComponent>(GameComponentIds.ObjectContainer);
             component.containedObjectId = newContainedObjectId;
             component.maxSize = newMaxSize;
             component.currObjectCount = newCurrObjectCount;
-            ReplaceComponent(29, component);
+            ReplaceComponent(GameComponentIds.ObjectContainer, component);
             return this;
         }
 
         public Entity RemoveObjectContainer() {
-            return RemoveComponent(29);
+            return RemoveComponent(GameComponentIds.ObjectContainer);
         }
 
-                        public BrataRen.MergeKingdom.Components.PathFinderComponent pathFinder { get { return (BrataRen.MergeKingdom.Components.PathFinderComponent)GetComponent(30); } }
-        public bool hasPathFinder { get { return HasComponent(30); } }
+                        public BrataRen.MergeKingdom.Components.PathFinderComponent pathFinder { get { return (BrataRen.MergeKingdom.Components.PathFinderComponent)GetComponent(GameComponentIds.PathFinder); } }
+        public bool hasPathFinder { get { return HasComponent(GameComponentIds.PathFinder); } }
 
         /// <summary>
         /// TweenToTarget overwrites targetPos from targetCell and an offset, so the targetPos given
         /// here only lasts until the next such call.
         /// </summary>
         public Entity AddPathFinder(BrataRen.MergeKingdom.Controllers.Grid.Cell newTargetCell, Vector3 newTargetPos) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.PathFinderComponent>(30);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.PathFinderComponent>(GameComponentIds.PathFinder);
             component.targetCell = newTargetCell;
             component.targetPos = newTargetPos;
-            return AddComponent(30, component);
+            return AddComponent(GameComponentIds.PathFinder, component);
         }
 
         public Entity ReplacePathFinder(BrataRen.MergeKingdom.Controllers.Grid.Cell newTargetCell, Vector3 newTargetPos) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.PathFinderComponent>(30);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.PathFinderComponent>(GameComponentIds.PathFinder);
             component.targetCell = newTargetCell;
             component.targetPos = newTargetPos;
-            ReplaceComponent(30, component);
+            ReplaceComponent(GameComponentIds.PathFinder, component);
             return this;
         }
 
         public Entity RemovePathFinder() {
-            return RemoveComponent(30);
+            return RemoveComponent(GameComponentIds.PathFinder);
         }
 
-                        public BrataRen.MergeKingdom.Components.PhoenixComponent phoenix { get { return (BrataRen.MergeKingdom.Components.PhoenixComponent)GetComponent(31); } }
-        public bool hasPhoenix { get { return HasComponent(31); } }
+                        public BrataRen.MergeKingdom.Components.PhoenixComponent phoenix { get { return (BrataRen.MergeKingdom.Components.PhoenixComponent)GetComponent(GameComponentIds.Phoenix); } }
+        public bool hasPhoenix { get { return HasComponent(GameComponentIds.Phoenix); } }
 
         public Entity AddPhoenix(float newMoveSpeed, float newHealingPower, float newLeftoverHealingPower, BrataRen.MergeKingdom.Controllers.Grid.Cell newHealingCell) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.PhoenixComponent>(31);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.PhoenixComponent>(GameComponentIds.Phoenix);
             component.moveSpeed = newMoveSpeed;
             component.healingPower = newHealingPower;
             component.leftoverHealingPower = newLeftoverHealingPower;
             component.healingCell = newHealingCell;
-            return AddComponent(31, component);
+            return AddComponent(GameComponentIds.Phoenix, component);
         }
 
         public Entity ReplacePhoenix(float newMoveSpeed, float newHealingPower, float newLeftoverHealingPower, BrataRen.MergeKingdom.Controllers.Grid.Cell newHealingCell) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.PhoenixComponent>(31);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.PhoenixComponent>(GameComponentIds.Phoenix);
             component.moveSpeed = newMoveSpeed;
             component.healingPower = newHealingPower;
             component.leftoverHealingPower = newLeftoverHealingPower;
             component.healingCell = newHealingCell;
-            ReplaceComponent(31, component);
+            ReplaceComponent(GameComponentIds.Phoenix, component);
             return this;
         }
 
         public Entity RemovePhoenix() {
-            return RemoveComponent(31);
+            return RemoveComponent(GameComponentIds.Phoenix);
         }
 
                         /// <summary>
                         /// SetPosition writes this component together with the transform. Code that
                         /// moves the transform another way leaves this value behind.
                         /// </summary>
-                        public Game.Scripts.Components.PositionComponent position { get { return (Game.Scripts.Components.PositionComponent)GetComponent(32); } }
-        public bool hasPosition { get { return HasComponent(32); } }
+                        public Game.Scripts.Components.PositionComponent position { get { return (Game.Scripts.Components.PositionComponent)GetComponent(GameComponentIds.Position); } }
+        public bool hasPosition { get { return HasComponent(GameComponentIds.Position); } }
 
         public Entity AddPosition(UnityEngine.Vector3 newPosition) {
-            var component = this.CreateComponent<Game.Scripts.Components.PositionComponent>(32);
+            var component = this.CreateComponent<Game.Scripts.Components.PositionComponent>(GameComponentIds.Position);
             component.position = newPosition;
-            return AddComponent(32, component);
+            return AddComponent(GameComponentIds.Position, component);
         }
 
         public Entity ReplacePosition(UnityEngine.Vector3 newPosition) {
-            var component = this.CreateComponent<Game.Scripts.Components.PositionComponent>(32);
+            var component = this.CreateComponent<Game.Scripts.Components.PositionComponent>(GameComponentIds.Position);
             component.position = newPosition;
-            ReplaceComponent(32, component);
+            ReplaceComponent(GameComponentIds.Position, component);
             return this;
         }
 
         public Entity RemovePosition() {
-            return RemoveComponent(32);
+            return RemoveComponent(GameComponentIds.Position);
         }
 
-                        public BrataRen.MergeKingdom.Components.QuestActor questActor { get { return (BrataRen.MergeKingdom.Components.QuestActor)GetComponent(33); } }
-        public bool hasQuestActor { get { return HasComponent(33); } }
+                        public BrataRen.MergeKingdom.Components.QuestActor questActor { get { return (BrataRen.MergeKingdom.Components.QuestActor)GetComponent(GameComponentIds.QuestActor); } }
+        public bool hasQuestActor { get { return HasComponent(GameComponentIds.QuestActor); } }
 
         public Entity AddQuestActor(Entity newCurrQuestEntity) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.QuestActor>(33);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.QuestActor>(GameComponentIds.QuestActor);
             component.currQuestEntity = newCurrQuestEntity;
-            return AddComponent(33, component);
+            return AddComponent(GameComponentIds.QuestActor, component);
         }
 
         public Entity ReplaceQuestActor(Entity newCurrQuestEntity) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.QuestActor>(33);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.QuestActor>(GameComponentIds.QuestActor);
             component.currQuestEntity = newCurrQuestEntity;
-            ReplaceComponent(33, component);
+            ReplaceComponent(GameComponentIds.QuestActor, component);
             return this;
         }
 
         public Entity RemoveQuestActor() {
-            return RemoveComponent(33);
+            return RemoveComponent(GameComponentIds.QuestActor);
         }
 
-                        public BrataRen.MergeKingdom.Components.QuestComponent quest { get { return (BrataRen.MergeKingdom.Components.QuestComponent)GetComponent(34); } }
-        public bool hasQuest { get { return HasComponent(34); } }
+                        public BrataRen.MergeKingdom.Components.QuestComponent quest { get { return (BrataRen.MergeKingdom.Components.QuestComponent)GetComponent(GameComponentIds.Quest); } }
+        public bool hasQuest { get { return HasComponent(GameComponentIds.Quest); } }
 
         /// <summary>
         /// currActors is kept by reference, like the other list arguments.
         /// </summary>
         public Entity AddQuest(BrataRen.MergeKingdom.Data.QuestState newQuestState, string newCurrQuestId, float newTotalTime, float newRemainingTime, Entity newOwner, float newCoolDownTime, System.Collections.Generic.List<long> newCurrActors) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.QuestComponent>(34);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.QuestComponent>(GameComponentIds.Quest);
             component.questState = newQuestState;
             component.currQuestId = newCurrQuestId;
             component.totalTime = newTotalTime;
@@ -1089,11 +1089,11 @@ namespace Entitas {
             component.owner = newOwner;
             component.coolDownTime = newCoolDownTime;
             component.currActors = newCurrActors;
-            return AddComponent(34, component);
+            return AddComponent(GameComponentIds.Quest, component);
         }
 
         public Entity ReplaceQuest(BrataRen.MergeKingdom.Data.QuestState newQuestState, string newCurrQuestId, float newTotalTime, float newRemainingTime, Entity newOwner, float newCoolDownTime, System.Collections.Generic.List<long> newCurrActors) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.QuestComponent>(34);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.QuestComponent>(GameComponentIds.Quest);
             component.questState = newQuestState;
             component.currQuestId = newCurrQuestId;
             component.totalTime = newTotalTime;
@@ -1101,43 +1101,43 @@ namespace Entitas {
             component.owner = newOwner;
             component.coolDownTime = newCoolDownTime;
             component.currActors = newCurrActors;
-            ReplaceComponent(34, component);
+            ReplaceComponent(GameComponentIds.Quest, component);
             return this;
         }
 
         public Entity RemoveQuest() {
-            return RemoveComponent(34);
+            return RemoveComponent(GameComponentIds.Quest);
         }
 
-                        public BrataRen.MergeKingdom.Components.RecipeComponent recipe { get { return (BrataRen.MergeKingdom.Components.RecipeComponent)GetComponent(35); } }
-        public bool hasRecipe { get { return HasComponent(35); } }
+                        public BrataRen.MergeKingdom.Components.RecipeComponent recipe { get { return (BrataRen.MergeKingdom.Components.RecipeComponent)GetComponent(GameComponentIds.Recipe); } }
+        public bool hasRecipe { get { return HasComponent(GameComponentIds.Recipe); } }
 
         public Entity AddRecipe(System.Collections.Generic.List<BrataRen.MergeKingdom.Components.Ingredient> newIngredients, BrataRen.MergeKingdom.Components.RecipeState newCurrentState, float newCooldown) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.RecipeComponent>(35);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.RecipeComponent>(GameComponentIds.Recipe);
             component.ingredients = newIngredients;
             component.currentState = newCurrentState;
             component.cooldown = newCooldown;
-            return AddComponent(35, component);
+            return AddComponent(GameComponentIds.Recipe, component);
         }
 
         public Entity ReplaceRecipe(System.Collections.Generic.List<BrataRen.MergeKingdom.Components.Ingredient> newIngredients, BrataRen.MergeKingdom.Components.RecipeState newCurrentState, float newCooldown) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.RecipeComponent>(35);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.RecipeComponent>(GameComponentIds.Recipe);
             component.ingredients = newIngredients;
             component.currentState = newCurrentState;
             component.cooldown = newCooldown;
-            ReplaceComponent(35, component);
+            ReplaceComponent(GameComponentIds.Recipe, component);
             return this;
         }
 
         public Entity RemoveRecipe() {
-            return RemoveComponent(35);
+            return RemoveComponent(GameComponentIds.Recipe);
         }
 
-                        public BrataRen.MergeKingdom.Components.RegionMemberComponent regionMember { get { return (BrataRen.MergeKingdom.Components.RegionMemberComponent)GetComponent(36); } }
-        public bool hasRegionMember { get { return HasComponent(36); } }
+                        public BrataRen.MergeKingdom.Components.RegionMemberComponent regionMember { get { return (BrataRen.MergeKingdom.Components.RegionMemberComponent)GetComponent(GameComponentIds.RegionMember); } }
+        public bool hasRegionMember { get { return HasComponent(GameComponentIds.RegionMember); } }
 
         public Entity AddRegionMember(string newId, string newName, bool newOnline, int newTrophiesReward, float newProtectionTime, bool newIsOwner, int newSlot, int newLeaderboardRank) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.RegionMemberComponent>(36);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.RegionMemberComponent>(GameComponentIds.RegionMember);
             component.id = newId;
             component.name = newName;
             component.online = newOnline;
@@ -1146,11 +1146,11 @@ namespace Entitas {
             component.isOwner = newIsOwner;
             component.slot = newSlot;
             component.leaderboardRank = newLeaderboardRank;
-            return AddComponent(36, component);
+            return AddComponent(GameComponentIds.RegionMember, component);
         }
 
         public Entity ReplaceRegionMember(string newId, string newName, bool newOnline, int newTrophiesReward, float newProtectionTime, bool newIsOwner, int newSlot, int newLeaderboardRank) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.RegionMemberComponent>(36);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.RegionMemberComponent>(GameComponentIds.RegionMember);
             component.id = newId;
             component.name = newName;
             component.online = newOnline;
@@ -1159,183 +1159,183 @@ namespace Entitas {
             component.isOwner = newIsOwner;
             component.slot = newSlot;
             component.leaderboardRank = newLeaderboardRank;
-            ReplaceComponent(36, component);
+            ReplaceComponent(GameComponentIds.RegionMember, component);
             return this;
         }
 
         public Entity RemoveRegionMember() {
-            return RemoveComponent(36);
+            return RemoveComponent(GameComponentIds.RegionMember);
         }
 
-                        public BrataRen.MergeKingdom.Components.StateComponent state { get { return (BrataRen.MergeKingdom.Components.StateComponent)GetComponent(38); } }
-        public bool hasState { get { return HasComponent(38); } }
+                        public BrataRen.MergeKingdom.Components.StateComponent state { get { return (BrataRen.MergeKingdom.Components.StateComponent)GetComponent(GameComponentIds.State); } }
+        public bool hasState { get { return HasComponent(GameComponentIds.State); } }
 
         public Entity AddState(BrataRen.MergeKingdom.States.StateMachine newStateMachine) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.StateComponent>(38);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.StateComponent>(GameComponentIds.State);
             component.stateMachine = newStateMachine;
-            return AddComponent(38, component);
+            return AddComponent(GameComponentIds.State, component);
         }
 
         public Entity ReplaceState(BrataRen.MergeKingdom.States.StateMachine newStateMachine) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.StateComponent>(38);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.StateComponent>(GameComponentIds.State);
             component.stateMachine = newStateMachine;
-            ReplaceComponent(38, component);
+            ReplaceComponent(GameComponentIds.State, component);
             return this;
         }
 
         public Entity RemoveState() {
-            return RemoveComponent(38);
+            return RemoveComponent(GameComponentIds.State);
         }
 
-                        public BrataRen.MergeKingdom.Components.TapSequenceActionComponent tapSequenceAction { get { return (BrataRen.MergeKingdom.Components.TapSequenceActionComponent)GetComponent(39); } }
-        public bool hasTapSequenceAction { get { return HasComponent(39); } }
+                        public BrataRen.MergeKingdom.Components.TapSequenceActionComponent tapSequenceAction { get { return (BrataRen.MergeKingdom.Components.TapSequenceActionComponent)GetComponent(GameComponentIds.TapSequenceAction); } }
+        public bool hasTapSequenceAction { get { return HasComponent(GameComponentIds.TapSequenceAction); } }
 
         public Entity AddTapSequenceAction(string[] newActions, int newIndex) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TapSequenceActionComponent>(39);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TapSequenceActionComponent>(GameComponentIds.TapSequenceAction);
             component.actions = newActions;
             component.index = newIndex;
-            return AddComponent(39, component);
+            return AddComponent(GameComponentIds.TapSequenceAction, component);
         }
 
         public Entity ReplaceTapSequenceAction(string[] newActions, int newIndex) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TapSequenceActionComponent>(39);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TapSequenceActionComponent>(GameComponentIds.TapSequenceAction);
             component.actions = newActions;
             component.index = newIndex;
-            ReplaceComponent(39, component);
+            ReplaceComponent(GameComponentIds.TapSequenceAction, component);
             return this;
         }
 
         public Entity RemoveTapSequenceAction() {
-            return RemoveComponent(39);
+            return RemoveComponent(GameComponentIds.TapSequenceAction);
         }
 
-                        public BrataRen.MergeKingdom.Components.TimedActionComponent timedAction { get { return (BrataRen.MergeKingdom.Components.TimedActionComponent)GetComponent(40); } }
-        public bool hasTimedAction { get { return HasComponent(40); } }
+                        public BrataRen.MergeKingdom.Components.TimedActionComponent timedAction { get { return (BrataRen.MergeKingdom.Components.TimedActionComponent)GetComponent(GameComponentIds.TimedAction); } }
+        public bool hasTimedAction { get { return HasComponent(GameComponentIds.TimedAction); } }
 
         public Entity AddTimedAction(bool newEnabled, float newTargetTime, float newInitTime, int newLoops) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TimedActionComponent>(40);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TimedActionComponent>(GameComponentIds.TimedAction);
             component.enabled = newEnabled;
             component.targetTime = newTargetTime;
             component.initTime = newInitTime;
             component.loops = newLoops;
-            return AddComponent(40, component);
+            return AddComponent(GameComponentIds.TimedAction, component);
         }
 
         public Entity ReplaceTimedAction(bool newEnabled, float newTargetTime, float newInitTime, int newLoops) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TimedActionComponent>(40);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TimedActionComponent>(GameComponentIds.TimedAction);
             component.enabled = newEnabled;
             component.targetTime = newTargetTime;
             component.initTime = newInitTime;
             component.loops = newLoops;
-            ReplaceComponent(40, component);
+            ReplaceComponent(GameComponentIds.TimedAction, component);
             return this;
         }
 
         public Entity RemoveTimedAction() {
-            return RemoveComponent(40);
+            return RemoveComponent(GameComponentIds.TimedAction);
         }
 
                         /// <summary>
                         /// MoveToPosition and UpdateOrientation read this component.
                         /// UpdateOrientation throws when it is missing.
                         /// </summary>
-                        public BrataRen.MergeKingdom.Components.TweenComponent tween { get { return (BrataRen.MergeKingdom.Components.TweenComponent)GetComponent(42); } }
-        public bool hasTween { get { return HasComponent(42); } }
+                        public BrataRen.MergeKingdom.Components.TweenComponent tween { get { return (BrataRen.MergeKingdom.Components.TweenComponent)GetComponent(GameComponentIds.Tween); } }
+        public bool hasTween { get { return HasComponent(GameComponentIds.Tween); } }
 
         public Entity AddTween(UnityEngine.Vector3 newStartPosition, UnityEngine.Vector3 newTargetPosition, Easing.Functions newEaseType, bool newIsDirty, float newCurrDuration, float newDuration) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TweenComponent>(42);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TweenComponent>(GameComponentIds.Tween);
             component.startPosition = newStartPosition;
             component.targetPosition = newTargetPosition;
             component.easeType = newEaseType;
             component.isDirty = newIsDirty;
             component.currDuration = newCurrDuration;
             component.duration = newDuration;
-            return AddComponent(42, component);
+            return AddComponent(GameComponentIds.Tween, component);
         }
 
         public Entity ReplaceTween(UnityEngine.Vector3 newStartPosition, UnityEngine.Vector3 newTargetPosition, Easing.Functions newEaseType, bool newIsDirty, float newCurrDuration, float newDuration) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TweenComponent>(42);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.TweenComponent>(GameComponentIds.Tween);
             component.startPosition = newStartPosition;
             component.targetPosition = newTargetPosition;
             component.easeType = newEaseType;
             component.isDirty = newIsDirty;
             component.currDuration = newCurrDuration;
             component.duration = newDuration;
-            ReplaceComponent(42, component);
+            ReplaceComponent(GameComponentIds.Tween, component);
             return this;
         }
 
         public Entity RemoveTween() {
-            return RemoveComponent(42);
+            return RemoveComponent(GameComponentIds.Tween);
         }
 
                         /// <summary>
                         /// The transform and viewObject properties return null while this component
                         /// is missing.
                         /// </summary>
-                        public BrataRen.MergeKingdom.Components.ViewComponent view { get { return (BrataRen.MergeKingdom.Components.ViewComponent)GetComponent(43); } }
-        public bool hasView { get { return HasComponent(43); } }
+                        public BrataRen.MergeKingdom.Components.ViewComponent view { get { return (BrataRen.MergeKingdom.Components.ViewComponent)GetComponent(GameComponentIds.View); } }
+        public bool hasView { get { return HasComponent(GameComponentIds.View); } }
 
         /// <summary>
         /// The view object and renderer list are stored by reference.
         /// </summary>
         public Entity AddView(UnityEngine.GameObject newView, System.Collections.Generic.List<UnityEngine.SpriteRenderer> newRenderers) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.ViewComponent>(43);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.ViewComponent>(GameComponentIds.View);
             component.view = newView;
             component.renderers = newRenderers;
-            return AddComponent(43, component);
+            return AddComponent(GameComponentIds.View, component);
         }
 
         public Entity ReplaceView(UnityEngine.GameObject newView, System.Collections.Generic.List<UnityEngine.SpriteRenderer> newRenderers) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.ViewComponent>(43);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Components.ViewComponent>(GameComponentIds.View);
             component.view = newView;
             component.renderers = newRenderers;
-            ReplaceComponent(43, component);
+            ReplaceComponent(GameComponentIds.View, component);
             return this;
         }
 
         public Entity RemoveView() {
-            return RemoveComponent(43);
+            return RemoveComponent(GameComponentIds.View);
         }
 
-        public BrataRen.MergeKingdom.Controllers.ExpeditionItemComponent expeditionItem { get { return (BrataRen.MergeKingdom.Controllers.ExpeditionItemComponent)GetComponent(11); } }
-        public bool hasExpeditionItem { get { return HasComponent(11); } }
+        public BrataRen.MergeKingdom.Controllers.ExpeditionItemComponent expeditionItem { get { return (BrataRen.MergeKingdom.Controllers.ExpeditionItemComponent)GetComponent(GameComponentIds.ExpeditionItem); } }
+        public bool hasExpeditionItem { get { return HasComponent(GameComponentIds.ExpeditionItem); } }
 
         public Entity AddExpeditionItem(System.String newItemType) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Controllers.ExpeditionItemComponent>(11);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Controllers.ExpeditionItemComponent>(GameComponentIds.ExpeditionItem);
             component.itemType = newItemType;
-            return AddComponent(11, component);
+            return AddComponent(GameComponentIds.ExpeditionItem, component);
         }
 
         public Entity ReplaceExpeditionItem(System.String newItemType) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Controllers.ExpeditionItemComponent>(11);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Controllers.ExpeditionItemComponent>(GameComponentIds.ExpeditionItem);
             component.itemType = newItemType;
-            ReplaceComponent(11, component);
+            ReplaceComponent(GameComponentIds.ExpeditionItem, component);
             return this;
         }
 
         public Entity RemoveExpeditionItem() {
-            return RemoveComponent(11);
+            return RemoveComponent(GameComponentIds.ExpeditionItem);
         }
 
-        public BrataRen.MergeKingdom.Controllers.ExperienceValueItemComponent experienceValueItem { get { return (BrataRen.MergeKingdom.Controllers.ExperienceValueItemComponent)GetComponent(12); } }
-        public bool hasExperienceValueItem { get { return HasComponent(12); } }
+        public BrataRen.MergeKingdom.Controllers.ExperienceValueItemComponent experienceValueItem { get { return (BrataRen.MergeKingdom.Controllers.ExperienceValueItemComponent)GetComponent(GameComponentIds.ExperienceValueItem); } }
+        public bool hasExperienceValueItem { get { return HasComponent(GameComponentIds.ExperienceValueItem); } }
 
         public Entity AddExperienceValueItem(float newValue) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Controllers.ExperienceValueItemComponent>(12);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Controllers.ExperienceValueItemComponent>(GameComponentIds.ExperienceValueItem);
             component.value = newValue;
-            return AddComponent(12, component);
+            return AddComponent(GameComponentIds.ExperienceValueItem, component);
         }
 
         public Entity ReplaceExperienceValueItem(float newValue) {
-            var component = this.CreateComponent<BrataRen.MergeKingdom.Controllers.ExperienceValueItemComponent>(12);
+            var component = this.CreateComponent<BrataRen.MergeKingdom.Controllers.ExperienceValueItemComponent>(GameComponentIds.ExperienceValueItem);
             component.value = newValue;
-            ReplaceComponent(12, component);
+            ReplaceComponent(GameComponentIds.ExperienceValueItem, component);
             return this;
         }
 
         public Entity RemoveExperienceValueItem() {
-            return RemoveComponent(12);
+            return RemoveComponent(GameComponentIds.ExperienceValueItem);
         }
 
 
