@@ -143,15 +143,15 @@ namespace BrataRen.Framework.Services
 		/// tracked.
 		/// </summary>
 		private bool CheckIfAllCriticalServicesAreLoaded() {
-			bool flag = false;
+			bool hasUnfinishedService = false;
 			foreach (KeyValuePair<Type, bool> kv in criticalServiceStates) {
 				if (kv.Value == false) {
 					// has not been finished yet! Wait for it...
-					flag = true;
+					hasUnfinishedService = true;
 					break;
 				}
 			}
-			return !flag;
+			return !hasUnfinishedService;
 		}
 
 		/// <summary>
@@ -165,7 +165,7 @@ namespace BrataRen.Framework.Services
 			// Boots every service synchronously in enumeration order. A null i_services throws
 			// from the foreach. The return value comes from the configuration callback, not from
 			// the boots.
-			bool flag = false;
+			bool succeeded = false;
 			Queue<KeyValuePair<System.Type, IService>> queue = new Queue<KeyValuePair<Type, IService>> ();
 
 			// load queue init
@@ -186,16 +186,16 @@ namespace BrataRen.Framework.Services
 
 			// trigger configuration method
 			if (i_loadPostCallback != null) {
-				flag = i_loadPostCallback ();
+				succeeded = i_loadPostCallback ();
 			} else {
 				// no configuration method provided
 				// nothing to fail
-				flag = true;
+				succeeded = true;
 			}
 
-			logger.Info("Loading services " + (flag ? "completed successfully!" : "failed!"));
+			logger.Info("Loading services " + (succeeded ? "completed successfully!" : "failed!"));
 
-			return flag;
+			return succeeded;
 		}
 
 		/// <summary>
@@ -203,7 +203,7 @@ namespace BrataRen.Framework.Services
 		/// calls, HasService and GetService do not see it yet.
 		/// </summary>
 		private bool BootService(System.Type i_serviceKey, IService i_service) {
-			bool flag = false;
+			bool booted = false;
 				
 			if (i_service != null) {
 				if (i_serviceKey != null && !serviceDict.ContainsKey (i_serviceKey)) {
@@ -212,17 +212,17 @@ namespace BrataRen.Framework.Services
 					startService (i_serviceKey, temp_service);
 
 					serviceDict.Add (i_serviceKey, temp_service);
-					flag = true;
+					booted = true;
 
 				} else {
 					logger.Log (LogLevel.Custom, i_serviceKey == null ? "Service key is null! Skipping in this load operation." : "Service already loaded with service key \"" + i_serviceKey.FullName + "\". Skipping in this load operation.", "#ff0000");
-					flag = false;
+					booted = false;
 				}
 			} else {
 				logger.Log (LogLevel.Custom, "Service object is null with service key \"" + i_serviceKey.FullName + "\". Skipping in this load operation.", "#ff0000");
-				flag = false;
+				booted = false;
 			}
-			return flag;
+			return booted;
 		}
 
 		private static void awakeService(Type i_serviceKey, IService i_service) {
@@ -243,8 +243,7 @@ namespace BrataRen.Framework.Services
 		{			
 			// The lookup key is exactly typeof(T), so a service registered under another key is
 			// not found.
-			object serviceObj = this.GetService (typeof(T));
-			return (T) serviceObj;
+			return (T) this.GetService (typeof(T));
 		}
 
 		/// <summary>
@@ -276,23 +275,23 @@ namespace BrataRen.Framework.Services
 		}
 
 		public bool IsServiceStarted(System.Type i_serviceType) {
-			bool flag = false;
+			bool started = false;
 			if (i_serviceType != null && serviceDict.ContainsKey(i_serviceType) && serviceDict[i_serviceType] != null && serviceDict [i_serviceType].getOriginalService() != null) {
 				// Only AbstractService carries a status; other registered services count as
 				// started.
 				if (serviceDict [i_serviceType].getOriginalService() is AbstractService) {
 					if (((AbstractService)serviceDict [i_serviceType].getOriginalService()).Status == EnumServiceStatus.STARTED) {
-						flag = true;
+						started = true;
 					}
 				} else /* if other type of service */{
 					// if type of service is not "AbstractService"
 					// assume service life cycle is managed by yourself and it is always ready.
 					if(serviceDict [i_serviceType] != null) {
-						flag = true;
+						started = true;
 					}
 				}
 			}
-			return flag;
+			return started;
 		}
 
 		public EnumServiceStatus GetServiceStatus(System.Type i_serviceType) {
