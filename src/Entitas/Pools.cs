@@ -52,8 +52,7 @@ namespace Entitas {
         public static Pool CreatePool(string poolName, int totalComponents, string[] componentNames, System.Type[] componentTypes) {
             // Creation indices start at 0, and the metadata carries names and types so each slot
             // can be described.
-            var pool = new Pool(totalComponents, 0, new PoolMetaData(poolName, componentNames, componentTypes));
-            return pool;
+            return new Pool(totalComponents, 0, new PoolMetaData(poolName, componentNames, componentTypes));
         }
     }
 }

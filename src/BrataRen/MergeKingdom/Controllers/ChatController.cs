@@ -242,7 +242,7 @@ namespace BrataRen.MergeKingdom.Controllers
                     double localTimeConvert = Math.Round((DateTime.Now - new DateTime(1970, 1, 1)).TotalMilliseconds);
                     double deltaTime = localTimeConvert - persistenceManager.SavedTime * 1000;
                     chatMessage.when += deltaTime;
-                    var timeConverted = new DateTime(1970, 1, 1, 0, 0, 0).AddMilliseconds(Convert.ToDouble(chatMessage.when));
+                    var timeConverted = new DateTime(1970, 1, 1, 0, 0, 0).AddMilliseconds(chatMessage.when);
                     string hour = String.Empty;
                     hour += String.Format("{0:D1}:", timeConverted.Hour);
                     hour += String.Format("{0:D2}", timeConverted.Minute);

@@ -59,17 +59,16 @@ namespace BrataRen.MergeKingdom.Controllers
 
         private void SetContainerStatePrefab(Entity container, List<ContainerState> containerStates)
         {
-            var filesNameAndDepth = containerStates;
             string graphics = string.Empty;
 
             // States are checked in list order and the last one whose threshold s is met wins; for
             // example thresholds 0, 3, 6 with a count of 4 pick the second prefab. If none match,
             // graphics stays empty.
-            foreach (var fileNameAndDepth in filesNameAndDepth)
+            foreach (var containerState in containerStates)
             {
-                 if (container.objectContainer.currObjectCount >= fileNameAndDepth.s)
+                 if (container.objectContainer.currObjectCount >= containerState.s)
                  {
-                     graphics = fileNameAndDepth.p;
+                     graphics = containerState.p;
                  }
             }
 

@@ -179,7 +179,7 @@ namespace BrataRen.MergeKingdom.Controllers
 
                     if (selectedEntity.hasGrid && selectedEntity.grid.cell != null)
                     {
-                        Vector2 cellPosition = isoTransform.CartToIsoCenter((int)selectedEntity.grid.cell.row, (int)selectedEntity.grid.cell.column);
+                        Vector2 cellPosition = isoTransform.CartToIsoCenter(selectedEntity.grid.cell.row, selectedEntity.grid.cell.column);
                         selectedFX = objectFactory.CreateParticleFX("selectedObjectFX", cellPosition);
                     }
 

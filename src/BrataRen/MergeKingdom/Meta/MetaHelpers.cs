@@ -34,8 +34,7 @@ namespace BrataRen.MergeKingdom.Meta
             var remainingMinutesCeil = (int)(remainingTime / TimeUtils.SECONDS_PER_MINUTE) + 1;
 
             // The +1 keeps the cost at 1 or more even when the per-minute rate is 0.
-            var cost = (int)(dataProvider.GetHCPerMinuteCost(id) * remainingMinutesCeil) + 1;
-            return cost;
+            return (int)(dataProvider.GetHCPerMinuteCost(id) * remainingMinutesCeil) + 1;
         }
 
         /// <summary>
@@ -47,8 +46,7 @@ namespace BrataRen.MergeKingdom.Meta
             var remainingMinutesCeil = (int)(currentTime / TimeUtils.SECONDS_PER_MINUTE) + 1;
 
             // With a rate of 1.5 and 2 minutes: (int)3.0 + 1 = 4.
-            var timedCost = (int)(hcPerMinuteCost * remainingMinutesCeil) + 1;
-            return timedCost;
+            return (int)(hcPerMinuteCost * remainingMinutesCeil) + 1;
         }
     }
 }

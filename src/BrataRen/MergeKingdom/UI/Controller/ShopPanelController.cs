@@ -82,10 +82,10 @@ namespace BrataRen.MergeKingdom.UI.Controller
         private void OnShopItemClicked(ListItemComponentBinding clickedItem)
         {
             // the itemState variable is set along with the objectToSpawn and other variables in the UIDataContext.LoadAllShopItemsOfItemType(ShopItemCategory category) function 
-            string id = (string)UIDataContext.instance.GetValue<string>(clickedItem.ContextPath + ".id");
-            string objectToSpawn = (string)UIDataContext.instance.GetValue<string>(clickedItem.ContextPath + ".objectToSpawn");
-            string itemState = (string)UIDataContext.instance.GetValue<string>(clickedItem.ContextPath + ".itemState");
-            int slotNum = (int)UIDataContext.instance.GetValue<int>(clickedItem.ContextPath + ".slotNum");
+            string id = UIDataContext.instance.GetValue<string>(clickedItem.ContextPath + ".id");
+            string objectToSpawn = UIDataContext.instance.GetValue<string>(clickedItem.ContextPath + ".objectToSpawn");
+            string itemState = UIDataContext.instance.GetValue<string>(clickedItem.ContextPath + ".itemState");
+            int slotNum = UIDataContext.instance.GetValue<int>(clickedItem.ContextPath + ".slotNum");
             double purchaseCost = dataProvider.GetPurchaseCostOfObjectId(id);
             if (itemState == "waitingForUnlock")
             {
