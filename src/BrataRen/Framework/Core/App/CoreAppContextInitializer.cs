@@ -14,17 +14,17 @@ namespace BrataRen.Framework.Core.App {
 			// Platform and environment are fixed values here, not detected at run time. The run
 			// mode falls back to PRODUCTION when the config gives none.
 			ContextDataBuilder contextDataBuilder = 
-				ContextBuilder.Create().BeginContext("ctx/coreapp")
-							.PutData("SDKVersion", "0.4.3")
-							.PutData("ggappid", i_config.GGAppID)
-							.PutData("platform", GGPlatform.ANDROID)
-							.PutData("platformstr", CommonUtils.EnumToString(GGPlatform.ANDROID, true))
-							.PutData("environment", GGEnvironment.PRODUCTION)
-							.PutData("environmentstr", CommonUtils.EnumToString(GGEnvironment.PRODUCTION, true))
-							.PutData("apprunmode", i_config.Mode == null ? GGMode.PRODUCTION : i_config.Mode.Value)
-							.PutData("bundleid", AppSettings.bundleIdentifier)
-							.PutData("bundleversion", AppSettings.version)
-							.PutData("bundlebuildnumber", AppSettings.buildNumber);
+				ContextBuilder.Create().BeginContext(CoreAppConsts.Context.NAME)
+							.PutData("SDKVersion", CoreAppConsts.SDK_VERSION)
+							.PutData(CoreAppConsts.Context.KEY__GG_APP_ID, i_config.GGAppID)
+							.PutData(CoreAppConsts.Context.KEY__PLATFORM, GGPlatform.ANDROID)
+							.PutData(CoreAppConsts.Context.KEY__PLATFORM_STR, CommonUtils.EnumToString(GGPlatform.ANDROID, true))
+							.PutData(CoreAppConsts.Context.KEY__ENVIRONMENT, GGEnvironment.PRODUCTION)
+							.PutData(CoreAppConsts.Context.KEY__ENVIRONMENT_STR, CommonUtils.EnumToString(GGEnvironment.PRODUCTION, true))
+							.PutData(CoreAppConsts.Context.KEY__APP_RUN_MODE, i_config.Mode == null ? GGMode.PRODUCTION : i_config.Mode.Value)
+							.PutData(CoreAppConsts.Context.KEY__BUNDLE_ID, AppSettings.bundleIdentifier)
+							.PutData(CoreAppConsts.Context.KEY__BUNDLE_VERSION, AppSettings.version)
+							.PutData(CoreAppConsts.Context.KEY__BUNDLE_BUILD_NUMBER, AppSettings.buildNumber);
 			
 			contextDataBuilder.EndContext();
 		}
