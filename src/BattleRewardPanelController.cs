@@ -283,8 +283,8 @@ public class BattleRewardPanelController : IGramGUIController
 
 	private void GiveBattleRewards() {
 		string rewardId = reward.displayObject [sequenceIndex];
-		string actionType = reward.rewardAction [sequenceIndex];
-		actionController.HandleAction (actionType, null, new Vector3 (-9, 25, 0), null, null, null);
+		string rewardAction = reward.rewardAction [sequenceIndex];
+		actionController.HandleAction (rewardAction, null, new Vector3 (-9, 25, 0), null, null, null);
 
 		ObjectDataVO displayObject = dataProvider.GetObject (rewardId);
 		// Tutorial rewards are left out of chest analytics.

@@ -20,9 +20,9 @@ namespace BrataRen.MergeKingdom.Controllers
 
             panelView.GetView<GramGUIButtonView>("close").button.onClick.AddListener(Close);
 
-            var panelView1 = gramGUI.GetPanelView("gear_equip_explanation");
+            var equipPanelView = gramGUI.GetPanelView("gear_equip_explanation");
 
-            panelView1.GetView<GramGUIButtonView>("close").button.onClick.AddListener(Close);
+            equipPanelView.GetView<GramGUIButtonView>("close").button.onClick.AddListener(Close);
         }
 
         private void Close()

@@ -151,7 +151,7 @@ namespace BrataRen.MergeKingdom.Controllers
 
             UIDataContext.SetSelectedChainElement(selectedEntity.gameObject.id);
 
-            DiscoveryChain chain = IsSelectedObjectPartOfChain();
+            DiscoveryChain chain = GetSelectedObjectChain();
             if (chain != null)
             {
                 UIDataContext.SetSelectedDiscoveryChain(chain);
@@ -188,7 +188,7 @@ namespace BrataRen.MergeKingdom.Controllers
                     audioService.PlayEffect("select_item");
 
                     //Update view of item info btn if necessary
-                    UIDataContext.instance.SetValue("game.ui.selectionPopup.info", IsSelectedObjectPartOfChain() != null);
+                    UIDataContext.instance.SetValue("game.ui.selectionPopup.info", GetSelectedObjectChain() != null);
                 }
             }
             // DESELECT
@@ -209,7 +209,7 @@ namespace BrataRen.MergeKingdom.Controllers
             UIDataContext.SetSelectedPopupConfirmation(false);
         }
 
-        private DiscoveryChain IsSelectedObjectPartOfChain()
+        private DiscoveryChain GetSelectedObjectChain()
         {
             List<DiscoveryChain> chains = dataProvider.GetData<DiscoveryChainRoot>("discovery_journal_data").root;
 
